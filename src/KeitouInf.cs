@@ -1,0 +1,21 @@
+using UnityEngine;
+
+public class KeitouInf : SuuPerInf {
+
+	public void View(int keitou){
+		// A negative keitou counts over the whole encyclopedia and is labelled 全系统.
+		int allSuu = keitou<0 ? Data.SuuZkn : Data.SuuKei (keitou);
+		Data.KEITOU kex = (Data.KEITOU)keitou;
+		int taiSuu = Save.SuuKeitou (kex);
+		View (keitou<0 ? "全系统" : Data.KEITOU_NAME[keitou] + "系", taiSuu, allSuu, " 种");
+	}
+	
+	void Start () {
+	
+	}
+	
+	// Update is called once per frame
+	void Update () {
+	
+	}
+}
