@@ -1158,7 +1158,7 @@ public class Save:MonoBehaviour {
 		return false;
 	}
 
-	public static bool IsMaybeKenkyuu(Data.ChrInf inf, Data.KEITOU kei, bool isTrue) {
+	public static bool IsMaybeKenkyuu(Data.ChrInf inf, Data.KEITOU kei, bool isTrue = false) {
 		if (inf.srt == 0) {
 			return false;
 		}

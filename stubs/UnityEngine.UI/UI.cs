@@ -1,0 +1,132 @@
+// Stands in for the Unity engine's UI (UnityEngine.UI): graphics, buttons, toggles and groups, sliders, input
+// fields, scroll rects, layout and effects, canvases. No drawing: the state and the events are real.
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine.Events;
+
+namespace UnityEngine.UI {
+	[RequireComponent(typeof(RectTransform))]
+	public class Graphic : MonoBehaviour {
+		[SerializeField] Color m_Color = Color.white;
+		public virtual Color color { get => m_Color; set => m_Color = value; }
+		public RectTransform rectTransform => transform as RectTransform;
+	}
+
+	public class MaskableGraphic : Graphic { }
+
+	public class Text : MaskableGraphic {
+		[SerializeField] string m_Text = "";
+		public int fontSize = 14;
+		public virtual string text { get => m_Text; set => m_Text = value ?? ""; }
+	}
+
+	public class Image : MaskableGraphic {
+		public Sprite sprite;
+		public float fillAmount = 1f;
+		/// <summary>Sizes the rect to the sprite's pixels (at 100 pixels per unit, as a canvas's reference).</summary>
+		public void SetNativeSize() {
+			if (sprite != null) rectTransform.sizeDelta = sprite.rect.size * (100f / sprite.pixelsPerUnit);
+		}
+	}
+
+	[RequireComponent(typeof(RectTransform))]
+	public class Selectable : MonoBehaviour {
+		[SerializeField] bool m_Interactable = true;
+		public bool interactable { get => m_Interactable; set => m_Interactable = value; }
+		public bool IsInteractable() => m_Interactable && isActiveAndEnabled;
+	}
+
+	public class Button : Selectable {
+		[SerializeField] UnityEvent m_OnClick = new UnityEvent();
+		public UnityEvent onClick { get => m_OnClick; set => m_OnClick = value; }
+	}
+
+	/// <summary>Setting isOn fires onValueChanged when it changes. In a group, turning one on turns the others off
+	/// first; with allowSwitchOff false the last one on stays on.</summary>
+	public class Toggle : Selectable {
+		internal static readonly List<Toggle> all = new List<Toggle>();
+		[SerializeField] bool m_IsOn;
+		[SerializeField] ToggleGroup m_Group;
+		public UnityEvent<bool> onValueChanged = new UnityEvent<bool>();
+
+		public Toggle() { all.Add(this); }
+
+		public ToggleGroup group { get => m_Group; set { m_Group = value; if (value && m_IsOn) value.NotifyToggleOn(this); } }
+		public bool isOn {
+			get => m_IsOn;
+			set {
+				if (m_IsOn == value) return;
+				if (!value && m_Group && !m_Group.allowSwitchOff && !m_Group.ActiveToggles().Any(t => t != this)) return;
+				m_IsOn = value;
+				if (value && m_Group) m_Group.NotifyToggleOn(this);
+				onValueChanged.Invoke(value);
+			}
+		}
+		internal void SetOff() { if (!m_IsOn) return; m_IsOn = false; onValueChanged.Invoke(false); }
+	}
+
+	public class ToggleGroup : MonoBehaviour {
+		public bool allowSwitchOff;
+		IEnumerable<Toggle> Members { get { Toggle.all.RemoveAll(t => !t); return Toggle.all.Where(t => t.group == this).ToList(); } }
+		public void NotifyToggleOn(Toggle toggle) { foreach (var t in Members) if (t != toggle) t.SetOff(); }
+		/// <summary>Turns every toggle of the group off, whatever allowSwitchOff says.</summary>
+		public void SetAllTogglesOff() { foreach (var t in Members) t.SetOff(); }
+		public IEnumerable<Toggle> ActiveToggles() => Members.Where(t => t.isOn);
+		public bool AnyTogglesOn() => ActiveToggles().Any();
+	}
+
+	/// <summary>value stays within minValue..maxValue (whole with wholeNumbers); a change fires onValueChanged.</summary>
+	public class Slider : Selectable {
+		public float minValue = 0f, maxValue = 1f;
+		public bool wholeNumbers;
+		[SerializeField] float m_Value;
+		public UnityEvent<float> onValueChanged = new UnityEvent<float>();
+		public float value {
+			get => m_Value;
+			set {
+				float v = Mathf.Clamp(value, minValue, maxValue);
+				if (wholeNumbers) v = Mathf.Round(v);
+				if (v == m_Value) return;
+				m_Value = v;
+				onValueChanged.Invoke(v);
+			}
+		}
+		public float normalizedValue { get => Mathf.InverseLerp(minValue, maxValue, m_Value); set => this.value = Mathf.Lerp(minValue, maxValue, value); }
+	}
+
+	/// <summary>text is cut to characterLimit (0: none); a change fires onValueChanged. onEndEdit is the caller's to fire.</summary>
+	public class InputField : Selectable {
+		[SerializeField] string m_Text = "";
+		public int characterLimit;
+		public UnityEvent<string> onValueChanged = new UnityEvent<string>();
+		public UnityEvent<string> onEndEdit = new UnityEvent<string>();
+		public string text {
+			get => m_Text;
+			set {
+				string v = value ?? "";
+				if (characterLimit > 0 && v.Length > characterLimit) v = v.Substring(0, characterLimit);
+				if (v == m_Text) return;
+				m_Text = v;
+				onValueChanged.Invoke(v);
+			}
+		}
+	}
+
+	[RequireComponent(typeof(RectTransform))]
+	public class ScrollRect : MonoBehaviour {
+		public RectTransform content, viewport;
+		public bool horizontal = true, vertical = true;
+	}
+
+	public class ContentSizeFitter : MonoBehaviour {
+		public enum FitMode { Unconstrained, MinSize, PreferredSize }
+		public FitMode horizontalFit, verticalFit;
+	}
+
+	public class Shadow : MonoBehaviour {
+		public Color effectColor = new Color(0, 0, 0, 0.5f);
+		public Vector2 effectDistance = new Vector2(1, -1);
+	}
+
+	public class Outline : Shadow { }
+}

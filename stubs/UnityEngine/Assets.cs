@@ -1,0 +1,153 @@
+// Stands in for the Unity engine's assets: Resources.Load (prefabs from EngineHost, text and PNG files under
+// EngineHost.ResourcesRoot), TextAsset, Sprite, Texture2D, Material, Renderer, and audio that only records what plays.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+
+namespace UnityEngine {
+	public static class Resources {
+		internal static readonly Dictionary<string, Object> cache = new Dictionary<string, Object>(StringComparer.OrdinalIgnoreCase);
+
+		public static Object Load(string path) => Load(path, typeof(Object));
+		public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
+		/// <summary>GameObject: the registered prefab's template; TextAsset: path.csv|.txt|.bytes; Sprite: path.png;
+		/// AudioClip: path.wav|.ogg|.mp3. Null when there is none. The same asset object comes back each time.</summary>
+		public static Object Load(string path, Type type) {
+			if (type.IsAssignableFrom(typeof(GameObject))) { var t = EngineHost.Template(path); if (t) return t; }
+			string key = type.Name + ":" + path;
+			if (cache.TryGetValue(key, out var o)) return o;
+			string f;
+			if (type.IsAssignableFrom(typeof(TextAsset)) && (f = FindFile(path, ".csv", ".txt", ".bytes")) != null)
+				o = new TextAsset(File.ReadAllBytes(f)) { name = Path.GetFileNameWithoutExtension(f) };
+			else if (type.IsAssignableFrom(typeof(Sprite)) && (f = FindFile(path, ".png")) != null)
+				o = Sprite.FromPng(f);
+			else if (type.IsAssignableFrom(typeof(AudioClip)) && (f = FindFile(path, ".wav", ".ogg", ".mp3")) != null)
+				o = new AudioClip { name = Path.GetFileNameWithoutExtension(f), length = 1f };
+			return o == null ? null : cache[key] = o;
+		}
+
+		// The file for path + one of exts under ResourcesRoot; names match ignoring case, as Unity's lookup does.
+		static string FindFile(string path, params string[] exts) {
+			string dir = EngineHost.ResourcesRoot;
+			var parts = path.Replace('\\', '/').Split('/');
+			for (int i = 0; i < parts.Length - 1; i++) {
+				if (!Directory.Exists(dir)) return null;
+				dir = Directory.GetDirectories(dir).FirstOrDefault(d => string.Equals(Path.GetFileName(d), parts[i], StringComparison.OrdinalIgnoreCase));
+				if (dir == null) return null;
+			}
+			if (!Directory.Exists(dir)) return null;
+			var files = Directory.GetFiles(dir);
+			foreach (var ext in exts) {
+				string want = parts[parts.Length - 1] + ext;
+				string hit = files.FirstOrDefault(x => Path.GetFileName(x) == want)
+					?? files.FirstOrDefault(x => string.Equals(Path.GetFileName(x), want, StringComparison.OrdinalIgnoreCase));
+				if (hit != null) return hit;
+			}
+			return null;
+		}
+	}
+
+	public class TextAsset : Object {
+		readonly byte[] m_bytes;
+		public TextAsset(byte[] bytes) { m_bytes = bytes; }
+		public byte[] bytes => m_bytes;
+		public string text => new UTF8Encoding(false).GetString(m_bytes).TrimStart('\uFEFF');
+		public override string ToString() => text;
+	}
+
+	public class Texture2D : Object {
+		public int width { get; }
+		public int height { get; }
+		public Texture2D(int width, int height) { this.width = width; this.height = height; }
+	}
+
+	/// <summary>A picture: rect in pixels of its texture, pivot at the center unless given, 100 pixels per unit.</summary>
+	public class Sprite : Object {
+		public Texture2D texture { get; private set; }
+		public Rect rect { get; private set; }
+		public Vector2 pivot { get; private set; }
+		public float pixelsPerUnit { get; private set; }
+		public Bounds bounds => new Bounds(new Vector3((rect.width / 2 - pivot.x) / pixelsPerUnit, (rect.height / 2 - pivot.y) / pixelsPerUnit),
+			new Vector3(rect.width / pixelsPerUnit, rect.height / pixelsPerUnit, 0));
+
+		/// <summary>pivot is relative (0..1) as in Unity; Sprite.pivot reads it back in pixels.</summary>
+		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f) =>
+			new Sprite { texture = texture, rect = rect, pivot = Vector2.Scale(pivot, rect.size), pixelsPerUnit = pixelsPerUnit, name = texture.name };
+
+		// Width and height are the big-endian ints at bytes 16 and 20 of a PNG (its IHDR chunk).
+		internal static Sprite FromPng(string file) {
+			var h = new byte[24];
+			using (var s = File.OpenRead(file)) if (s.Read(h, 0, 24) < 24) return null;
+			if (h[1] != 'P' || h[2] != 'N' || h[3] != 'G') return null;
+			int w = h[16] << 24 | h[17] << 16 | h[18] << 8 | h[19], ht = h[20] << 24 | h[21] << 16 | h[22] << 8 | h[23];
+			string n = Path.GetFileNameWithoutExtension(file);
+			var spr = Create(new Texture2D(w, ht) { name = n }, new Rect(0, 0, w, ht), new Vector2(0.5f, 0.5f));
+			spr.name = n;
+			return spr;
+		}
+	}
+
+	public class Shader : Object {
+		public static Shader Find(string name) => new Shader { name = name };
+	}
+
+	/// <summary>Named colors; color is "_Color" (white until set).</summary>
+	public class Material : Object {
+		Dictionary<string, Color> colors = new Dictionary<string, Color>();
+		public Material(Shader shader) { name = shader?.name ?? ""; }
+		public Material(Material source) { name = source.name; colors = new Dictionary<string, Color>(source.colors); }
+		public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
+		public Color GetColor(string propertyName) => colors.TryGetValue(propertyName, out var c) ? c : Color.white;
+		public void SetColor(string propertyName, Color color) => colors[propertyName] = color;
+	}
+
+	/// <summary>material: this renderer's own copy of the shared one, made on first read (as in Unity).</summary>
+	public class Renderer : Behaviour {
+		Material m_Material;
+		[NonSerialized] bool m_own;
+		public Material sharedMaterial { get => m_Material; set { m_Material = value; m_own = false; } }
+		public Material material {
+			get {
+				if (m_Material != null && !m_own) { m_Material = new Material(m_Material) { name = m_Material.name + " (Instance)" }; m_own = true; }
+				return m_Material;
+			}
+			set { m_Material = value; m_own = false; }
+		}
+	}
+
+	public class SpriteRenderer : Renderer {
+		public Sprite sprite;
+		public Color color = Color.white;
+	}
+
+	public class AudioClip : Object {
+		public float length { get; internal set; }
+		public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream) =>
+			new AudioClip { name = name, length = (float)lengthSamples / frequency };
+	}
+
+	/// <summary>No sound device: what would play is written to EngineHost.Sounds. A looping clip plays until
+	/// stopped, a one-time one for its length.</summary>
+	public class AudioSource : Behaviour {
+		public AudioClip clip;
+		public float volume = 1f;
+		public bool loop, mute;
+		[NonSerialized] double m_until = -1, m_pausedLeft = -1;
+
+		public bool isPlaying => clip != null && EngineHost.time < m_until;
+		public void Play() {
+			m_until = loop ? double.MaxValue : EngineHost.time + (clip?.length ?? 0);
+			m_pausedLeft = -1;
+			Record("play", clip, volume);
+		}
+		public void PlayOneShot(AudioClip c, float volumeScale = 1f) => Record("oneshot", c, volume * volumeScale);
+		public void Stop() { if (isPlaying) Record("stop", clip, volume); m_until = m_pausedLeft = -1; }
+		public void Pause() { if (!isPlaying) return; m_pausedLeft = m_until - EngineHost.time; m_until = -1; Record("pause", clip, volume); }
+		public void UnPause() { if (m_pausedLeft < 0) return; m_until = EngineHost.time + m_pausedLeft; m_pausedLeft = -1; Record("unpause", clip, volume); }
+		void Record(string what, AudioClip c, float vol) {
+			if (c != null) EngineHost.Sound(what + " " + c.name + " " + vol.ToString("0.##", System.Globalization.CultureInfo.InvariantCulture) + (mute ? " (muted)" : ""));
+		}
+	}
+}
