@@ -322,7 +322,7 @@ namespace Host {
 			} else {
 				var go = Find(path);
 				if (!go.activeInHierarchy) Print("(" + path + " is not shown)");
-				Walk(go, path.Trim().Trim('/'));
+				else Walk(go, path.Trim().Trim('/'));
 			}
 		}
 

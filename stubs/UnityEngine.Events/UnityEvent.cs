@@ -18,9 +18,6 @@ namespace UnityEngine.Events {
 		/// <summary>Calls target's method with staticArg (converted to the parameter's type).</summary>
 		public void AddPersistentListener(Object target, string methodName, object staticArg) =>
 			persistent.Add(new PersistentCall { target = target, method = methodName, arg = staticArg, hasArg = true });
-		public int GetPersistentEventCount() => persistent.Count;
-		public Object GetPersistentTarget(int index) => persistent[index].target;
-		public string GetPersistentMethodName(int index) => persistent[index].method;
 
 		// Persistent calls whose target is gone are skipped, as in Unity.
 		protected void InvokePersistent(object eventArg, bool eventHasArg) {

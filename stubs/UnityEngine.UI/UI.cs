@@ -22,7 +22,6 @@ namespace UnityEngine.UI {
 
 	public class Image : MaskableGraphic {
 		public Sprite sprite;
-		public float fillAmount = 1f;
 		/// <summary>Sizes the rect to the sprite's pixels (at 100 pixels per unit, as a canvas's reference).</summary>
 		public void SetNativeSize() {
 			if (sprite != null) rectTransform.sizeDelta = sprite.rect.size * (100f / sprite.pixelsPerUnit);
@@ -33,7 +32,6 @@ namespace UnityEngine.UI {
 	public class Selectable : MonoBehaviour {
 		[SerializeField] bool m_Interactable = true;
 		public bool interactable { get => m_Interactable; set => m_Interactable = value; }
-		public bool IsInteractable() => m_Interactable && isActiveAndEnabled;
 	}
 
 	public class Button : Selectable {
@@ -75,23 +73,20 @@ namespace UnityEngine.UI {
 		public bool AnyTogglesOn() => ActiveToggles().Any();
 	}
 
-	/// <summary>value stays within minValue..maxValue (whole with wholeNumbers); a change fires onValueChanged.</summary>
+	/// <summary>value stays within minValue..maxValue; a change fires onValueChanged.</summary>
 	public class Slider : Selectable {
 		public float minValue = 0f, maxValue = 1f;
-		public bool wholeNumbers;
 		[SerializeField] float m_Value;
 		public UnityEvent<float> onValueChanged = new UnityEvent<float>();
 		public float value {
 			get => m_Value;
 			set {
 				float v = Mathf.Clamp(value, minValue, maxValue);
-				if (wholeNumbers) v = Mathf.Round(v);
 				if (v == m_Value) return;
 				m_Value = v;
 				onValueChanged.Invoke(v);
 			}
 		}
-		public float normalizedValue { get => Mathf.InverseLerp(minValue, maxValue, m_Value); set => this.value = Mathf.Lerp(minValue, maxValue, value); }
 	}
 
 	/// <summary>text is cut to characterLimit (0: none); a change fires onValueChanged. onEndEdit is the caller's to fire.</summary>
@@ -114,18 +109,14 @@ namespace UnityEngine.UI {
 
 	[RequireComponent(typeof(RectTransform))]
 	public class ScrollRect : MonoBehaviour {
-		public RectTransform content, viewport;
+		public RectTransform content;
 		public bool horizontal = true, vertical = true;
 	}
 
-	public class ContentSizeFitter : MonoBehaviour {
-		public enum FitMode { Unconstrained, MinSize, PreferredSize }
-		public FitMode horizontalFit, verticalFit;
-	}
+	public class ContentSizeFitter : MonoBehaviour { }
 
 	public class Shadow : MonoBehaviour {
 		public Color effectColor = new Color(0, 0, 0, 0.5f);
-		public Vector2 effectDistance = new Vector2(1, -1);
 	}
 
 	public class Outline : Shadow { }

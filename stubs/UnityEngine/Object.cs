@@ -26,9 +26,12 @@ namespace UnityEngine {
 		/// <summary>Destroyed at the end of the frame (after t seconds when given), as in Unity.</summary>
 		public static void Destroy(Object o, float t = 0f) => EngineHost.DestroyLater(o, t);
 		public static void DestroyImmediate(Object o) => EngineHost.DestroyNow(o);
+		/// <summary>Keeps a root object through scene loads (a child one: a warning, as in Unity).</summary>
 		public static void DontDestroyOnLoad(Object o) {
 			GameObject go = o as GameObject ?? (o as Component)?.gameObject;
-			if (go) go.transform.root.gameObject.m_keep = true;
+			if (!go) return;
+			if (go.transform.parent == null) go.m_keep = true;
+			else Debug.LogError("DontDestroyOnLoad only works for root GameObjects or components on root GameObjects.");
 		}
 
 		public static T Instantiate<T>(T original) where T : Object => (T)Clone(original, null, true, null, default);
@@ -87,7 +90,7 @@ namespace UnityEngine {
 				var list = new List<FieldInfo>();
 				for (Type t = type; t != null && t != typeof(object); t = t.BaseType)
 					list.AddRange(t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-						.Where(f => !f.IsNotSerialized));
+						.Where(f => !f.IsDefined(typeof(NonSerializedAttribute), false)));
 				return fieldCache[type] = list.ToArray();
 			}
 		}
@@ -257,6 +260,5 @@ namespace UnityEngine {
 			get => m_Enabled;
 			set { if (m_Enabled == value) return; m_Enabled = value; if (this is MonoBehaviour b) EngineHost.Sync(b); }
 		}
-		public bool isActiveAndEnabled => m_Enabled && gameObject.activeInHierarchy;
 	}
 }

@@ -12,7 +12,6 @@ namespace UnityEngine {
 	public static class Time {
 		public static float deltaTime => EngineHost.DeltaTime;
 		public static float time => (float)EngineHost.time;
-		public static int frameCount => EngineHost.frame;
 	}
 
 	public enum KeyCode {
@@ -50,7 +49,6 @@ namespace UnityEngine {
 		public Vector3 ViewportToWorldPoint(Vector3 v) =>
 			transform.TransformPoint(new Vector3((v.x - 0.5f) * 2 * orthographicSize * aspect, (v.y - 0.5f) * 2 * orthographicSize, v.z));
 		public Vector3 ScreenToWorldPoint(Vector3 s) => ViewportToWorldPoint(new Vector3(s.x / pixelWidth, s.y / pixelHeight, s.z));
-		public Vector3 WorldToScreenPoint(Vector3 p) { Vector3 v = WorldToViewportPoint(p); return new Vector3(v.x * pixelWidth, v.y * pixelHeight, v.z); }
 	}
 
 	[RequireComponent(typeof(RectTransform))]
@@ -63,7 +61,6 @@ namespace UnityEngine {
 	public static class Debug {
 		public static void Log(object message) => EngineHost.RaiseLog(message?.ToString() ?? "Null");
 		public static void Log(object message, Object context) => Log(message);
-		public static void LogWarning(object message) => EngineHost.RaiseLog("Warning: " + message);
 		public static void LogError(object message) => EngineHost.RaiseLog("Error: " + message);
 		public static void LogException(Exception e) => EngineHost.RaiseLog("Exception: " + e);
 	}
@@ -73,7 +70,6 @@ namespace UnityEngine {
 	public static class Application {
 		public static string persistentDataPath { get { Directory.CreateDirectory(EngineHost.PersistentDataPath); return EngineHost.PersistentDataPath; } }
 		public static RuntimePlatform platform => EngineHost.Platform;
-		public static bool isMobilePlatform => platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer;
 		public static void Quit() => EngineHost.RaiseQuit();
 		public static void OpenURL(string url) => EngineHost.RaiseOpenURL(url);
 		public static void LoadLevel(string name) => SceneManager.LoadScene(name);
@@ -125,8 +121,6 @@ namespace UnityEngine {
 		public static float GetFloat(string key, float defaultValue = 0f) => D.TryGetValue(key, out var v) && v is float f ? f : defaultValue;
 		public static string GetString(string key, string defaultValue = "") => D.TryGetValue(key, out var v) && v is string s ? s : defaultValue;
 		public static bool HasKey(string key) => D.ContainsKey(key);
-		public static void DeleteKey(string key) { if (D.Remove(key)) Save(); }
-		public static void DeleteAll() { D.Clear(); Save(); }
 		public static void Save() {
 			var sb = new StringBuilder();
 			foreach (var kv in D) {
@@ -141,7 +135,6 @@ namespace UnityEngine {
 
 	// ---- attributes
 	[AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
-	[AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true, Inherited = true)]
 	public sealed class RequireComponent : Attribute {
 		public Type m_Type0, m_Type1, m_Type2;

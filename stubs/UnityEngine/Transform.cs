@@ -79,14 +79,6 @@ namespace UnityEngine {
 		}
 		public Transform FindChild(string n) => Find(n);
 
-		public int GetSiblingIndex() => m_parent == null ? 0 : m_parent.m_children.IndexOf(this);
-		public void SetSiblingIndex(int i) {
-			if (m_parent == null) return;
-			m_parent.m_children.Remove(this);
-			m_parent.m_children.Insert(Mathf.Clamp(i, 0, m_parent.m_children.Count), this);
-		}
-		public void SetAsFirstSibling() => SetSiblingIndex(0);
-		public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
 	}
 
 	/// <summary>UI placement: anchoredPosition is the pivot's offset from the anchor point (between anchorMin and
@@ -138,10 +130,6 @@ namespace UnityEngine {
 			corners[1] = new Vector3(r.xMin, r.yMax);
 			corners[2] = new Vector3(r.xMax, r.yMax);
 			corners[3] = new Vector3(r.xMax, r.yMin);
-		}
-		public void GetWorldCorners(Vector3[] corners) {
-			GetLocalCorners(corners);
-			for (int i = 0; i < 4; i++) corners[i] = TransformPoint(corners[i]);
 		}
 	}
 }
