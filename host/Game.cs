@@ -14,14 +14,14 @@ namespace Host {
 	public class Game : IDisposable {
 		public const int FramesAfterCommand = 30;
 		readonly StringBuilder _out = new StringBuilder();
-		readonly HashSet<Component> _known = new HashSet<Component>();
-		readonly List<Component> _open = new List<Component>();          // alerts and popups, oldest first
-		readonly Dictionary<Component, float> _pending = new Dictionary<Component, float>(); // opened, not printed yet
+		// alerts and popups seen (by reference: destroyed Objects compare equal), open ones oldest first, not yet printed
+		readonly HashSet<Component> _known = new HashSet<Component>(ReferenceEqualityComparer.Instance);
+		readonly List<Component> _open = new List<Component>();
+		readonly Dictionary<Component, float> _pending = new Dictionary<Component, float>(ReferenceEqualityComparer.Instance);
 		CloudSaveServer _server;
 		TextWriter _stdout;
 		bool _log;
 		public bool QuitRequested { get; private set; }
-		public readonly List<string> Urls = new List<string>();
 
 		public string Start(Settings s) {
 			EngineHost.Reset();
@@ -54,7 +54,7 @@ namespace Host {
 			OperatingSystem.IsWindows() ? RuntimePlatform.WindowsPlayer : OperatingSystem.IsMacOS() ? RuntimePlatform.OSXPlayer : RuntimePlatform.LinuxPlayer;
 
 		void OnQuit() { QuitRequested = true; Print("** Application.Quit"); }
-		void OnUrl(string url) { Urls.Add(url); Print("** Application.OpenURL " + url); }
+		void OnUrl(string url) { Print("** Application.OpenURL " + url); }
 		void OnLog(string msg) { if (_log) Console.Error.WriteLine(msg); }
 
 		public void Dispose() {
@@ -80,9 +80,13 @@ namespace Host {
 				if (Do(cmd.ToLowerInvariant(), arg)) Frames(FramesAfterCommand);
 			} catch (UserError e) {
 				Print("? " + e.Message);
-			} catch (TargetInvocationException e) when (e.InnerException != null) {
-				Print("! " + e.InnerException.GetType().Name + ": " + e.InnerException.Message);
-				Console.Error.WriteLine(e.InnerException);
+			} catch (FormatException e) {
+				Print("? " + e.Message);
+			} catch (Exception e) {
+				// as in Unity, an exception in a handler is reported and the game goes on
+				if (e is TargetInvocationException t && t.InnerException != null) e = t.InnerException;
+				Print("! " + e.GetType().Name + ": " + e.Message);
+				Console.Error.WriteLine(e);
 			}
 			return Flush();
 		}
@@ -218,6 +222,7 @@ namespace Host {
 
 		void CheckAlerts() {
 			_open.RemoveAll(a => a == null);
+			_known.RemoveWhere(a => a == null);
 			foreach (var root in EngineHost.SceneRoots.ToList()) {
 				if (root == null || !root.activeInHierarchy) continue;
 				foreach (var c in root.GetComponentsInChildren<MonoBehaviour>(false)) {
@@ -283,8 +288,11 @@ namespace Host {
 			if (string.IsNullOrWhiteSpace(path)) throw new UserError("needs a PATH");
 			string[] parts = path.Trim().Trim('/').Split('/');
 			var cands = Pick(AllObjects(), parts[0]).ToList();
-			for (int i = 1; i < parts.Length; i++)
-				cands = cands.SelectMany(e => Pick(Children(e), parts[i])).ToList();
+			for (int i = 1; i < parts.Length; i++) {
+				// a child of that name, else a deeper one
+				var next = cands.SelectMany(e => Pick(Children(e), parts[i])).ToList();
+				cands = next.Count > 0 ? next : cands.SelectMany(e => Pick(e.GetComponentsInChildren<Transform>(true).Skip(1).Select(t => t.gameObject), parts[i])).ToList();
+			}
 			if (cands.Count == 0) throw new UserError("nothing at " + path);
 			var shown = cands.Where(g => g.activeInHierarchy).ToList();
 			if (shown.Count == 1) return shown[0];
