@@ -40,12 +40,14 @@ namespace Host {
 			Prefabs.Register();
 			CampScene.Register();
 			BattleScene.Register();
-			EngineHost.LoadSceneNow("Camp");
-			// [RuntimeInitializeOnLoadMethod] (default AfterSceneLoad): after the first scene's Awake, before Start.
-			foreach (var m in typeof(Main).Assembly.GetTypes()
+			// [RuntimeInitializeOnLoadMethod]: BeforeSceneLoad ones, the first scene (its Awake), the others (before Start)
+			var inits = typeof(Main).Assembly.GetTypes()
 				.SelectMany(t => t.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-				.Where(m => m.IsDefined(typeof(RuntimeInitializeOnLoadMethodAttribute), false)))
-				m.Invoke(null, null);
+				.Where(m => m.IsDefined(typeof(RuntimeInitializeOnLoadMethodAttribute), false)).ToList();
+			bool Before(MethodInfo m) => m.GetCustomAttribute<RuntimeInitializeOnLoadMethodAttribute>().loadType == RuntimeInitializeLoadType.BeforeSceneLoad;
+			foreach (var m in inits.Where(Before)) m.Invoke(null, null);
+			EngineHost.LoadSceneNow("Camp");
+			foreach (var m in inits.Where(m => !Before(m))) m.Invoke(null, null);
 			Frames(30);
 			return Flush();
 		}
@@ -101,6 +103,7 @@ namespace Host {
 				case "slide": {
 					var (p, v) = SplitLast(arg);
 					var sl = Need<Slider>(Find(p));
+					Reach(sl.gameObject);
 					EngineHost.MouseButtonDown(0);
 					sl.value = float.Parse(v, CultureInfo.InvariantCulture);
 					return true;
@@ -109,6 +112,7 @@ namespace Host {
 					int k = arg.IndexOf(' ');
 					var go = Find(k < 0 ? arg : arg.Substring(0, k));
 					var inp = Need<InputField>(go);
+					Reach(go);
 					string text = k < 0 ? "" : arg.Substring(k + 1);
 					inp.text = text;
 					inp.onEndEdit.Invoke(text);
@@ -149,7 +153,17 @@ namespace Host {
 			return c;
 		}
 
+		// As the UI's raycasts: a dialog on top, or the loading cover (an overriding Canvas with an Image), takes the
+		// clicks meant for what lies under it. (Board tiles take the mouse by physics, not through the UI.)
+		void Reach(GameObject go) {
+			var top = _open.LastOrDefault(a => a != null && a.gameObject.activeInHierarchy);
+			if (top != null && !go.transform.IsChildOf(top.transform)) throw new UserError(go.name + " is behind the open " + Title(top));
+			var cover = AllObjects().FirstOrDefault(g => g.activeInHierarchy && g.GetComponent<Image>() != null && g.GetComponent<Canvas>() is Canvas c && c.overrideSorting);
+			if (cover != null && !go.transform.IsChildOf(cover.transform)) throw new UserError(go.name + " is behind " + cover.name);
+		}
+
 		void Click(GameObject go) {
+			Reach(go);
 			var t = go.GetComponent<Toggle>();
 			if (t != null && go.GetComponent<Button>() == null) { ToggleIt(go); return; }
 			var b = Need<Button>(go);
@@ -160,6 +174,7 @@ namespace Host {
 
 		void ToggleIt(GameObject go) {
 			var t = Need<Toggle>(go);
+			Reach(go);
 			if (!go.activeInHierarchy || !t.interactable || !t.enabled) throw new UserError(go.name + " is not clickable now");
 			EngineHost.MouseButtonDown(0);
 			if (t.isOn && t.group != null && !t.group.allowSwitchOff) return;   // as Unity: a group keeps one on
@@ -169,6 +184,7 @@ namespace Host {
 		void PressCell(GameObject table, int n) {
 			var cell = Cells(table).FirstOrDefault(c => CellIndex(c) == n);
 			if (cell == null) throw new UserError("no cell " + n + " under " + table.name);
+			Reach(cell.gameObject);
 			var b = cell.GetComponent<Button>() ?? cell.GetComponentInChildren<Button>();
 			if (b == null) throw new UserError("cell " + n + " has no button");
 			EngineHost.MouseButtonDown(0);
@@ -343,6 +359,7 @@ namespace Host {
 				Print(path + " [cell " + CellIndex(cell) + (mark != null && mark.gameObject.activeSelf ? ", selected" : "") + "] " + Texts(g));
 				return;
 			}
+			if (g.GetComponent<AnmNew>() != null) { Print(path + " [New!]"); return; }
 			var btn = g.GetComponent<Button>();
 			if (btn != null && btn.enabled) { Print(path + " [button" + (btn.interactable ? "" : ", off") + "] " + Label(g)); return; }
 			var tgl = g.GetComponent<Toggle>();
@@ -360,7 +377,8 @@ namespace Host {
 		static string Flat(string s) => string.Join(" ⏎ ", System.Text.RegularExpressions.Regex.Replace(s, "</?(color|b|i|size)(=[^>]*)?>", "")
 			.Replace("\r", "").Trim('\n').Split('\n'));
 
-		static string Label(GameObject g) => Texts(g);
+		// a button's or toggle's texts, and its "New!" badge when shown
+		static string Label(GameObject g) => Texts(g) + (g.GetComponentsInChildren<AnmNew>(false).Any() ? " [New!]" : "");
 
 		static string Texts(GameObject g) =>
 			string.Join(" | ", g.GetComponentsInChildren<Text>(false).Where(t => t.enabled && !string.IsNullOrWhiteSpace(t.text)).Select(t => Flat(t.text)));
@@ -376,7 +394,8 @@ namespace Host {
 		static IEnumerable<MonoBehaviour> Cells(GameObject table) =>
 			table.GetComponentsInChildren<MonoBehaviour>(false).Where(IsCell).Where(c => c.gameObject.activeInHierarchy);
 
-		// The board as the screen shows it: per tile the unit standing there (side, name, LV, HP), '*' = selectable.
+		// The board as the screen shows it (read from Main's tile and unit arrays): per tile the unit on it (side, name,
+		// LV, HP), * = selectable, - = a resting tile.
 		void Board(Main main) {
 			var chrs = typeof(Main).GetField("chrs", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(main) as Chara[][];
 			var mass = typeof(Main).GetField("_mass", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(main) as Mas[][];
@@ -388,7 +407,7 @@ namespace Host {
 					var mas = mass[col][row];
 					Chara who = chrs?.Where(a => a != null).SelectMany(a => a).FirstOrDefault(c => c != null && c.isEnabled() && c.masX == col && c.masY == row);
 					bool sel = mas != null && mas.transform.Find("Target") != null && mas.transform.Find("Target").gameObject.activeInHierarchy;
-					string cellTxt = who == null ? "" : (who.IsEne() ? "E " : "P ") + Data.getChrInf(who.kind).nm + " L" + who.lv + " " + who.hp + "/" + who.getStsMhp();
+					string cellTxt = who == null ? "" : (who.IsEne() ? "E " : "P ") + Data.getChrInf(who.kind).nm + " L" + who.StrLv() + " " + who.hp + "/" + who.getStsMhp();
 					string mark = mas == null || !mas.gameObject.activeInHierarchy ? "-" : sel ? "*" : " ";
 					sb.Append(col + "," + row + mark + "[" + cellTxt + "] ");
 				}

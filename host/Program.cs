@@ -8,17 +8,20 @@ namespace Host {
 		public static int Main(string[] args) {
 			Settings s;
 			try { s = Settings.Parse(args); }
-			catch (ArgumentException e) { Console.Error.WriteLine(e.Message); Console.Error.WriteLine(Settings.Usage); return 2; }
+			catch (Exception e) when (e is ArgumentException || e is FormatException) { Console.Error.WriteLine(e.Message); Console.Error.WriteLine(Settings.Usage); return 2; }
 			Console.OutputEncoding = Encoding.UTF8;
 			var stdout = Console.Out;   // the game captures Console.Out while it runs
 			using (var game = new Game()) {
 				stdout.Write(game.Start(s));
 				stdout.Flush();
-				string line;
-				while (!game.QuitRequested && (line = Console.ReadLine()) != null) {
-					stdout.Write(game.Run(line));
+				while (!game.QuitRequested) {
+					if (!Console.IsInputRedirected) stdout.Write("> ");   // a person types: a prompt
 					stdout.Flush();
+					string line = Console.ReadLine();
+					if (line == null) break;
+					stdout.Write(game.Run(line));
 				}
+				stdout.Flush();
 			}
 			return 0;
 		}
@@ -42,7 +45,9 @@ namespace Host {
 				string v = args[++i];
 				switch (a) {
 					case "--data": s.Data = v; break;
-					case "--platform": s.Platform = v; break;
+					case "--platform":
+						if (!Enum.TryParse<UnityEngine.RuntimePlatform>(v, true, out _)) throw new ArgumentException("no platform " + v);
+						s.Platform = v; break;
 					case "--seed": s.Seed = int.Parse(v); break;
 					case "--server": s.Server = v; break;
 					default: throw new ArgumentException("unknown option " + a);

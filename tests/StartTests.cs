@@ -5,61 +5,43 @@ using Host;
 using UnityEngine;
 using Xunit;
 
-// Every test that drives the host shares the engine's static state: one collection, run one at a time.
-[CollectionDefinition("game", DisableParallelization = true)]
-public class GameCollection { }
-
-[Collection("game")]
-public class StartTests : IDisposable {
-	readonly string _dir = Path.Combine(Path.GetTempPath(), "host-test-" + Guid.NewGuid().ToString("N"));
-	Game _game = new Game();
-
-	string Start() => _game.Start(new Settings { Data = _dir, Seed = 1, Log = false });
-
-	public void Dispose() {
-		_game.Dispose();
-		EngineHost.Reset();
-		try { Directory.Delete(_dir, true); } catch (IOException) { }
-	}
+public class StartTests : GameTest {
 
 	[Fact]
 	public void FreshCampAnswersTheWelcomeAndSavesTheProfile() {
 		Assert.Contains("== alert: 欢迎 / 欢迎来到召唤士们的战场！ [OK]", Start());
-		Assert.Contains("== alert: 欢迎到来 / 首先开始召唤龙吧 [OK]", _game.Run("ok"));
-		_game.Run("ok");
+		Assert.Contains("== alert: 欢迎到来 / 首先开始召唤龙吧 [OK]", Run("ok"));
+		Run("ok");
 		Assert.True(Save.flgs[0]);
 		Assert.Contains(Directory.GetFiles(_dir), f => Path.GetFileName(f).StartsWith("bin"));
 
 		// started again on that folder: the profile is loaded, the welcome is not shown again
-		_game.Dispose();
-		EngineHost.Reset();
-		_game = new Game();
-		string again = Start();
+		string again = Restart();
 		Assert.DoesNotContain("欢迎", again);
 		Assert.True(Save.flgs[0]);
-		Assert.Contains("[button] 进行召唤", _game.Run("show Canvas/TabUnit"));
+		Assert.Contains("[button] 进行召唤", Run("show Canvas/TabUnit"));
 	}
 
 	[Fact]
 	public void AStageStartedFromTheBattleTabBuildsTheBoard() {
 		Start();
-		_game.Run("ok");
-		_game.Run("ok");
-		_game.Run("click Canvas/TabUnit/Btn2");                       // summon into the empty slot
-		Assert.Contains("== alert: 召唤", _game.Run("click PopupZknTableView/Btns/Btn"));
-		Assert.Contains("放入队伍1", _game.Run("ok"));                   // summoned: into team 1?
-		Assert.Contains("准备OK", _game.Run("ok"));
-		_game.Run("ok");
-		_game.Run("toggle Canvas/Tabs/TglBtl");
-		_game.Run("click TabBtl/Stages/Btn");
-		_game.Run("wait 1");
+		Run("ok");
+		Run("ok");
+		Run("click Canvas/TabUnit/Btn2");                       // summon into the empty slot
+		Assert.Contains("== alert: 召唤", Run("click PopupZknTableView/Btns/Btn"));
+		Assert.Contains("放入队伍1", Run("ok"));                   // summoned: into team 1?
+		Assert.Contains("准备OK", Run("ok"));
+		Run("ok");
+		Run("toggle Canvas/Tabs/TglBtl");
+		Run("click TabBtl/Stages/Btn");
+		Run("wait 1");
 
 		Assert.Contains(EngineHost.SceneRoots, r => r.GetComponent<Main>() != null);
 		var tiles = EngineHost.SceneRoots.Select(r => r.GetComponent<Mas>()).Where(m => m != null && m.gameObject.activeInHierarchy).ToList();
 		Assert.Equal(18, tiles.Count);
 		Assert.Equal(18, tiles.Select(m => m.PosX * 3 + m.PosY).Distinct().Count());
 		Assert.True(EngineHost.SceneRoots.Count(r => r.GetComponent<Monster>() != null) >= 2);
-		string screen = _game.Run("show");
+		string screen = Run("show");
 		Assert.Contains("[P 幼龙 L1", screen);
 		Assert.Contains("[E ", screen);
 		Assert.Contains("Canvas/BtnTop [button] 战斗开始", screen);
