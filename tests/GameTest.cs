@@ -1,5 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
 using Host;
 using UnityEngine;
 using Xunit;
@@ -14,7 +18,23 @@ public abstract class GameTest : IDisposable {
 	protected readonly string _dir = Path.Combine(Path.GetTempPath(), "host-test-" + Guid.NewGuid().ToString("N"));
 	protected Game _game = new Game();
 
-	protected string Start(string platform = null) => _game.Start(new Settings { Data = _dir, Seed = 1, Log = false, Platform = platform });
+	// The game's static fields as a new process has them, taken before any test runs.
+	static List<(FieldInfo field, object value)> _statics;
+
+	[ModuleInitializer]
+	internal static void TakeStatics() {
+		_statics = typeof(Main).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters)
+			.SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+			.Where(f => !f.IsLiteral && !f.IsInitOnly).Select(f => (f, Copy(f.GetValue(null)))).ToList();
+	}
+
+	static object Copy(object value) => value is Array a ? a.Clone() : value;
+
+	// Each start is a new run of the program: the game's statics are set back first.
+	protected string Start(string platform = null) {
+		foreach (var (field, value) in _statics) field.SetValue(null, Copy(value));
+		return _game.Start(new Settings { Data = _dir, Seed = 1, Log = false, Platform = platform });
+	}
 
 	protected string Run(string command) => _game.Run(command);
 

@@ -6,7 +6,7 @@ using Xunit;
 // Rules the jobs rest on that need no scene, through the first commit's code.
 [Collection("game")]
 public class RulesTests {
-	static RulesTests() { Data.Load(); }
+	public RulesTests() { Data.Load(); }
 
 	[Fact]
 	public void TitlePositionsAndIdsRoundTripAndNameTheirBlock() {
