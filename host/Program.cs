@@ -12,7 +12,10 @@ namespace Host {
 			Console.OutputEncoding = Encoding.UTF8;
 			var stdout = Console.Out;   // the game captures Console.Out while it runs
 			using (var game = new Game()) {
-				stdout.Write(game.Start(s));
+				string shown = game.Start(s);
+				// the stand-in's address, for a second run's --server (moving a save between two data folders)
+				if (s.Server == null) stdout.WriteLine("** cloud-save server " + Data.URL_PHP + " (another run reaches it with --server)");
+				stdout.Write(shown);
 				stdout.Flush();
 				while (!game.QuitRequested) {
 					if (!Console.IsInputRedirected) stdout.Write("> ");   // a person types: a prompt
