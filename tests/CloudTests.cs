@@ -1,0 +1,135 @@
+using System;
+using System.IO;
+using System.Linq;
+using Host;
+using UnityEngine;
+using Xunit;
+
+// Cloud save and load by ID (settings → 云端保存 → PopupNetSave → Camp.NetSave/NetLoad → the server stand-in), and the
+// ranking (settings → 排行榜 → Camp.RestoreAll → the leaderboards).
+public class CloudTests : GameTest {
+	readonly CloudSaveServer _server = new CloudSaveServer();
+	readonly string _dir2 = Path.Combine(Path.GetTempPath(), "host-test-" + Guid.NewGuid().ToString("N"));
+
+	// A run of the program on folder dir with --server pointing at this test's stand-in (kept between runs). The profile
+	// in memory is made new first, as in a new process (Save.Init builds one only once per process).
+	void StartOn(string dir) {
+		_game.Dispose();
+		EngineHost.Reset();
+		Data.Load();
+		Save.ClearDt();
+		_game = new Game();
+		_game.Start(new Settings { Data = dir, Seed = 1, Log = false, Server = _server.Url });
+	}
+
+	static string Profile() =>
+		string.Join("|", Save.PlayerPswd, Save.Capital, Save.MaxCapital, Save.SuuStock,
+			string.Join(",", Save.pals.Select(p => p == null ? "-" : p.kind + ":" + p.lv + ":" + p.ex)),
+			string.Join(",", Save.decks.Select(d => string.Join(" ", d))),
+			string.Join("", Save.flgs.Select(f => f ? 1 : 0)), string.Join(",", Save.survs));
+
+	void OpenNetSave() {
+		Run("click Canvas/BtnOption");
+		Run("click Canvas/Option/BtnNetSave");
+	}
+
+	string Load(string id) {
+		Run("type PopupNetSave/Panel/InputID " + id);
+		Run("click PopupNetSave/Panel/BtnLoad");
+		return Run("ok");
+	}
+
+	[Fact]
+	public void ASaveUploadedFromOneFolderLoadsByItsShownIdIntoAFreshOne() {
+		StartOn(_dir);
+		Run("ok");
+		Run("ok");
+		Run("click Canvas/TabUnit/Btn2");                       // a dragon into the empty slot, team 1
+		Run("click PopupZknTableView/Btns/Btn");
+		Run("ok");
+		Run("ok");
+		Run("ok");
+		OpenNetSave();
+		string id = Save.GetStrPswd();
+		Assert.Contains("TxtID: ID:" + id, Run("show PopupNetSave"));
+		Run("click PopupNetSave/Panel/BtnSave");
+		Assert.Contains("== alert: 保存成功 / 已保存到云端 ⏎ 读取时请输入以下ID ⏎ " + id + " [OK]", Run("ok"));
+		string mine = Profile();
+
+		// a second run on a new folder: a new player, who loads that ID
+		StartOn(_dir2);
+		Run("ok");
+		Run("ok");
+		Assert.NotEqual(mine, Profile());
+		OpenNetSave();
+		Assert.Contains("== alert: 读取成功 / 已读取云端的存档 [OK]", Load(id));
+		Run("ok");                                              // the camp starts again on the loaded profile
+		Assert.Equal(mine, Profile());
+		Assert.Contains("[cell 0, selected] 幼龙 | LV 1 | 队伍1", Run("show Canvas/TabUnit/UnitTable"));
+
+		// kept as this folder's own save: a third run reads it back
+		StartOn(_dir2);
+		Assert.Equal(mine, Profile());
+		Assert.Equal(id, Save.GetStrPswd());
+	}
+
+	[Fact]
+	public void AWrongIdIsRefusedAndAnUnreachableServerTellsWhy() {
+		StartOn(_dir);
+		Run("ok");
+		Run("ok");
+		string mine = Profile();
+		OpenNetSave();
+		Assert.Contains("== alert: 读取失败 / ID不正确 ⏎ 请确认后再输入 [OK]", Load("abc"));
+		Run("ok");
+		Assert.Contains("== alert: 读取失败 / ID不正确 ⏎ 请确认后再输入 [OK]", Load(Save.GetStrPswd().Substring(0, 9) + "!!!!!!!!!!!"));
+		Run("ok");
+		// well-formed but never uploaded (this player's own ID, not saved yet)
+		Assert.Contains("== alert: 读取失败 / 没有这个ID的存档 [OK]", Load(Save.GetStrPswd()));
+		Run("ok");
+		Assert.Equal(mine, Profile());
+
+		_server.Dispose();
+		Run("click PopupNetSave/Panel/BtnSave");
+		Assert.Contains("== alert: 保存失败 / 请确认信号状况之后，再试一次", Run("ok"));
+		Run("ok");
+		Assert.Contains("== alert: 读取失败 / 请确认信号状况之后，再试一次", Load(Save.GetStrPswd()));
+		Assert.Equal(mine, Profile());
+	}
+
+	[Fact]
+	public void TheRankingSendsThePendingRecordsClearsTheirFlagsAndDropsTheBadge() {
+		StartOn(_dir);
+		Run("ok");
+		Run("ok");
+		Save.survs[3] = 7;                                      // a new survival record in area 3, waiting
+		Save.flgs[2 + 3] = true;
+		Save.survs[0] = 4;                                      // area 0's record, already sent
+		Save.flgs[17] = true;                                   // a new best CP, waiting
+		Save.SaveDt();
+		Run("click Canvas/BtnOption");
+		Assert.Contains("排行榜 [New!]", Run("show Canvas/Option/BtnRanking"));
+
+		string shown = Run("click Canvas/Option/BtnRanking");
+		Assert.Contains("Leaderboard: " + Data.IDS_LB_SURV[3] + " 7\n", shown);
+		Assert.Contains("Leaderboard: " + Camp.ID_LB_CP + " " + Save.MaxCapital + "\n", shown);
+		Assert.DoesNotContain("Leaderboard: " + Data.IDS_LB_SURV[0] + " 4\n", shown);
+		Assert.False(Save.flgs[5]);
+		Assert.False(Save.flgs[17]);
+		Assert.DoesNotContain("New!", Run("show Canvas/Option/BtnRanking"));
+		Run("click Canvas/Option/BtnClose");
+		Assert.DoesNotContain("New!", Run("show Canvas/BtnOption"));
+
+		// the cleared flags were saved
+		StartOn(_dir);
+		Assert.False(Save.flgs[5]);
+		Assert.False(Save.flgs[17]);
+		Assert.Equal(7, Save.survs[3]);
+	}
+
+	public override void Dispose() {
+		base.Dispose();
+		_server.Dispose();
+		try { Directory.Delete(_dir2, true); } catch (IOException) { }
+	}
+}
