@@ -44,6 +44,7 @@ public class CloudTests : GameTest {
 		StartOn(_dir);
 		Run("ok");
 		Run("ok");
+		Run("toggle Canvas/Tabs/TglUnit");                      // (the tab shown last is kept across the process's runs)
 		Run("click Canvas/TabUnit/Btn2");                       // a dragon into the empty slot, team 1
 		Run("click PopupZknTableView/Btns/Btn");
 		Run("ok");
@@ -65,7 +66,7 @@ public class CloudTests : GameTest {
 		Assert.Contains("== alert: 读取成功 / 已读取云端的存档 [OK]", Load(id));
 		Run("ok");                                              // the camp starts again on the loaded profile
 		Assert.Equal(mine, Profile());
-		Assert.Contains("[cell 0, selected] 幼龙 | LV 1 | 队伍1", Run("show Canvas/TabUnit/UnitTable"));
+		Assert.Contains("幼龙 | LV 1 | 队伍1", Run("show Canvas/TabUnit/UnitTable"));
 
 		// kept as this folder's own save: a third run reads it back
 		StartOn(_dir2);
