@@ -1,5 +1,5 @@
 // Stands in for AdMobManager, the game's wrapper of the AdMob ads plug-in (interstitial and rewarded video ads).
-// No ads: an ad "plays" for a few seconds of game time on a hidden DontDestroyOnLoad object, logged by Debug.Log,
+// No ads: an ad "plays" for a few seconds of game time on a hidden DontDestroyOnLoad object, printed (as the host shows),
 // then the callback runs (interstitial: closed = true; rewarded: RESULT_REWARD.ok). While one plays, another is
 // refused (the Display* call returns false and its callback never runs).
 using System;
@@ -40,7 +40,7 @@ public class AdMobManager : MonoBehaviour {
 			return false;
 		}
 		_playing = true;
-		Debug.Log("AdMob: showing " + kind + " ad (" + AD_SECONDS + " s)");
+		Console.WriteLine("AdMob: showing " + kind + " ad (" + AD_SECONDS + " s)");
 		StartCoroutine(Run(kind, done));
 		return true;
 	}
@@ -48,7 +48,7 @@ public class AdMobManager : MonoBehaviour {
 	IEnumerator Run(string kind, Action done) {
 		yield return new WaitForSeconds(AD_SECONDS);
 		_playing = false;
-		Debug.Log("AdMob: " + kind + " ad finished");
+		Console.WriteLine("AdMob: " + kind + " ad finished");
 		done();
 	}
 }
