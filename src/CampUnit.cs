@@ -439,6 +439,7 @@ public class CampUnit : StsManager, IChangeCell, IChangeMenuTgl {
     }
     // 次回のインターステキャルを遅くする
     private void UpdateInters() {
+        _tmLastInters = Util.GetNowTime() / 10000000L;
         _tmKankakuInters += MIN_KANKAKU_INTERS;
         if (_tmKankakuInters > MAX_KANKAKU_INTERS) {
             _tmKankakuInters = MAX_KANKAKU_INTERS;
