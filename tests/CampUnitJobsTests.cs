@@ -7,7 +7,7 @@ using Xunit;
 public class CampUnitJobsTests : GameTest {
 
 	// A saved profile past the tutorial (welcome seen, first stage won, the tips and prompts answered) for set-up to change;
-	// Save() writes it into the test's data folder, which Start() then loads.
+	// Save_() writes it into the test's data folder, which Start() then loads.
 	void Profile() {
 		New();
 		EngineHost.PersistentDataPath = _dir;
@@ -15,7 +15,7 @@ public class CampUnitJobsTests : GameTest {
 		foreach (int f in new[] { 0, 1, 14, 15, 16, 18 }) Save.flgs[f] = true;
 	}
 
-	// The game's statics outlive a test here (one process): a new player, the camp's first tab, the first area and sort.
+	// The game's statics outlive a test here (one process): a new player, the units tab shown first, the first area, no catalogue sort.
 	static void New() {
 		Data.Load();
 		Save.ClearDt();
