@@ -15,16 +15,11 @@ public class CampUnitJobsTests : GameTest {
 		foreach (int f in new[] { 0, 1, 14, 15, 16, 18 }) Save.flgs[f] = true;
 	}
 
-	// The game's statics outlive a test here (one process): a new player, the units tab shown first, the first area, no catalogue sort.
+	// A new player in memory, for set-up to change before Start() (which sets the game's statics back, as a new run).
 	static void New() {
 		Data.Load();
 		Save.ClearDt();
-		typeof(Camp).GetField("_ixTabSv", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, 1);
-		Main._area = 0;
-		PopupZknTableView._sort = 0;
 	}
-
-	public override void Dispose() { base.Dispose(); New(); }
 
 	static void Save_() { Save.SaveDt(); Save.SetNewSgs(new int[0]); }
 
@@ -107,7 +102,6 @@ public class CampUnitJobsTests : GameTest {
 	// Job 3: summon into the empty slot from the catalogue, team 1 offered.
 	[Fact]
 	public void SummonSpendsCpFillsTheSlotAndOffersTeam1() {
-		New();
 		Start();
 		Run("ok");
 		Run("ok");
