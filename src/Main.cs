@@ -666,6 +666,7 @@ public class Main : Manager, IChangeMenuTgl {
         _restUnits.Add(chr);
         ClearChrs(0);
         InitDeck(true);
+        updateHani();
     }
 
     private void SetUIPos(Transform tran, float x, float y) {
