@@ -6,13 +6,6 @@ using Xunit;
 
 // Battle jobs 18-21 (placement, turns, auto battle, damage and ailments), played through the Battle scene.
 public class BattleJobsTests : GameTest {
-	// Statics outlive a test (Save.Init keeps a profile once made, Camp the last tab): each test starts as a new run.
-	public BattleJobsTests() {
-		Data.Load();
-		Save.ClearDt();
-		typeof(Camp).GetField("_ixTabSv", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 1);
-	}
-
 	// A unit of the running battle (team 0 the player's, 1 the enemies').
 	static Chara Unit(int team, int i) {
 		var main = EngineHost.SceneRoots.Select(r => r.GetComponent<Main>()).First(m => m != null);
@@ -115,6 +108,7 @@ public class BattleJobsTests : GameTest {
 	[Fact]
 	public void ATurnOffersMovesSkillsRefusalsPassAutoAndEscape() {
 		StartWithDragon();
+		EngineHost.Seed = 1;                                   // the enemy's tile is rolled: one where it stands out of reach
 		Stage(0, 0);
 		Run("click BtnTop");
 		Run("wait 2");
