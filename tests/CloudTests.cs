@@ -22,12 +22,6 @@ public class CloudTests : GameTest {
 		_game.Start(new Settings { Data = dir, Seed = 1, Log = false, Server = _server.Url });
 	}
 
-	static string Profile() =>
-		string.Join("|", Save.PlayerPswd, Save.Capital, Save.MaxCapital, Save.SuuStock,
-			string.Join(",", Save.pals.Select(p => p == null ? "-" : p.kind + ":" + p.lv + ":" + p.ex)),
-			string.Join(",", Save.decks.Select(d => string.Join(" ", d))),
-			string.Join("", Save.flgs.Select(f => f ? 1 : 0)), string.Join(",", Save.survs));
-
 	void OpenNetSave() {
 		Run("click Canvas/BtnOption");
 		Run("click Canvas/Option/BtnNetSave");

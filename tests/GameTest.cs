@@ -30,9 +30,21 @@ public abstract class GameTest : IDisposable {
 
 	static object Copy(object value) => value is Array a ? a.Clone() : value;
 
-	// Each start is a new run of the program: the game's statics are set back first.
-	protected string Start(string platform = null) {
+	// The game's statics set back, as in a new run of the program.
+	protected static void NewRun() {
 		foreach (var (field, value) in _statics) field.SetValue(null, Copy(value));
+	}
+
+	// The profile in memory, as one line to compare.
+	protected static string Profile() =>
+		string.Join("|", Save.PlayerPswd, Save.Capital, Save.MaxCapital, Save.SuuStock,
+			string.Join(",", Save.pals.Select(p => p == null ? "-" : p.kind + ":" + p.lv + ":" + p.ex)),
+			string.Join(",", Save.decks.Select(d => string.Join(" ", d))),
+			string.Join("", Save.flgs.Select(f => f ? 1 : 0)), string.Join(",", Save.survs));
+
+	// Each start is a new run of the program.
+	protected string Start(string platform = null) {
+		NewRun();
 		return _game.Start(new Settings { Data = _dir, Seed = 1, Log = false, Platform = platform });
 	}
 

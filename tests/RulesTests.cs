@@ -69,3 +69,27 @@ public class RulesTests {
 		Assert.Equal(Data.SICK.none, Data.Ix2Sick(9));
 	}
 }
+
+// The shipped master data loads, a new profile is built on it, and the binary save gives it back.
+public class DataAndSaveTests : GameTest {
+	[Fact]
+	public void TheTablesLoadOnceAndASaveRoundTrips() {
+		NewRun();
+		Assert.True(Data.Load());
+		Assert.False(Data.Load());
+		Assert.True(Data.getSuuChr() >= 21);
+		Assert.Equal(Data.KEITOU.dragon, Data.getChrInf(20).Keitou);
+		Assert.NotNull(Data.getWazaInf(0));
+		Assert.Equal(0, Data.getItmInf(25).type);
+		for (int a = 0; a < Data.GetSuuArea(); a++) Assert.True(Data.GetSuuStg(a) >= 1);
+		for (int q = 0; q < 14; q++) Assert.NotNull(Data.GetQround(q, 0));
+
+		Save.Init();
+		string made = Profile();
+		byte[] bin = Save.BinSave(true);
+		Save.ClearDt();
+		Assert.NotEqual(made, Profile());
+		Save.BinLoad(bin);
+		Assert.Equal(made, Profile());
+	}
+}
