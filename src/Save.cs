@@ -671,9 +671,6 @@ public class Save:MonoBehaviour {
 					survSumis[uai] = 0;				
 				}
 			}
-			if (survArea < 0 && qno < 0) {
-				InitHps();
-			}
 			// Quests are stored only from version 26 on. Each loaded quest overwrites an entry
 			// already in the list, so the list built by Init must hold at least as many entries as
 			// the file.
@@ -704,6 +701,9 @@ public class Save:MonoBehaviour {
 					q.suuClr = br.ReadInt16();
 					quests[di] = q;
 				}
+			}
+			if (survArea < 0 && qno < 0) {
+				InitHps();
 			}
 			// Migrations for older files: a win on area 9 stage 5 before version 29 grants one
 			// more stock and one more addable stock; survs[11] above 0 before version 30 sets

@@ -1,0 +1,111 @@
+using System.Text;
+using UnityEngine;
+using Xunit;
+
+// Jobs 22-24: how a normal stage, a survival run and a challenge end, driven through the Battle scene.
+public class BattleOutcomeTests : GameTest {
+
+	// A player past the tutorial with one unit of (kind, lv) in team 1 at deck slot `slot`; `setUp` edits the profile
+	// through the Save API before the camp starts (a running survival or challenge makes the camp resume it in Battle).
+	string Begin(int kind, int lv, System.Action setUp = null, int slot = 4) {
+		Data.Load();
+		Save.ClearDt();
+		foreach (int f in new[] { 0, 1, 14, 15, 16, 18 }) Save.flgs[f] = true;
+		Save.pals[0] = new Chara();
+		Save.pals[0].Init(kind, lv, 0);
+		Save.decks[0][slot] = 0;
+		setUp?.Invoke();
+		return Start() + Oks();
+	}
+
+	// A new run of the program on the same data folder: the profile comes from the save files alone.
+	string Relaunch() { Save.ClearDt(); return Restart() + Oks(); }
+
+	// Answers every dialog on top with its ok button; returns what they said.
+	string Oks() {
+		var sb = new StringBuilder();
+		for (string s; !(s = Run("ok")).Contains("no alert"); ) sb.Append(s);
+		return sb.ToString();
+	}
+
+	// Starts the battle on auto and lets it play out; returns what it printed and the dialogs at its end.
+	string Fight(int seconds = 30) { Run("click BtnTop"); return Run("wait " + seconds) + Oks(); }
+
+	static void WinArea(int area) { for (int i = 0; i < Save.areas[area].Length; i++) Save.areas[area][i].suuWin = 1; }
+
+	public override void Dispose() { base.Dispose(); Save.ClearDt(); }
+
+	[Fact]
+	public void NormalStagesPayThePrizeAndEachFirstWinRewardThenGoOnOrBackToCamp() {
+		Begin(23, 4);
+		int cp = Save.Capital;
+		Run("click 战斗");
+		Run("click TabBtl/Stages/Btn");
+		Run("toggle TglAuto");
+		string[] rewards = { "小鬼可以进行召唤了！", "队员空位增加了1个！", "发现了财宝！ (300 CP)", "洞窟区域已解锁" };
+		for (int stg = 0; stg < 4; stg++) {
+			Assert.Contains("关卡" + (stg + 1) + " / 4　LV 1", Run("show Canvas/InfArea"));
+			string end = Fight();
+			Assert.Contains("== alert: 胜利！ / 100 CP到手了", end);
+			Assert.Contains("== alert: 追加报酬 / " + rewards[stg], end);
+			Assert.Equal(1, Save.areas[0][stg].suuWin);
+			if (stg < 3) Run("click BtnCenter0");                 // 下一关
+			else Assert.Contains("== alert: 区域 lv1 通关 / 练习场恭喜您通关！ ⏎ 作为奖励，再增加1个队员空位", end);
+		}
+		Assert.Equal(cp + 4 * 100 + 300, Save.Capital);
+		Assert.Equal(1, Save.GetRekiChr(0).asrt);                 // 小鬼 summonable
+		Assert.Equal(3 + 1 + 1, Save.SuuStock);                  // STOCK1 and the completion bonus
+		Assert.True(Save.activeAreas[1]);
+		string btns = Run("show Canvas");
+		Assert.DoesNotContain("BtnCenter0", btns);               // the last stage: no next stage
+		Run("click BtnCenter1");
+		Oks();
+		Assert.Contains("[ ] 洞窟", Run("show TabBtl/Stages/MenuArea"));
+	}
+
+	[Fact]
+	public void AnItemAndATeamComeOnFirstWinsAndAnEscapeCountsALossWithRetry() {
+		Begin(23, 4, () => { WinArea(0); Save.activeAreas[1] = true; });
+		Run("click 战斗");
+		Run("toggle TabBtl/Stages/MenuArea/Tgls/洞窟");
+		Run("click TabBtl/Stages/Btn");
+		Run("toggle TglAuto");
+		Assert.Contains("道具：亚人徽章被发现了！ ⏎ ※亚人系可以进行研究了。", Fight());
+		Assert.Equal(1, Save.SuuItm0(1));
+		Run("click BtnCenter0");
+		Assert.Contains("队伍2已追加！", Fight());
+		Assert.Equal(2, Save.decks.Length);
+		Run("click BtnCenter0");
+		Run("toggle TglAuto");                                   // by hand: escape in the first turn
+		Run("click BtnTop");
+		Assert.Contains("将判定您为败北", Run("click Menu/BtnQuit"));
+		Run("ok");
+		Run("wait 5");
+		Assert.Equal(1, Save.areas[1][2].suuLose);
+		Assert.Equal(0, Save.areas[1][2].suuWin);
+		Assert.Contains("BtnCenter0 [button] 再挑战", Run("show Canvas"));
+		Run("click BtnCenter0");
+		Assert.Contains("关卡3 / 3", Run("show Canvas/InfArea"));
+		Assert.Contains("[button] 战斗开始", Run("show Canvas/BtnTop"));
+	}
+
+	[Fact]
+	public void AReplayPaysLessWithoutTheRewardAndHarderReplaysAtAHigherLevel() {
+		Begin(23, 4, () => { Save.areas[0][0].suuWin = 2; Save.Capital = 5000; });
+		Run("click 战斗");
+		Run("cell TabBtl/Stages/StgTable 0");
+		Assert.Contains("InfStg1/TxtVal: 33", Run("show TabBtl/Stages/InfStgs"));
+		Run("click TabBtl/Stages/Btn");
+		Assert.Contains("关卡1 / 4　LV 3", Run("show Canvas/InfArea"));
+		Run("toggle TglAuto");
+		string end = Fight();
+		Assert.Contains("== alert: 胜利！ / 33 CP到手了", end);
+		Assert.DoesNotContain("追加报酬", end);
+		Assert.Equal(5033, Save.Capital);
+		string btns = Run("show Canvas");
+		Assert.Contains("BtnCenter0 [button] 下一关", btns);
+		Assert.Contains("BtnCenter2 [button] 提升难度", btns);
+		Run("click BtnCenter2");
+		Assert.Contains("关卡1 / 4　LV MAX", Run("show Canvas/InfArea"));
+	}
+}
