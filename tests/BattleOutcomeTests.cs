@@ -1,4 +1,6 @@
+using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
@@ -15,6 +17,8 @@ public class BattleOutcomeTests : GameTest {
 		Save.pals[0].Init(kind, lv, 0);
 		Save.decks[0][slot] = 0;
 		setUp?.Invoke();
+		EngineHost.PersistentDataPath = _dir;
+		Save.SpdBtl = 1;                                         // the fastest battle speed (an option)
 		return Start() + Oks();
 	}
 
@@ -29,7 +33,7 @@ public class BattleOutcomeTests : GameTest {
 	}
 
 	// Starts the battle on auto and lets it play out; returns what it printed and the dialogs at its end.
-	string Fight(int seconds = 30) { Run("click BtnTop"); return Run("wait " + seconds) + Oks(); }
+	string Fight(int seconds = 10) => Run("click BtnTop") + Run("wait " + seconds) + Oks();
 
 	static void WinArea(int area) { for (int i = 0; i < Save.areas[area].Length; i++) Save.areas[area][i].suuWin = 1; }
 
@@ -107,5 +111,71 @@ public class BattleOutcomeTests : GameTest {
 		Assert.Contains("BtnCenter2 [button] 提升难度", btns);
 		Run("click BtnCenter2");
 		Assert.Contains("关卡1 / 4　LV MAX", Run("show Canvas/InfArea"));
+	}
+
+	[Fact]
+	public void AChallengeNoSideCanWinWithinItsTurnLimitEndsInADraw() {
+		// challenge 11, round 1: three water turtles and a mermaid (LV 3) against one turtle: bumps of 1 or 2 HP
+		Begin(15, 4, () => { Save.HasseiQuest(10); Save.PlayQuest(10); });
+		Assert.Contains("TxtVal: 50", Run("show Canvas/InfTurn"));
+		Run("toggle TglAuto");
+		Fight(40);
+		Assert.Contains("50回合内未能分出胜负，因此挑战失败", Run("show Canvas/TxtMsg"));
+		Assert.Equal(-1, Save.qno);                               // the challenge is over
+		Assert.Equal(0, Save.quests[10].suuClr);
+		string btns = Run("show Canvas");
+		Assert.DoesNotContain("BtnCenter0", btns);
+		Run("click BtnCenter1");
+		Assert.Contains(EngineHost.SceneRoots, r => r.GetComponent<Camp>() != null);
+	}
+
+	[Fact]
+	public void SurvivalCountsTheStreakPaysTheRecordRevivesWithTheElixirAndResumesAfterAnInterrupt() {
+		Begin(23, 4, () => { WinArea(0); WinArea(1); Save.activeAreas[1] = true; for (int i = 0; i < 3; i++) Save.IncItm(25); });
+		int cp = Save.Capital;
+		Run("click 战斗");
+		Run("toggle TabBtl/Stages/MenuArea/Tgls/洞窟");
+		Assert.Contains("[cell 3, selected] 化险为夷", Run("show TabBtl/Stages/StgTable"));
+		Run("cell TabBtl/Stages/StgTable 3");
+		Run("click TabBtl/Stages/Btn");
+		Assert.Contains("化险为夷 1战", Run("show Canvas/InfArea"));
+		Assert.Equal(3, Save.survItm);
+		var enemies = Regex.Matches(Run("show Main"), @"\[E (\S+) LMAX").Select(m => m.Groups[1].Value).ToList();
+		// the area's tribe (亚人), three from each cost tier: up to 230 CP, up to 310 (none above)
+		Assert.Equal(3, enemies.Count(nm => nm == "小鬼" || nm == "林地射手"));
+		Assert.Equal(3, enemies.Count(nm => nm == "兽人战士" || nm == "熔岩巨人"));
+		Assert.Equal(6, enemies.Count);
+		Run("toggle TglAuto");
+		string end = Fight(30);
+		Assert.Contains("== alert: 胜利！ / 1连胜（更新记录）", end);
+		Assert.Contains("== alert: 更新记录报酬 / 500CP到手！", end);
+		Assert.Equal(cp + 500, Save.Capital);
+		Assert.Equal(1, Save.survs[1]);
+		Run("click BtnCenter0");                                  // 下一关: HP carried over
+		Assert.Contains("化险为夷 2战", Run("show Canvas/InfArea"));
+		Assert.True(Save.pals[0].hp < Save.pals[0].getStsMhp());
+		Assert.Contains("可使用的灵药剩余：3", Run("click BtnItm"));
+		Assert.Contains("所有队员都复活了！", Run("ok"));
+		Run("ok");
+		Assert.Equal(Save.pals[0].getStsMhp(), Save.pals[0].hp);
+		Assert.Equal(2, Save.survItm);
+		Assert.Equal(2, Save.SuuItm0(25));
+		Assert.Contains("无队员受伤，因此无需使用", Run("click BtnItm") + Run("ok"));
+		Run("ok");
+
+		Assert.Contains("化险为夷确定中断并结束吗", Run("click BtnBottom"));
+		Assert.Contains("[结束] [中断]", Run("ok"));
+		Assert.Contains("** Application.Quit", Run("ok"));        // 中断
+		Relaunch();
+		Assert.Contains("化险为夷 2战", Run("show Canvas/InfArea"));
+		Assert.Equal(2, Save.survItm);
+		Run("click BtnBottom");
+		Run("ok");
+		string camp = Run("cancel") + Oks();                      // 结束
+		Assert.Contains("「洞窟的霸者」", camp);                       // the title for a 1-win streak there
+		Assert.Equal(-1, Save.survArea);
+		Assert.Equal(0, Save.survNow);
+		Assert.Equal(1, Save.survs[1]);
+		Assert.Contains(EngineHost.SceneRoots, r => r.GetComponent<Camp>() != null);
 	}
 }
