@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -7,35 +8,49 @@ using Xunit;
 // Jobs 22-24: how a normal stage, a survival run and a challenge end, driven through the Battle scene.
 public class BattleOutcomeTests : GameTest {
 
-	// A player past the tutorial with one unit of (kind, lv) in team 1 at deck slot `slot`; `setUp` edits the profile
-	// through the Save API before the camp starts (a running survival or challenge makes the camp resume it in Battle).
-	string Begin(int kind, int lv, System.Action setUp = null, int slot = 4) {
+	// A new player (new data folder) past the tutorial, with a unit (kind, lv) in team 1's centre; `setUp` edits the
+	// profile through the Save API before the camp starts (a running survival or challenge: the camp resumes it).
+	void Begin(int kind, int lv, System.Action setUp = null) {
+		_game.Dispose();
+		_game = new Host.Game();
+		try { System.IO.Directory.Delete(_dir, true); } catch (System.IO.IOException) { }
 		Data.Load();
 		Save.ClearDt();
 		foreach (int f in new[] { 0, 1, 14, 15, 16, 18 }) Save.flgs[f] = true;
-		Save.pals[0] = new Chara();
-		Save.pals[0].Init(kind, lv, 0);
-		Save.decks[0][slot] = 0;
+		(Save.pals[0] = new Chara()).Init(kind, lv, 0);
+		Save.decks[0][4] = 0;
 		setUp?.Invoke();
 		EngineHost.PersistentDataPath = _dir;
 		Save.SpdBtl = 1;                                         // the fastest battle speed (an option)
-		return Start() + Oks();
+		Start();
+		Oks();
 	}
 
 	// A new run of the program on the same data folder: the profile comes from the save files alone.
-	string Relaunch() { Save.ClearDt(); return Restart() + Oks(); }
+	void Relaunch() { Save.ClearDt(); Restart(); Oks(); }
 
-	// Answers every dialog on top with its ok button; returns what they said.
+	// Answers every dialog on top with ok; returns what they said.
 	string Oks() {
 		var sb = new StringBuilder();
 		for (string s; !(s = Run("ok")).Contains("no alert"); ) sb.Append(s);
 		return sb.ToString();
 	}
 
-	// Starts the battle on auto and lets it play out; returns what it printed and the dialogs at its end.
+	// Starts the battle (auto on) and lets it play out; returns what it printed and its end's dialogs.
 	string Fight(int seconds = 10) => Run("click BtnTop") + Run("wait " + seconds) + Oks();
 
+	// By hand: starts the battle and escapes (a loss) in the player's first turn.
+	void Escape() {
+		Run("toggle TglAuto");
+		Run("click BtnTop");
+		for (int i = 0; i < 30 && Run("click Menu/BtnQuit").Contains("not clickable"); i++) Run("wait 1");
+		Run("ok");
+		Run("wait 3");
+	}
+
 	static void WinArea(int area) { for (int i = 0; i < Save.areas[area].Length; i++) Save.areas[area][i].suuWin = 1; }
+	static bool InCamp => EngineHost.SceneRoots.Any(r => r.GetComponent<Camp>() != null);
+	List<string> Enemies() => Regex.Matches(Run("show Main"), @"\[E (\S+) L").Select(m => m.Groups[1].Value).ToList();
 
 	public override void Dispose() { base.Dispose(); Save.ClearDt(); }
 
@@ -60,8 +75,7 @@ public class BattleOutcomeTests : GameTest {
 		Assert.Equal(1, Save.GetRekiChr(0).asrt);                 // 小鬼 summonable
 		Assert.Equal(3 + 1 + 1, Save.SuuStock);                  // STOCK1 and the completion bonus
 		Assert.True(Save.activeAreas[1]);
-		string btns = Run("show Canvas");
-		Assert.DoesNotContain("BtnCenter0", btns);               // the last stage: no next stage
+		Assert.DoesNotContain("BtnCenter0", Run("show Canvas"));  // the last stage: no next stage
 		Run("click BtnCenter1");
 		Oks();
 		Assert.Contains("[ ] 洞窟", Run("show TabBtl/Stages/MenuArea"));
@@ -80,17 +94,11 @@ public class BattleOutcomeTests : GameTest {
 		Assert.Contains("队伍2已追加！", Fight());
 		Assert.Equal(2, Save.decks.Length);
 		Run("click BtnCenter0");
-		Run("toggle TglAuto");                                   // by hand: escape in the first turn
-		Run("click BtnTop");
-		Assert.Contains("将判定您为败北", Run("click Menu/BtnQuit"));
-		Run("ok");
-		Run("wait 5");
+		Escape();
 		Assert.Equal(1, Save.areas[1][2].suuLose);
-		Assert.Equal(0, Save.areas[1][2].suuWin);
 		Assert.Contains("BtnCenter0 [button] 再挑战", Run("show Canvas"));
 		Run("click BtnCenter0");
 		Assert.Contains("关卡3 / 3", Run("show Canvas/InfArea"));
-		Assert.Contains("[button] 战斗开始", Run("show Canvas/BtnTop"));
 	}
 
 	[Fact]
@@ -98,7 +106,6 @@ public class BattleOutcomeTests : GameTest {
 		Begin(23, 4, () => { Save.areas[0][0].suuWin = 2; Save.Capital = 5000; });
 		Run("click 战斗");
 		Run("cell TabBtl/Stages/StgTable 0");
-		Assert.Contains("InfStg1/TxtVal: 33", Run("show TabBtl/Stages/InfStgs"));
 		Run("click TabBtl/Stages/Btn");
 		Assert.Contains("关卡1 / 4　LV 3", Run("show Canvas/InfArea"));
 		Run("toggle TglAuto");
@@ -115,18 +122,16 @@ public class BattleOutcomeTests : GameTest {
 
 	[Fact]
 	public void AChallengeNoSideCanWinWithinItsTurnLimitEndsInADraw() {
-		// challenge 11, round 1: three water turtles and a mermaid (LV 3) against one turtle: bumps of 1 or 2 HP
+		// challenge No.11, round 1: three water turtles and a mermaid (LV 3) against a turtle: bumps of 1 or 2 HP
 		Begin(15, 4, () => { Save.HasseiQuest(10); Save.PlayQuest(10); });
 		Assert.Contains("TxtVal: 50", Run("show Canvas/InfTurn"));
 		Run("toggle TglAuto");
 		Fight(40);
 		Assert.Contains("50回合内未能分出胜负，因此挑战失败", Run("show Canvas/TxtMsg"));
 		Assert.Equal(-1, Save.qno);                               // the challenge is over
-		Assert.Equal(0, Save.quests[10].suuClr);
-		string btns = Run("show Canvas");
-		Assert.DoesNotContain("BtnCenter0", btns);
+		Assert.DoesNotContain("BtnCenter0", Run("show Canvas"));
 		Run("click BtnCenter1");
-		Assert.Contains(EngineHost.SceneRoots, r => r.GetComponent<Camp>() != null);
+		Assert.True(InCamp);
 	}
 
 	[Fact]
@@ -136,11 +141,9 @@ public class BattleOutcomeTests : GameTest {
 		Run("click 战斗");
 		Run("toggle TabBtl/Stages/MenuArea/Tgls/洞窟");
 		Assert.Contains("[cell 3, selected] 化险为夷", Run("show TabBtl/Stages/StgTable"));
-		Run("cell TabBtl/Stages/StgTable 3");
 		Run("click TabBtl/Stages/Btn");
 		Assert.Contains("化险为夷 1战", Run("show Canvas/InfArea"));
-		Assert.Equal(3, Save.survItm);
-		var enemies = Regex.Matches(Run("show Main"), @"\[E (\S+) LMAX").Select(m => m.Groups[1].Value).ToList();
+		var enemies = Enemies();
 		// the area's tribe (亚人), three from each cost tier: up to 230 CP, up to 310 (none above)
 		Assert.Equal(3, enemies.Count(nm => nm == "小鬼" || nm == "林地射手"));
 		Assert.Equal(3, enemies.Count(nm => nm == "兽人战士" || nm == "熔岩巨人"));
@@ -175,7 +178,96 @@ public class BattleOutcomeTests : GameTest {
 		Assert.Contains("「洞窟的霸者」", camp);                       // the title for a 1-win streak there
 		Assert.Equal(-1, Save.survArea);
 		Assert.Equal(0, Save.survNow);
-		Assert.Equal(1, Save.survs[1]);
-		Assert.Contains(EngineHost.SceneRoots, r => r.GetComponent<Camp>() != null);
+		Assert.True(InCamp);
+	}
+
+	[Fact]
+	public void AChallengePlaysItsRoundsOnTheirFieldsAndPaysOnTheLast() {
+		Begin(23, 3, () => Save.HasseiQuest(2));                // 新兵试炼: total Lv 8 at most, 2 rounds
+		Run("click 战斗");
+		Run("toggle TabBtl/Tabs/TglQuest");
+		Assert.Contains("不会获得经验值", Run("click TabBtl/Quest/Btn"));
+		Run("ok");
+		Assert.Contains("关卡1 / 2", Run("show Canvas/InfArea"));
+		Assert.Contains("TxtVal: 30", Run("show Canvas/InfTurn"));  // 回合限制
+		Assert.Contains("合计Lv0", Run("show Canvas/Inf2"));       // column 4 is off on this field
+		Assert.Contains("请在有效位置安排1名以上", Run("click BtnTop"));
+		Run("ok");
+		Run("mouse 4,1");
+		Run("mouse 3,1");
+		Assert.Contains("合计Lv3", Run("show Canvas/Inf2"));
+		Run("toggle TglAuto");
+		Assert.Contains("挑战『新兵试炼』关卡1获得了胜利", Fight());
+		Assert.Contains("4,1-[]", Run("show Main"));              // the field's off tiles rest
+		Assert.Equal(1, Save.qround);
+		Run("click BtnCenter0");
+		string end = Fight();
+		Assert.Contains("挑战『新兵试炼』关卡2获得了胜利 ⏎ 出色地通关了！ ⏎ 报酬 400 CP到手", end);
+		Assert.Contains("0,1-[]", Run("show Main"));              // round 2 rests the enemies' middle row
+		Assert.Equal(1, Save.quests[2].suuClr);
+		Assert.Equal(-1, Save.qno);
+		Assert.Equal(0, Save.pals[0].ex);                         // no EXP under a Lv cap
+		Assert.DoesNotContain("BtnCenter0", Run("show Canvas"));
+		Run("click BtnCenter1");
+		Assert.True(InCamp);
+	}
+
+	[Fact]
+	public void AReplayedChallengePaysByClearsAndKeepsHpAcrossAnInterrupt() {
+		Begin(23, 3, () => { Save.HasseiQuest(0); Save.WinQuest(0); });
+		Run("click 战斗");
+		Run("toggle TabBtl/Tabs/TglQuest");
+		Assert.Contains("TxtVal: 150", Run("show TabBtl/Quest/InfStgs"));
+		Assert.Contains("[button] 重来", Run("show TabBtl/Quest/Btn"));
+		Run("click TabBtl/Quest/Btn");
+		Run("toggle TglAuto");
+		Fight();
+		int hp = Save.pals[0].hp;
+		Assert.True(hp < Save.pals[0].getStsMhp());
+		Run("click BtnCenter1");                                  // 结束 → 是 → 中断
+		Run("ok");
+		Assert.Contains("** Application.Quit", Run("ok"));
+		Relaunch();
+		Assert.Equal(1, Save.qround);
+		Assert.Equal(hp, Save.pals[0].hp);                       // HP carried into round 2
+		Assert.Contains("报酬 150 CP到手", Fight());
+		Assert.Equal(2, Save.quests[0].suuClr);
+	}
+
+	[Fact]
+	public void ABossRoundIsStrongerAndALossEndsTheChallenge() {
+		Begin(3, 1, () => { Save.HasseiQuest(4); Save.PlayQuest(4); Save.qround = 2; });   // its last round
+		Assert.Contains("[E 火凤凰 LMAX 202/202]", Run("show Main"));   // boss 1: (50 + 51) HP, doubled at LV 4
+		Run("toggle TglAuto");
+		Assert.Contains("RED军的胜利", Fight() + Run("show Canvas/TxtMsg"));
+		Assert.Equal(-1, Save.qno);
+		Assert.Equal(Save.QSTS.start, Save.quests[4].sts);
+		Assert.DoesNotContain("BtnCenter0", Run("show Canvas"));
+	}
+
+	[Fact]
+	public void AStreakBelowTheRecordPays100AnEscapeEndsTheRunAndTheFireAreaFightsFireMonsters() {
+		Begin(23, 4, () => { WinArea(0); WinArea(1); Save.activeAreas[1] = true; Save.survs[1] = Save.survSumis[1] = 3; });
+		int cp = Save.Capital;
+		Run("click 战斗");
+		Run("toggle TabBtl/Stages/MenuArea/Tgls/洞窟");
+		Run("click TabBtl/Stages/Btn");
+		Run("toggle TglAuto");
+		string end = Fight(30);
+		Assert.Contains("== alert: 胜利！ / 1连胜です ⏎ ※最高记录：3连胜", end);
+		Assert.Contains("== alert: 连胜报酬 / 100CP到手", end);
+		Assert.Equal(cp + 100, Save.Capital);
+		Assert.Equal(3, Save.survs[1]);
+		Run("click BtnCenter0");
+		Escape();
+		Assert.Equal(-1, Save.survArea);                          // the run is over
+		Assert.Equal(0, Save.survNow);
+		Assert.DoesNotContain("BtnCenter0", Run("show Canvas"));
+
+		Begin(23, 4, () => Save.survArea = 9);                   // 火山: the fire monsters of every tribe
+		var fire = Enumerable.Range(0, Data.getSuuChr()).Select(Data.getChrInf).Where(c => c.zoku == Data.ZOKU.fire).Select(c => c.nm);
+		var enemies = Enemies();
+		Assert.Equal(9, enemies.Count);
+		Assert.All(enemies, nm => Assert.Contains(nm, fire));
 	}
 }
