@@ -21,13 +21,14 @@ public class BattleOutcomeTests : GameTest {
 		Save.decks[0][4] = 0;
 		setUp?.Invoke();
 		EngineHost.PersistentDataPath = _dir;
+		Save.SaveDt();
 		Save.SpdBtl = 1;                                         // the fastest battle speed (an option)
 		Start();
 		Oks();
 	}
 
 	// A new run of the program on the same data folder: the profile comes from the save files alone.
-	void Relaunch() { Save.ClearDt(); Restart(); Oks(); }
+	void Relaunch() { Restart(); Oks(); }
 
 	// Answers every dialog on top with ok; returns what they said.
 	string Oks() {
@@ -51,8 +52,6 @@ public class BattleOutcomeTests : GameTest {
 	static void WinArea(int area) { for (int i = 0; i < Save.areas[area].Length; i++) Save.areas[area][i].suuWin = 1; }
 	static bool InCamp => EngineHost.SceneRoots.Any(r => r.GetComponent<Camp>() != null);
 	List<string> Enemies() => Regex.Matches(Run("show Main"), @"\[E (\S+) L").Select(m => m.Groups[1].Value).ToList();
-
-	public override void Dispose() { base.Dispose(); Save.ClearDt(); }
 
 	[Fact]
 	public void NormalStagesPayThePrizeAndEachFirstWinRewardThenGoOnOrBackToCamp() {
