@@ -120,6 +120,16 @@ public class BattleOutcomeTests : GameTest {
 	}
 
 	[Fact]
+	public void OnAutoEveryUnitPassingEndsInADraw() {
+		// challenge No.11, round 2: the fields rest both front columns, so no one reaches the other side or can step toward it
+		Begin(0, 4, () => { Save.HasseiQuest(10); Save.PlayQuest(10); Save.qround = 1; });
+		Run("toggle TglAuto");
+		Fight(20);
+		Assert.Contains("由于全体队员自动PASS", Run("show Canvas/TxtMsg"));
+		Assert.Equal(-1, Save.qno);
+	}
+
+	[Fact]
 	public void AChallengeNoSideCanWinWithinItsTurnLimitEndsInADraw() {
 		// challenge No.11, round 1: three water turtles and a mermaid (LV 3) against a turtle: bumps of 1 or 2 HP
 		Begin(15, 4, () => { Save.HasseiQuest(10); Save.PlayQuest(10); });
