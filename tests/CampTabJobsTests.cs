@@ -14,7 +14,7 @@ public class CampTabJobsTests : GameTest {
 		EngineHost.Reset();
 		EngineHost.PersistentDataPath = _dir;
 		Data.Load();
-		Fresh();
+		Save.ClearDt();
 		foreach (int f in new[] { 0, 1, 14, 15, 16, 18 }) Save.flgs[f] = true;
 		Save.areas[0][0].suuWin = 1;
 		Save.pals[0] = new Chara();
@@ -23,18 +23,6 @@ public class CampTabJobsTests : GameTest {
 		set?.Invoke();
 		Save.ClearNewSgs();
 		Save.SaveDt();
-	}
-
-	// Static state a new run would not have, left by an earlier test: a new profile, the units tab, no sort.
-	static void Fresh() {
-		Save.ClearDt();
-		CampZkn._sort = 0;
-		typeof(Camp).GetField("_ixTabSv", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 1);
-	}
-
-	public override void Dispose() {
-		base.Dispose();
-		Fresh();
 	}
 
 	static bool InBattle => EngineHost.SceneRoots.Any(r => r != null && r.GetComponent<Main>() != null);
