@@ -70,7 +70,6 @@ namespace UnityEngine.UI {
 		/// <summary>Turns every toggle of the group off, whatever allowSwitchOff says.</summary>
 		public void SetAllTogglesOff() { foreach (var t in Members) t.SetOff(); }
 		public IEnumerable<Toggle> ActiveToggles() => Members.Where(t => t.isOn);
-		public bool AnyTogglesOn() => ActiveToggles().Any();
 	}
 
 	/// <summary>value stays within minValue..maxValue; a change fires onValueChanged.</summary>

@@ -51,7 +51,6 @@ namespace UnityEngine {
 		static readonly Dictionary<string, Func<GameObject>> prefabs = new Dictionary<string, Func<GameObject>>(StringComparer.OrdinalIgnoreCase);
 		static readonly Dictionary<string, GameObject> templates = new Dictionary<string, GameObject>(StringComparer.OrdinalIgnoreCase);
 		static string pendingScene;
-		internal static string activeScene = "";
 		internal static int templateDepth, deferDepth;
 		static readonly List<MonoBehaviour> deferred = new List<MonoBehaviour>();
 		internal static double time;
@@ -63,7 +62,7 @@ namespace UnityEngine {
 			foreach (var go in objects) { go.m_destroyed = true; foreach (var c in go.comps) c.m_destroyed = true; }
 			objects.Clear(); behaviours.Clear(); coroutines.Clear(); invokes.Clear(); doomed.Clear(); templates.Clear(); deferred.Clear();
 			keysNext.Clear(); keysNow.Clear(); buttonsNext.Clear(); buttonsNow.Clear(); Sounds.Clear();
-			pendingScene = null; activeScene = ""; templateDepth = deferDepth = 0; time = 0; frame = 0;
+			pendingScene = null; templateDepth = deferDepth = 0; time = 0; frame = 0;
 			MousePosition = Vector3.zero;
 			Random.Seed(seed);
 			PlayerPrefs.Unload();
@@ -95,7 +94,6 @@ namespace UnityEngine {
 		public static void LoadSceneNow(string name) {
 			if (!scenes.TryGetValue(name, out var build)) throw new ArgumentException("no scene registered as " + name);
 			foreach (var go in SceneRoots.ToList()) if (!go.m_keep) DestroyNow(go);
-			activeScene = scenes.Keys.First(k => string.Equals(k, name, StringComparison.OrdinalIgnoreCase));
 			deferDepth++;
 			try { build(); } finally { EndDefer(); }
 		}
@@ -130,11 +128,6 @@ namespace UnityEngine {
 			behaviours.RemoveAll(b => b.m_destroyed);
 			keysNow.Clear(); buttonsNow.Clear();
 			time += DeltaTime;
-		}
-
-		public static void RunFor(float seconds) {
-			int n = Math.Max(1, (int)Math.Ceiling(seconds / DeltaTime - 1e-4));
-			for (int i = 0; i < n; i++) Step();
 		}
 
 		static bool Live(MonoBehaviour b) => !b.m_destroyed && b.enabled && b.gameObject.activeInHierarchy;

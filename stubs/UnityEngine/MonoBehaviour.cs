@@ -18,7 +18,6 @@ namespace UnityEngine {
 		public void StopCoroutine(IEnumerator routine) => EngineHost.StopCoroutines(this, co => co.root == routine);
 		public void StopCoroutine(Coroutine routine) => EngineHost.StopCoroutines(this, co => co == routine);
 		public void StopCoroutine(string methodName) => EngineHost.StopCoroutines(this, co => co.method == methodName);
-		public void StopAllCoroutines() => EngineHost.StopCoroutines(this, co => true);
 
 		/// <summary>Calls the method of that name after time seconds of frame time.</summary>
 		public void Invoke(string methodName, float time) => EngineHost.invokes.Add(new EngineHost.Invocation { owner = this, method = methodName, at = EngineHost.time + time });

@@ -25,7 +25,6 @@ namespace UnityEngine {
 
 		/// <summary>Destroyed at the end of the frame (after t seconds when given), as in Unity.</summary>
 		public static void Destroy(Object o, float t = 0f) => EngineHost.DestroyLater(o, t);
-		public static void DestroyImmediate(Object o) => EngineHost.DestroyNow(o);
 		/// <summary>Keeps a root object through scene loads (a child one: a warning, as in Unity).</summary>
 		public static void DontDestroyOnLoad(Object o) {
 			GameObject go = o as GameObject ?? (o as Component)?.gameObject;
