@@ -138,7 +138,6 @@ namespace UnityEngine {
 		[NonSerialized] internal readonly List<Component> comps = new List<Component>();
 		[NonSerialized] internal bool m_active = true, m_template, m_keep;
 
-		public GameObject() : this("New Game Object") { }
 		public GameObject(string name, params Type[] components) : this(name, components.Contains(typeof(RectTransform))) {
 			foreach (var t in components) AddComponent(t);
 		}

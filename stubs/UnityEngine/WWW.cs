@@ -8,27 +8,23 @@ namespace UnityEngine {
 	public class WWWForm {
 		internal readonly List<KeyValuePair<string, string>> fields = new List<KeyValuePair<string, string>>();
 		public void AddField(string fieldName, string value) => fields.Add(new KeyValuePair<string, string>(fieldName, value ?? ""));
-		public void AddField(string fieldName, int i) => AddField(fieldName, i.ToString());
 	}
 
-	/// <summary>GET, or POST with a form. Yielded in a coroutine it holds the frame until the answer is in (so the
+	/// <summary>A POST of a form. Yielded in a coroutine it holds the frame until the answer is in (so the
 	/// answer is there on the frame clock at once). error: null when the status is 2xx.</summary>
-	public class WWW : CustomYieldInstruction, IDisposable {
+	public class WWW : CustomYieldInstruction {
 		static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
 		readonly Task task;
 		byte[] m_bytes = new byte[0];
 		string m_error;
 
-		public WWW(string url) : this(url, (WWWForm)null) { }
 		public WWW(string url, WWWForm form) {
-			this.url = url;
 			task = Run(url, form);
 		}
 
 		async Task Run(string url, WWWForm form) {
 			try {
-				using (var res = form == null ? await client.GetAsync(url).ConfigureAwait(false)
-					: await client.PostAsync(url, new FormUrlEncodedContent(form.fields)).ConfigureAwait(false)) {
+				using (var res = await client.PostAsync(url, new FormUrlEncodedContent(form.fields)).ConfigureAwait(false)) {
 					m_bytes = await res.Content.ReadAsByteArrayAsync().ConfigureAwait(false);
 					if (!res.IsSuccessStatusCode) m_error = (int)res.StatusCode + " " + res.ReasonPhrase;
 				}
@@ -37,12 +33,10 @@ namespace UnityEngine {
 			}
 		}
 
-		public string url { get; }
 		public bool isDone => task.IsCompleted;
 		public string error { get { task.Wait(); return m_error; } }
 		public byte[] bytes { get { task.Wait(); return m_bytes; } }
 		public string text => System.Text.Encoding.UTF8.GetString(bytes);
 		public override bool keepWaiting { get { task.Wait(); return false; } }
-		public void Dispose() { }
 	}
 }
