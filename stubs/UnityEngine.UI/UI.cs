@@ -12,15 +12,13 @@ namespace UnityEngine.UI {
 		public RectTransform rectTransform => transform as RectTransform;
 	}
 
-	public class MaskableGraphic : Graphic { }
-
-	public class Text : MaskableGraphic {
+	public class Text : Graphic {
 		[SerializeField] string m_Text = "";
 		public int fontSize = 14;
 		public virtual string text { get => m_Text; set => m_Text = value ?? ""; }
 	}
 
-	public class Image : MaskableGraphic {
+	public class Image : Graphic {
 		public Sprite sprite;
 		/// <summary>Sizes the rect to the sprite's pixels (at 100 pixels per unit, as a canvas's reference).</summary>
 		public void SetNativeSize() {
@@ -36,7 +34,7 @@ namespace UnityEngine.UI {
 
 	public class Button : Selectable {
 		[SerializeField] UnityEvent m_OnClick = new UnityEvent();
-		public UnityEvent onClick { get => m_OnClick; set => m_OnClick = value; }
+		public UnityEvent onClick => m_OnClick;
 	}
 
 	/// <summary>Setting isOn fires onValueChanged when it changes. In a group, turning one on turns the others off
@@ -72,15 +70,14 @@ namespace UnityEngine.UI {
 		public IEnumerable<Toggle> ActiveToggles() => Members.Where(t => t.isOn);
 	}
 
-	/// <summary>value stays within minValue..maxValue; a change fires onValueChanged.</summary>
+	/// <summary>value stays within 0..1; a change fires onValueChanged.</summary>
 	public class Slider : Selectable {
-		public float minValue = 0f, maxValue = 1f;
 		[SerializeField] float m_Value;
 		public UnityEvent<float> onValueChanged = new UnityEvent<float>();
 		public float value {
 			get => m_Value;
 			set {
-				float v = Mathf.Clamp(value, minValue, maxValue);
+				float v = Mathf.Clamp(value, 0f, 1f);
 				if (v == m_Value) return;
 				m_Value = v;
 				onValueChanged.Invoke(v);
@@ -88,22 +85,11 @@ namespace UnityEngine.UI {
 		}
 	}
 
-	/// <summary>text is cut to characterLimit (0: none); a change fires onValueChanged. onEndEdit is the caller's to fire.</summary>
+	/// <summary>onEndEdit is the caller's to fire.</summary>
 	public class InputField : Selectable {
 		[SerializeField] string m_Text = "";
-		public int characterLimit;
-		public UnityEvent<string> onValueChanged = new UnityEvent<string>();
 		public UnityEvent<string> onEndEdit = new UnityEvent<string>();
-		public string text {
-			get => m_Text;
-			set {
-				string v = value ?? "";
-				if (characterLimit > 0 && v.Length > characterLimit) v = v.Substring(0, characterLimit);
-				if (v == m_Text) return;
-				m_Text = v;
-				onValueChanged.Invoke(v);
-			}
-		}
+		public string text { get => m_Text; set => m_Text = value ?? ""; }
 	}
 
 	[RequireComponent(typeof(RectTransform))]

@@ -1,5 +1,5 @@
 // Stands in for the Unity engine's assets: Resources.Load (prefabs from EngineHost, text and PNG files under
-// EngineHost.ResourcesRoot), TextAsset, Sprite, Texture2D, Material, Renderer, and audio that only records what plays.
+// EngineHost.ResourcesRoot), TextAsset, Sprite, Material, Renderer, and audio that only records what plays.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -52,29 +52,15 @@ namespace UnityEngine {
 	public class TextAsset : Object {
 		readonly byte[] m_bytes;
 		public TextAsset(byte[] bytes) { m_bytes = bytes; }
-		public byte[] bytes => m_bytes;
 		public string text => new UTF8Encoding(false).GetString(m_bytes).TrimStart('\uFEFF');
 		public override string ToString() => text;
 	}
 
-	public class Texture2D : Object {
-		public int width { get; }
-		public int height { get; }
-		public Texture2D(int width, int height) { this.width = width; this.height = height; }
-	}
-
-	/// <summary>A picture: rect in pixels of its texture, pivot at the center unless given, 100 pixels per unit.</summary>
+	/// <summary>A picture: rect in pixels, 100 pixels per unit.</summary>
 	public class Sprite : Object {
-		public Texture2D texture { get; private set; }
 		public Rect rect { get; private set; }
-		public Vector2 pivot { get; private set; }
 		public float pixelsPerUnit { get; private set; }
-		public Bounds bounds => new Bounds(new Vector3((rect.width / 2 - pivot.x) / pixelsPerUnit, (rect.height / 2 - pivot.y) / pixelsPerUnit),
-			new Vector3(rect.width / pixelsPerUnit, rect.height / pixelsPerUnit, 0));
-
-		/// <summary>pivot is relative (0..1) as in Unity; Sprite.pivot reads it back in pixels.</summary>
-		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f) =>
-			new Sprite { texture = texture, rect = rect, pivot = Vector2.Scale(pivot, rect.size), pixelsPerUnit = pixelsPerUnit, name = texture.name };
+		public Bounds bounds => new Bounds(new Vector3(rect.width / pixelsPerUnit, rect.height / pixelsPerUnit, 0));
 
 		// Width and height are the big-endian ints at bytes 16 and 20 of a PNG (its IHDR chunk).
 		internal static Sprite FromPng(string file) {
@@ -82,10 +68,7 @@ namespace UnityEngine {
 			using (var s = File.OpenRead(file)) if (s.Read(h, 0, 24) < 24) return null;
 			if (h[1] != 'P' || h[2] != 'N' || h[3] != 'G') return null;
 			int w = h[16] << 24 | h[17] << 16 | h[18] << 8 | h[19], ht = h[20] << 24 | h[21] << 16 | h[22] << 8 | h[23];
-			string n = Path.GetFileNameWithoutExtension(file);
-			var spr = Create(new Texture2D(w, ht) { name = n }, new Rect(0, 0, w, ht), new Vector2(0.5f, 0.5f));
-			spr.name = n;
-			return spr;
+			return new Sprite { rect = new Rect(0, 0, w, ht), pixelsPerUnit = 100f, name = Path.GetFileNameWithoutExtension(file) };
 		}
 	}
 
@@ -107,7 +90,7 @@ namespace UnityEngine {
 	public class Renderer : Behaviour {
 		Material m_Material;
 		[NonSerialized] bool m_own;
-		public Material sharedMaterial { get => m_Material; set { m_Material = value; m_own = false; } }
+		public Material sharedMaterial { set { m_Material = value; m_own = false; } }
 		public Material material {
 			get {
 				if (m_Material != null && !m_own) { m_Material = new Material(m_Material) { name = m_Material.name + " (Instance)" }; m_own = true; }
@@ -133,7 +116,7 @@ namespace UnityEngine {
 	public class AudioSource : Behaviour {
 		public AudioClip clip;
 		public float volume = 1f;
-		public bool loop, mute;
+		public bool loop;
 		[NonSerialized] double m_until = -1, m_pausedLeft = -1;
 
 		public bool isPlaying => clip != null && EngineHost.time < m_until;
@@ -147,7 +130,7 @@ namespace UnityEngine {
 		public void Pause() { if (!isPlaying) return; m_pausedLeft = m_until - EngineHost.time; m_until = -1; Record("pause", clip, volume); }
 		public void UnPause() { if (m_pausedLeft < 0) return; m_until = EngineHost.time + m_pausedLeft; m_pausedLeft = -1; Record("unpause", clip, volume); }
 		void Record(string what, AudioClip c, float vol) {
-			if (c != null) EngineHost.Sound(what + " " + c.name + " " + vol.ToString("0.##", System.Globalization.CultureInfo.InvariantCulture) + (mute ? " (muted)" : ""));
+			if (c != null) EngineHost.Sound(what + " " + c.name + " " + vol.ToString("0.##", System.Globalization.CultureInfo.InvariantCulture));
 		}
 	}
 }

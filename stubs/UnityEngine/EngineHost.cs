@@ -12,13 +12,13 @@ namespace UnityEngine {
 	public static class EngineHost {
 		// ---- settings
 		/// <summary>The fixed frame step: Time.deltaTime, and Time.time advances by it each Step.</summary>
-		public static float DeltaTime { get; set; } = 1 / 30f;
+		public static float DeltaTime { get; } = 1 / 30f;
 		static string persistentDataPath = Path.Combine(AppContext.BaseDirectory, "PersistentData");
 		public static string PersistentDataPath { get => persistentDataPath; set { persistentDataPath = value; PlayerPrefs.Unload(); } }
 		public static RuntimePlatform Platform { get; set; } = RuntimePlatform.Android;
 		static int seed;
-		public static int Seed { get => seed; set { seed = value; Random.Seed(value); } }
-		public static string ResourcesRoot { get; set; } = Path.Combine(AppContext.BaseDirectory, "Resources");
+		public static int Seed { set { seed = value; Random.Seed(value); } }
+		public static string ResourcesRoot { get; } = Path.Combine(AppContext.BaseDirectory, "Resources");
 
 		public static event Action<string> OpenURL;
 		public static event Action Quit;
@@ -107,7 +107,7 @@ namespace UnityEngine {
 			buttonsNow.Clear(); buttonsNow.UnionWith(buttonsNext); buttonsNext.Clear();
 			if (pendingScene != null) { string s = pendingScene; pendingScene = null; LoadSceneNow(s); }
 			foreach (var b in behaviours.ToArray())
-				if (!b.m_started && Live(b)) { b.m_started = true; if (Call(b, "Start") is IEnumerator e) StartCoroutine(b, e, null); }
+				if (!b.m_started && Live(b)) { b.m_started = true; if (Call(b, "Start") is IEnumerator e) StartCoroutine(b, e); }
 			foreach (var b in behaviours.ToArray()) if (b.m_started && Live(b)) Call(b, "Update");
 			foreach (var co in coroutines.ToArray()) {
 				if (co.done || co.frameRan == frame || time + 1e-6 < co.resumeAt || (co.waitFor != null && !co.waitFor.done)) continue;
@@ -196,13 +196,13 @@ namespace UnityEngine {
 		}
 
 		// ---- coroutines
-		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string method) {
+		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine) {
 			if (routine == null) throw new NullReferenceException("routine is null");
 			if (!owner.gameObject.activeInHierarchy) {
 				Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
 				return null;
 			}
-			var co = new Coroutine { owner = owner, root = routine, method = method };
+			var co = new Coroutine { owner = owner };
 			co.stack.Push(routine);
 			coroutines.Add(co);
 			Advance(co);

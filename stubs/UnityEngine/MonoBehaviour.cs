@@ -7,32 +7,23 @@ namespace UnityEngine {
 	public class MonoBehaviour : Behaviour {
 		[NonSerialized] internal bool m_awoken, m_started, m_onEnabled;
 
-		public Coroutine StartCoroutine(IEnumerator routine) => EngineHost.StartCoroutine(this, routine, null);
+		public Coroutine StartCoroutine(IEnumerator routine) => EngineHost.StartCoroutine(this, routine);
 		/// <summary>Starts the IEnumerator method of that name (public or private), with value when it takes one.</summary>
 		public Coroutine StartCoroutine(string methodName, object value = null) {
 			var m = EngineHost.FindMethod(GetType(), methodName, value != null);
 			if (m == null) { Debug.LogError("Coroutine '" + methodName + "' couldn't be started!"); return null; }
 			var routine = (IEnumerator)m.Invoke(this, m.GetParameters().Length == 0 ? null : new[] { value });
-			return EngineHost.StartCoroutine(this, routine, methodName);
+			return EngineHost.StartCoroutine(this, routine);
 		}
-		public void StopCoroutine(IEnumerator routine) => EngineHost.StopCoroutines(this, co => co.root == routine);
-		public void StopCoroutine(Coroutine routine) => EngineHost.StopCoroutines(this, co => co == routine);
-		public void StopCoroutine(string methodName) => EngineHost.StopCoroutines(this, co => co.method == methodName);
 
 		/// <summary>Calls the method of that name after time seconds of frame time.</summary>
 		public void Invoke(string methodName, float time) => EngineHost.invokes.Add(new EngineHost.Invocation { owner = this, method = methodName, at = EngineHost.time + time });
-		public void CancelInvoke() => EngineHost.invokes.RemoveAll(i => i.owner == this);
-		public void CancelInvoke(string methodName) => EngineHost.invokes.RemoveAll(i => i.owner == this && i.method == methodName);
-		public bool IsInvoking() => EngineHost.invokes.Exists(i => i.owner == this);
-		public bool IsInvoking(string methodName) => EngineHost.invokes.Exists(i => i.owner == this && i.method == methodName);
 
 		public static void print(object message) => Debug.Log(message);
 	}
 
-	public class YieldInstruction { }
-
 	/// <summary>Waits until Time.time has gone seconds past the time of the yield.</summary>
-	public sealed class WaitForSeconds : YieldInstruction {
+	public sealed class WaitForSeconds {
 		internal readonly float seconds;
 		public WaitForSeconds(float seconds) { this.seconds = seconds; }
 	}
@@ -46,10 +37,8 @@ namespace UnityEngine {
 	}
 
 	/// <summary>A running coroutine: a stack of IEnumerators (a yielded IEnumerator runs nested), what it waits for.</summary>
-	public sealed class Coroutine : YieldInstruction {
+	public sealed class Coroutine {
 		internal MonoBehaviour owner;
-		internal IEnumerator root;
-		internal string method;
 		internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
 		internal double resumeAt;
 		internal Coroutine waitFor;

@@ -34,8 +34,6 @@ namespace UnityEngine {
 		}
 
 		public static T Instantiate<T>(T original) where T : Object => (T)Clone(original, null, true, null, default);
-		public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays = false) where T : Object =>
-			(T)Clone(original, parent, worldPositionStays, null, default);
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent = null) where T : Object =>
 			(T)Clone(original, parent, false, position, rotation);
 
@@ -171,8 +169,7 @@ namespace UnityEngine {
 				return transform;
 			}
 			foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
-				foreach (var rt in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
-					if (rt != null && GetComponent(rt) == null) AddComponent(rt);
+				if (rc.m_Type0 != null && GetComponent(rc.m_Type0) == null) AddComponent(rc.m_Type0);
 			var c = (Component)Activator.CreateInstance(type, true);
 			Attach(c);
 			EngineHost.Added(c);
@@ -242,14 +239,12 @@ namespace UnityEngine {
 		public Transform transform => m_go.transform;
 		public override string name { get => m_go.name; set => m_go.name = value; }
 		public T GetComponent<T>() => m_go.GetComponent<T>();
-		public Component GetComponent(Type type) => m_go.GetComponent(type);
 		public T[] GetComponents<T>() => m_go.GetComponents<T>();
 		public T GetComponentInChildren<T>(bool includeInactive = false) => m_go.GetComponentInChildren<T>(includeInactive);
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) => m_go.GetComponentsInChildren<T>(includeInactive);
 		public T GetComponentInParent<T>(bool includeInactive = false) => m_go.GetComponentInParent<T>(includeInactive);
 		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) =>
 			m_go.SendMessage(methodName, value, options);
-		public void SendMessage(string methodName, SendMessageOptions options) => m_go.SendMessage(methodName, null, options);
 	}
 
 	public class Behaviour : Component {

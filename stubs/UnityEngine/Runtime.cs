@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
-using System.Linq;
 using System.Text;
 using UnityEngine.SceneManagement;
 
@@ -15,8 +14,7 @@ namespace UnityEngine {
 	}
 
 	public enum KeyCode {
-		None, Backspace, Tab, Return, Escape, Space, Delete, UpArrow, DownArrow, RightArrow, LeftArrow, Menu,
-		Alpha0, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9, Mouse0, Mouse1, Mouse2
+		None, Escape
 	}
 
 	/// <summary>Fed by EngineHost.PressKey / MouseButtonDown (true during the next Step) and EngineHost.MousePosition.</summary>
@@ -34,13 +32,10 @@ namespace UnityEngine {
 	/// <summary>An orthographic camera looking down its local +z: viewport (0..1) spans 2*orthographicSize high and
 	/// aspect times that wide around the camera's position; viewport z is the distance along the view.</summary>
 	public class Camera : Behaviour {
-		public bool orthographic = true;
 		public float orthographicSize = 5f;
 		public int pixelWidth => Screen.width;
 		public int pixelHeight => Screen.height;
 		public float aspect => (float)pixelWidth / pixelHeight;
-		/// <summary>The first enabled camera on an active object.</summary>
-		public static Camera main => EngineHost.objects.Where(o => o.activeInHierarchy).Select(o => o.GetComponent<Camera>()).FirstOrDefault(c => c != null && c.enabled);
 
 		public Vector3 WorldToViewportPoint(Vector3 p) {
 			Vector3 l = transform.InverseTransformPoint(p);
@@ -60,12 +55,11 @@ namespace UnityEngine {
 	/// <summary>Messages go to EngineHost.Log; warnings, errors and exceptions carry a prefix.</summary>
 	public static class Debug {
 		public static void Log(object message) => EngineHost.RaiseLog(message?.ToString() ?? "Null");
-		public static void Log(object message, Object context) => Log(message);
 		public static void LogError(object message) => EngineHost.RaiseLog("Error: " + message);
 		public static void LogException(Exception e) => EngineHost.RaiseLog("Exception: " + e);
 	}
 
-	public enum RuntimePlatform { OSXEditor, OSXPlayer, WindowsPlayer, WindowsEditor, IPhonePlayer, Android, LinuxPlayer, LinuxEditor }
+	public enum RuntimePlatform { OSXPlayer, WindowsPlayer, IPhonePlayer, Android, LinuxPlayer }
 
 	public static class Application {
 		public static string persistentDataPath { get { Directory.CreateDirectory(EngineHost.PersistentDataPath); return EngineHost.PersistentDataPath; } }
@@ -137,10 +131,8 @@ namespace UnityEngine {
 	[AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true, Inherited = true)]
 	public sealed class RequireComponent : Attribute {
-		public Type m_Type0, m_Type1, m_Type2;
+		public Type m_Type0;
 		public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
-		public RequireComponent(Type requiredComponent, Type requiredComponent2) : this(requiredComponent) { m_Type1 = requiredComponent2; }
-		public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3) : this(requiredComponent, requiredComponent2) { m_Type2 = requiredComponent3; }
 	}
 	public enum RuntimeInitializeLoadType { AfterSceneLoad, BeforeSceneLoad }
 	/// <summary>The host calls such static methods once, after the first scene is loaded.</summary>

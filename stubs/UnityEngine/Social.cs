@@ -9,9 +9,6 @@ using UnityEngine.SocialPlatforms;
 namespace UnityEngine.SocialPlatforms {
 	public interface ILocalUser {
 		void Authenticate(Action<bool> callback);
-		bool authenticated { get; }
-		string id { get; }
-		string userName { get; }
 	}
 
 	public interface ISocialPlatform {
@@ -24,10 +21,6 @@ namespace UnityEngine.SocialPlatforms {
 		readonly Dictionary<string, long> _scores = new Dictionary<string, long>();
 		public ILocalUser localUser { get { return this; } }
 		public bool authenticated { get; private set; }
-		public string id { get { return "1"; } }
-		public string userName { get { return "Player"; } }
-		/// <summary>Best reported score per leaderboard id (for tests).</summary>
-		public IReadOnlyDictionary<string, long> Scores { get { return _scores; } }
 
 		public void Authenticate(Action<bool> callback) {
 			authenticated = true;

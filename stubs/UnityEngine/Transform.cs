@@ -41,8 +41,7 @@ namespace UnityEngine {
 		}
 		static float Div(float a, float b) => b == 0 ? 0 : a / b;
 
-		public Transform parent { get => m_parent; set => SetParent(value, true); }
-		public Transform root { get { Transform t = this; while (t.m_parent != null) t = t.m_parent; return t; } }
+		public Transform parent => m_parent;
 		public int childCount => m_children.Count;
 		public Transform GetChild(int index) => m_children[index];
 		public bool IsChildOf(Transform p) { for (Transform t = this; t != null; t = t.m_parent) if (t == p) return true; return false; }
@@ -88,9 +87,6 @@ namespace UnityEngine {
 		Vector2 m_SizeDelta = new Vector2(100, 100), m_AnchoredPosition;
 		float m_Z;
 
-		public Vector2 anchorMin { get => m_AnchorMin; set => m_AnchorMin = value; }
-		public Vector2 anchorMax { get => m_AnchorMax; set => m_AnchorMax = value; }
-		public Vector2 pivot { get => m_Pivot; set => m_Pivot = value; }
 		public Vector2 sizeDelta { get => m_SizeDelta; set => m_SizeDelta = value; }
 		public Vector2 anchoredPosition { get => m_AnchoredPosition; set => m_AnchoredPosition = value; }
 

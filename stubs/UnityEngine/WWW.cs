@@ -33,7 +33,6 @@ namespace UnityEngine {
 			}
 		}
 
-		public bool isDone => task.IsCompleted;
 		public string error { get { task.Wait(); return m_error; } }
 		public byte[] bytes { get { task.Wait(); return m_bytes; } }
 		public string text => System.Text.Encoding.UTF8.GetString(bytes);
