@@ -155,8 +155,10 @@ namespace Host {
 
 		// As the UI's raycasts: a dialog on top, or the loading cover (an overriding Canvas with an Image), takes the
 		// clicks meant for what lies under it. (Board tiles take the mouse by physics, not through the UI.)
+		Component TopAlert() => _open.LastOrDefault(a => a != null && a.gameObject.activeInHierarchy);
+
 		void Reach(GameObject go) {
-			var top = _open.LastOrDefault(a => a != null && a.gameObject.activeInHierarchy);
+			var top = TopAlert();
 			if (top != null && !go.transform.IsChildOf(top.transform)) throw new UserError(go.name + " is behind the open " + Title(top));
 			var cover = AllObjects().FirstOrDefault(g => g.activeInHierarchy && g.GetComponent<Image>() != null && g.GetComponent<Canvas>() is Canvas c && c.overrideSorting);
 			if (cover != null && !go.transform.IsChildOf(cover.transform)) throw new UserError(go.name + " is behind " + cover.name);
@@ -215,7 +217,7 @@ namespace Host {
 		}
 
 		void AnswerAlert(bool ok) {
-			var top = _open.LastOrDefault(a => a != null && a.gameObject.activeInHierarchy);
+			var top = TopAlert();
 			if (top == null) throw new UserError("no alert is open");
 			string nm = ok ? "BtnOk" : "BtnCancel";
 			var b = top.GetComponentsInChildren<Button>(true).FirstOrDefault(x => x.name == nm);
@@ -315,7 +317,7 @@ namespace Host {
 			if (shown.Count == 0 && cands.Count == 1) return cands[0];
 			var list = shown.Count > 0 ? shown : cands;
 			// within the dialog on top, if that makes it one
-			var top = _open.LastOrDefault(a => a != null && a.gameObject.activeInHierarchy);
+			var top = TopAlert();
 			var inTop = top == null ? new List<GameObject>() : list.Where(g => g.transform.IsChildOf(top.transform)).ToList();
 			if (inTop.Count == 1) return inTop[0];
 			throw new UserError(list.Count + " objects at " + path + ": " + string.Join(", ", list.Take(6).Select(PathOf)));
