@@ -74,6 +74,7 @@ public class Camp : Manager {
 			SceneManager.LoadScene("Battle");
 			return;
 		}
+		Save.InitHps();
 		AppSound.instance.StartBgm(AppSound.instance.BGM_CAMP);
 		_newCP = Save.flgs[17];
 		Save.NeedRepaintItm = true;

@@ -889,7 +889,7 @@ public class CampUnit : StsManager, IChangeCell, IChangeMenuTgl {
         // gives 37.5, shown as 38.
         int gaku = (int)Mathf.Ceil(chi.cost * Data.CP_RETS[pal.lv]);
         string ret = "※LV" + Chara.StrLv(pal.lv)
-                        + "可返还cp为" + (Data.CP_RETS[pal.lv] * 100)
+                        + "可返还cp为" + Mathf.RoundToInt(Data.CP_RETS[pal.lv] * 100)
                         + "%既" + gaku + " ";
 
         string title = "舍弃";

@@ -664,6 +664,7 @@ public class Main : Manager, IChangeMenuTgl {
             return;
         }
         _restUnits.Add(chr);
+        DeckHanei();
         ClearChrs(0);
         InitDeck(true);
         updateHani();

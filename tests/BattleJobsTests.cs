@@ -62,8 +62,13 @@ public class BattleJobsTests : GameTest {
 		Assert.Equal(new[] { 255, 0, 255, 255, 1 }, Save.decks[0][..5]);   // the placement kept in team 1
 		Run("toggle MenuTgl/Tgls/队伍1");
 		Run("mouse 3,1");
-		Run("mouse Gomi");
+		Run("mouse 5,2");                                      // move, then trash the other one
+		Run("wait 1");
 		Run("mouse 4,1");
+		Run("mouse Gomi");
+		Run("wait 1");
+		Assert.Contains("5,2*[P 幼龙 L1 ", Run("show Main"));
+		Run("mouse 5,2");
 		Run("mouse Gomi");
 		Run("wait 1");
 		Assert.DoesNotContain("[P ", Run("show Main"));

@@ -272,6 +272,11 @@ public class BattleOutcomeTests : GameTest {
 		Assert.Equal(-1, Save.survArea);                          // the run is over
 		Assert.Equal(0, Save.survNow);
 		Assert.DoesNotContain("BtnCenter0", Run("show Canvas"));
+		Run("click BtnCenter1");
+		Oks();
+		Run("click TabBtl/Stages/Btn");                           // the camp rested the team
+		Assert.Contains("化险为夷 1战", Run("show Canvas/InfArea"));
+		Assert.Equal(Save.pals[0].getStsMhp(), Save.pals[0].hp);
 
 		Begin(23, 4, () => Save.survArea = 9);                   // 火山: the fire monsters of every tribe
 		var fire = Enumerable.Range(0, Data.getSuuChr()).Select(Data.getChrInf).Where(c => c.zoku == Data.ZOKU.fire).Select(c => c.nm);

@@ -124,6 +124,7 @@ namespace UnityEngine {
 		public static int Abs(int v) => Math.Abs(v);
 		public static float Floor(float v) => (float)Math.Floor(v);
 		public static int FloorToInt(float v) => (int)Math.Floor(v);
+		public static int RoundToInt(float v) => (int)Math.Round(v);
 		public static float Ceil(float v) => (float)Math.Ceiling(v);
 		public static float Clamp(float v, float min, float max) => v < min ? min : v > max ? max : v;
 		public static float Clamp01(float v) => Clamp(v, 0, 1);
