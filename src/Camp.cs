@@ -43,7 +43,6 @@ public class Camp : Manager {
 
 	int _ixTab = -1;
 	string _nmBg;
-	bool _isConfEnd;
 
 	public static Camp Instance {
 		get { return _instance; }
@@ -84,7 +83,7 @@ public class Camp : Manager {
 	}
 
 	void Update() {
-		if (!_isConfEnd && Application.platform == RuntimePlatform.Android && Input.GetKeyDown(KeyCode.Escape)) {
+		if (!isConfEnd && Application.platform == RuntimePlatform.Android && Input.GetKeyDown(KeyCode.Escape)) {
 			ConfEnd();
 		}
 		Save.MsgIfErr();
@@ -197,20 +196,6 @@ public class Camp : Manager {
 			cancelButtonTitle = null,
 			okButtonTitle = "OK",
 			okButtonDelegate = onOk,
-		});
-	}
-
-	public void ConfEnd() {
-		_isConfEnd = true;
-		AlertViewController.Show("确认", "要退出游戏吗？", new AlertViewOptions {
-			cancelButtonTitle = "否",
-			cancelButtonDelegate = () => {
-				_isConfEnd = false;
-			},
-			okButtonTitle = "是",
-			okButtonDelegate = () => {
-				Application.Quit();
-			}
 		});
 	}
 

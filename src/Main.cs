@@ -1748,25 +1748,6 @@ public class Main : Manager, IChangeMenuTgl {
         }
     }
 
-    public void ConfEnd() {
-        isConfEnd = true;
-        AlertViewController.Show("确认", "要退出游戏吗？", new AlertViewOptions {
-            cancelButtonTitle = "否",
-            cancelButtonDelegate = () => {
-                isConfEnd = false;
-            },
-            okButtonTitle = "是",
-            okButtonDelegate = () => {
-                Application.Quit();
-            }
-        });
-    }
-
-    /// <summary>
-    /// Guards the exit dialog so holding the back key does not open it repeatedly.
-    /// </summary>
-    bool isConfEnd;
-
     void Update() {
         MsgUpdate();
         if(!isConfEnd && Application.platform == RuntimePlatform.Android && Input.GetKeyDown(KeyCode.Escape)) {

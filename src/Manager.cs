@@ -19,4 +19,23 @@ public class Manager : MonoBehaviour {
 		Save.LoadConfig();
 		new GameObject("AppSound").AddComponent<AppSound>();
 	}
+
+	public void ConfEnd() {
+		isConfEnd = true;
+		AlertViewController.Show("确认", "要退出游戏吗？", new AlertViewOptions {
+			cancelButtonTitle = "否",
+			cancelButtonDelegate = () => {
+				isConfEnd = false;
+			},
+			okButtonTitle = "是",
+			okButtonDelegate = () => {
+				Application.Quit();
+			}
+		});
+	}
+
+	/// <summary>
+	/// Guards the exit dialog so holding the back key does not open it repeatedly.
+	/// </summary>
+	protected bool isConfEnd;
 }
