@@ -6,8 +6,7 @@ using UnityEngine;
 /// The app's sound, made once per run by Manager.Init0 and kept across scene loads: one looping
 /// BGM and the sound effects (SE_*, and the ME_WIN jingle), each group on its own AudioSource (fm).
 /// Volumes come from Save.VolBgm / Save.VolSe; nothing plays while Save.FlgSound is off.
-/// Clips are read from Resources/Sounds/&lt;name&gt;; the port ships no sound files, so a missing
-/// one is a silent clip of that name and the device still records what played.
+/// Clips are read from Resources/Sounds/&lt;name&gt;.
 /// </summary>
 public class AppSound : MonoBehaviour {
 	public static AppSound instance;

@@ -11,11 +11,9 @@ public static class Util {
 
 	/// <summary>
 	/// Now in 100 ns ticks, the unit of DateTime.Ticks; callers divide by 10,000,000 for seconds.
-	/// The game time run so far (Time.time) is added: frames here run faster than the clock, and
-	/// the ad and backup gaps are to pass as the game is played.
 	/// </summary>
 	public static long GetNowTime() {
-		return DateTime.Now.Ticks + (long)(Time.time * 10000000.0);
+		return DateTime.Now.Ticks;
 	}
 
 	/// <summary>

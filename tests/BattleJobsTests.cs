@@ -13,12 +13,6 @@ public class BattleJobsTests : GameTest {
 		return chrs[team][i];
 	}
 
-	static void Pal(int ix, int kind, int lv, int deck = 0) {
-		Save.pals[ix] = new Chara();
-		Save.pals[ix].Init(kind, lv, 0);
-		Save.DeckOn(deck, ix);
-	}
-
 	// Into a stage or a challenge as the camp sends the player there.
 	void Stage(int area, int stg) {
 		Main._area = area;
@@ -38,7 +32,7 @@ public class BattleJobsTests : GameTest {
 	[Fact]
 	public void PlacementMovesSwapsCancelsSwitchesTeamsTrashesAndEnds() {
 		StartWithDragon();
-		Pal(1, 20, 4);
+		Pal(1, 20, 4, 0);
 		Save.IncDeck();
 		Pal(2, 23, 4, 1);
 		Stage(0, 0);
@@ -85,8 +79,8 @@ public class BattleJobsTests : GameTest {
 	[Fact]
 	public void ChallengeStartChecksTheCpAndLvCapsAndOneOfAKind() {
 		StartWithDragon();
-		Pal(1, 20, 4);                                         // a second dragon, LV MAX
-		Pal(2, 23, 4);                                         // 400 CP
+		Pal(1, 20, 4, 0);                                      // a second dragon, LV MAX
+		Pal(2, 23, 4, 0);                                      // 400 CP
 		Quest(1);                                              // CP cap 600 (800 placed)
 		Assert.Contains("合计CP800", Run("show Inf2"));
 		Assert.Contains("NG / 参战队员的合计CP请控制在限制内", Run("click BtnTop"));
@@ -224,13 +218,9 @@ public class BattleJobsTests : GameTest {
 		Assert.Contains("小鬼  熄灭火焰", Msg());
 		Assert.False(goblin.IsSick(Data.SICK.fire));
 		Assert.Equal(2, goblin.hp);
-	}
 
-	[Fact]
-	public void TheSameElementTakesNoDamage() {
-		StartWithDragon();
-		Save.pals[0].lv = 4;
-		Stage(9, 0);                                           // fire lizards in column 2
+		Save.InitHps();
+		Stage(9, 0);                                           // the same element: fire lizards in column 2 take no damage
 		Run("click BtnTop");
 		Run("wait 2");
 		Run("toggle TglWaza1");

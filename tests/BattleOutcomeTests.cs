@@ -8,20 +8,10 @@ using Xunit;
 // Jobs 22-24: how a normal stage, a survival run and a challenge end, driven through the Battle scene.
 public class BattleOutcomeTests : GameTest {
 
-	// A new player (new data folder) past the tutorial, with a unit (kind, lv) in team 1's centre; `setUp` edits the
-	// profile through the Save API before the camp starts (a running survival or challenge: the camp resumes it).
+	// A new player (new data folder) past the tutorial with no stage won, a unit (kind, lv) in team 1's centre; `setUp`
+	// edits the profile before the camp starts (a running survival or challenge: the camp resumes it).
 	void Begin(int kind, int lv, System.Action setUp = null) {
-		_game.Dispose();
-		_game = new Host.Game();
-		try { System.IO.Directory.Delete(_dir, true); } catch (System.IO.IOException) { }
-		Data.Load();
-		Save.ClearDt();
-		foreach (int f in new[] { 0, 1, 14, 15, 16, 18 }) Save.flgs[f] = true;
-		(Save.pals[0] = new Chara()).Init(kind, lv, 0);
-		Save.decks[0][4] = 0;
-		setUp?.Invoke();
-		EngineHost.PersistentDataPath = _dir;
-		Save.SaveDt();
+		SavePlayer(() => { Save.areas[0][0].suuWin = 0; Pal(0, kind, lv); Save.decks[0][4] = 0; setUp?.Invoke(); });
 		Save.SpdBtl = 1;                                         // the fastest battle speed (an option)
 		Start();
 		Oks();
@@ -78,15 +68,10 @@ public class BattleOutcomeTests : GameTest {
 		Run("click BtnCenter1");
 		Oks();
 		Assert.Contains("[ ] 洞窟", Run("show TabBtl/Stages/MenuArea"));
-	}
 
-	[Fact]
-	public void AnItemAndATeamComeOnFirstWinsAndAnEscapeCountsALossWithRetry() {
-		Begin(23, 4, () => { WinArea(0); Save.activeAreas[1] = true; });
-		Run("click 战斗");
+		// the cave: an item and a team on first wins; an escape counts a loss and offers a retry
 		Run("toggle TabBtl/Stages/MenuArea/Tgls/洞窟");
 		Run("click TabBtl/Stages/Btn");
-		Run("toggle TglAuto");
 		Assert.Contains("道具：亚人徽章被发现了！ ⏎ ※亚人系可以进行研究了。", Fight());
 		Assert.Equal(1, Save.SuuItm0(1));
 		Run("click BtnCenter0");
@@ -98,39 +83,30 @@ public class BattleOutcomeTests : GameTest {
 		Assert.Contains("BtnCenter0 [button] 再挑战", Run("show Canvas"));
 		Run("click BtnCenter0");
 		Assert.Contains("关卡3 / 3", Run("show Canvas/InfArea"));
-	}
 
-	[Fact]
-	public void AReplayPaysLessWithoutTheRewardAndHarderReplaysAtAHigherLevel() {
-		Begin(23, 4, () => { Save.areas[0][0].suuWin = 2; Save.Capital = 5000; });
-		Run("click 战斗");
+		// a replay pays less without the reward; harder replays at a higher level
+		Run("click BtnBottom");
+		Run("ok");
+		Oks();
+		Run("toggle TabBtl/Stages/MenuArea/Tgls/练习场");
 		Run("cell TabBtl/Stages/StgTable 0");
 		Run("click TabBtl/Stages/Btn");
-		Assert.Contains("关卡1 / 4　LV 3", Run("show Canvas/InfArea"));
+		Assert.Contains("关卡1 / 4　LV 2", Run("show Canvas/InfArea"));
 		Run("toggle TglAuto");
-		string end = Fight();
-		Assert.Contains("== alert: 胜利！ / 33 CP到手了", end);
-		Assert.DoesNotContain("追加报酬", end);
-		Assert.Equal(5033, Save.Capital);
+		cp = Save.Capital;
+		string end2 = Fight();
+		Assert.Contains("== alert: 胜利！ / 50 CP到手了", end2);
+		Assert.DoesNotContain("追加报酬", end2);
+		Assert.Equal(cp + 50, Save.Capital);
 		string btns = Run("show Canvas");
 		Assert.Contains("BtnCenter0 [button] 下一关", btns);
 		Assert.Contains("BtnCenter2 [button] 提升难度", btns);
 		Run("click BtnCenter2");
-		Assert.Contains("关卡1 / 4　LV MAX", Run("show Canvas/InfArea"));
+		Assert.Contains("关卡1 / 4　LV 3", Run("show Canvas/InfArea"));
 	}
 
 	[Fact]
-	public void OnAutoEveryUnitPassingEndsInADraw() {
-		// challenge No.11, round 2: the fields rest both front columns, so no one reaches the other side or can step toward it
-		Begin(0, 4, () => { Save.HasseiQuest(10); Save.PlayQuest(10); Save.qround = 1; });
-		Run("toggle TglAuto");
-		Fight(20);
-		Assert.Contains("由于全体队员自动PASS", Run("show Canvas/TxtMsg"));
-		Assert.Equal(-1, Save.qno);
-	}
-
-	[Fact]
-	public void AChallengeNoSideCanWinWithinItsTurnLimitEndsInADraw() {
+	public void AChallengeEndsInADrawAtItsTurnLimitOrWhenEveryUnitPassesOnAuto() {
 		// challenge No.11, round 1: three water turtles and a mermaid (LV 3) against a turtle: bumps of 1 or 2 HP
 		Begin(15, 4, () => { Save.HasseiQuest(10); Save.PlayQuest(10); });
 		Assert.Contains("TxtVal: 50", Run("show Canvas/InfTurn"));
@@ -141,6 +117,13 @@ public class BattleOutcomeTests : GameTest {
 		Assert.DoesNotContain("BtnCenter0", Run("show Canvas"));
 		Run("click BtnCenter1");
 		Assert.True(InCamp);
+
+		// challenge No.11, round 2: the fields rest both front columns, so no one reaches the other side or can step toward it
+		Begin(0, 4, () => { Save.HasseiQuest(10); Save.PlayQuest(10); Save.qround = 1; });
+		Run("toggle TglAuto");
+		Fight(20);
+		Assert.Contains("由于全体队员自动PASS", Run("show Canvas/TxtMsg"));
+		Assert.Equal(-1, Save.qno);
 	}
 
 	[Fact]
@@ -188,6 +171,33 @@ public class BattleOutcomeTests : GameTest {
 		Assert.Equal(-1, Save.survArea);
 		Assert.Equal(0, Save.survNow);
 		Assert.True(InCamp);
+
+		// a streak below the record pays 100; an escape ends the run; the camp rests the team for the next one
+		Save.survs[1] = Save.survSumis[1] = 3;
+		cp = Save.Capital;
+		Run("click 战斗");
+		Run("click TabBtl/Stages/Btn");
+		end = Fight(30);
+		Assert.Contains("== alert: 胜利！ / 1连胜です ⏎ ※最高记录：3连胜", end);
+		Assert.Contains("== alert: 连胜报酬 / 100CP到手", end);
+		Assert.Equal(cp + 100, Save.Capital);
+		Assert.Equal(3, Save.survs[1]);
+		Run("click BtnCenter0");
+		Escape();
+		Assert.Equal(-1, Save.survArea);                          // the run is over
+		Assert.Equal(0, Save.survNow);
+		Assert.DoesNotContain("BtnCenter0", Run("show Canvas"));
+		Run("click BtnCenter1");
+		Oks();
+		Run("click TabBtl/Stages/Btn");
+		Assert.Contains("化险为夷 1战", Run("show Canvas/InfArea"));
+		Assert.Equal(Save.pals[0].getStsMhp(), Save.pals[0].hp);
+
+		Begin(23, 4, () => Save.survArea = 9);                   // 火山: the fire monsters of every tribe
+		var fire = Enumerable.Range(0, Data.getSuuChr()).Select(Data.getChrInf).Where(c => c.zoku == Data.ZOKU.fire).Select(c => c.nm);
+		enemies = Enemies();
+		Assert.Equal(9, enemies.Count);
+		Assert.All(enemies, nm => Assert.Contains(nm, fire));
 	}
 
 	[Fact]
@@ -219,6 +229,15 @@ public class BattleOutcomeTests : GameTest {
 		Assert.DoesNotContain("BtnCenter0", Run("show Canvas"));
 		Run("click BtnCenter1");
 		Assert.True(InCamp);
+
+		// a boss round is stronger; a loss ends the challenge
+		Begin(3, 1, () => { Save.HasseiQuest(4); Save.PlayQuest(4); Save.qround = 2; });   // its last round
+		Assert.Contains("[E 火凤凰 LMAX 202/202]", Run("show Main"));   // boss 1: (50 + 51) HP, doubled at LV 4
+		Run("toggle TglAuto");
+		Assert.Contains("RED军的胜利", Fight() + Run("show Canvas/TxtMsg"));
+		Assert.Equal(-1, Save.qno);
+		Assert.Equal(Save.QSTS.start, Save.quests[4].sts);
+		Assert.DoesNotContain("BtnCenter0", Run("show Canvas"));
 	}
 
 	[Fact]
@@ -243,45 +262,4 @@ public class BattleOutcomeTests : GameTest {
 		Assert.Equal(2, Save.quests[0].suuClr);
 	}
 
-	[Fact]
-	public void ABossRoundIsStrongerAndALossEndsTheChallenge() {
-		Begin(3, 1, () => { Save.HasseiQuest(4); Save.PlayQuest(4); Save.qround = 2; });   // its last round
-		Assert.Contains("[E 火凤凰 LMAX 202/202]", Run("show Main"));   // boss 1: (50 + 51) HP, doubled at LV 4
-		Run("toggle TglAuto");
-		Assert.Contains("RED军的胜利", Fight() + Run("show Canvas/TxtMsg"));
-		Assert.Equal(-1, Save.qno);
-		Assert.Equal(Save.QSTS.start, Save.quests[4].sts);
-		Assert.DoesNotContain("BtnCenter0", Run("show Canvas"));
-	}
-
-	[Fact]
-	public void AStreakBelowTheRecordPays100AnEscapeEndsTheRunAndTheFireAreaFightsFireMonsters() {
-		Begin(23, 4, () => { WinArea(0); WinArea(1); Save.activeAreas[1] = true; Save.survs[1] = Save.survSumis[1] = 3; });
-		int cp = Save.Capital;
-		Run("click 战斗");
-		Run("toggle TabBtl/Stages/MenuArea/Tgls/洞窟");
-		Run("click TabBtl/Stages/Btn");
-		Run("toggle TglAuto");
-		string end = Fight(30);
-		Assert.Contains("== alert: 胜利！ / 1连胜です ⏎ ※最高记录：3连胜", end);
-		Assert.Contains("== alert: 连胜报酬 / 100CP到手", end);
-		Assert.Equal(cp + 100, Save.Capital);
-		Assert.Equal(3, Save.survs[1]);
-		Run("click BtnCenter0");
-		Escape();
-		Assert.Equal(-1, Save.survArea);                          // the run is over
-		Assert.Equal(0, Save.survNow);
-		Assert.DoesNotContain("BtnCenter0", Run("show Canvas"));
-		Run("click BtnCenter1");
-		Oks();
-		Run("click TabBtl/Stages/Btn");                           // the camp rested the team
-		Assert.Contains("化险为夷 1战", Run("show Canvas/InfArea"));
-		Assert.Equal(Save.pals[0].getStsMhp(), Save.pals[0].hp);
-
-		Begin(23, 4, () => Save.survArea = 9);                   // 火山: the fire monsters of every tribe
-		var fire = Enumerable.Range(0, Data.getSuuChr()).Select(Data.getChrInf).Where(c => c.zoku == Data.ZOKU.fire).Select(c => c.nm);
-		var enemies = Enemies();
-		Assert.Equal(9, enemies.Count);
-		Assert.All(enemies, nm => Assert.Contains(nm, fire));
-	}
 }

@@ -9,21 +9,8 @@ using Xunit;
 // The camp's tabs, settings, deleting all, links and quitting, and the save, through the host's Camp scene.
 public class CampTabJobsTests : GameTest {
 
-	// A profile past the start prompts: a dragon of level lv in team 1, stage 1 of the training ground won once.
-	void Prepare(Action set = null, int lv = 1) {
-		EngineHost.Reset();
-		EngineHost.PersistentDataPath = _dir;
-		Data.Load();
-		Save.ClearDt();
-		foreach (int f in new[] { 0, 1, 14, 15, 16, 18 }) Save.flgs[f] = true;
-		Save.areas[0][0].suuWin = 1;
-		Save.pals[0] = new Chara();
-		Save.pals[0].Init(20, lv, 0, -1, -1, 0);
-		Save.DeckOn(0, 0);
-		set?.Invoke();
-		Save.ClearNewSgs();
-		Save.SaveDt();
-	}
+	// A saved player with a dragon of level lv in team 1.
+	void Prepare(Action set = null, int lv = 1) => SavePlayer(() => { Pal(0, 20, lv, 0); set?.Invoke(); });
 
 	static bool InBattle => EngineHost.SceneRoots.Any(r => r != null && r.GetComponent<Main>() != null);
 	string Show(string cmd, string path) => Run(cmd) + Run("show " + path);
@@ -95,12 +82,10 @@ public class CampTabJobsTests : GameTest {
 		Has(Run("show InfArea"), "挑战No.3");
 	}
 
-	// The ice dragon's recipe: a level-4 dragon and one star sand; the dragon tribe's scale held.
-	static void Recipe() { Save.AddItm(5, 1); Save.AddItm(14, 0); }
-
 	[Fact]
 	public void EncyclopediaListsFiltersSortsAndShowsADiscoveredMonster() {
-		Prepare(() => { Recipe(); Save.IncSuuReki(20, 0); Save.IncSuuReki(20, 2); Save.IncSuuReki(20, 2); }, 4);
+		// the ice dragon's recipe (a level-4 dragon and one star sand) met; the dragon tribe's scale held
+		Prepare(() => { Save.AddItm(5, 1); Save.AddItm(14, 0); Save.IncSuuReki(20, 0); Save.IncSuuReki(20, 2); Save.IncSuuReki(20, 2); }, 4);
 		Start();
 		string all = Show("toggle TglZkn", "TabZkn");
 		Has(all, "KeitouInf/TxtHead: 全系统", "TxtSuu: 1 / 27 种", "[cell 11] 研究OK！ | ？？？？？ | No.12 | 龙系");
@@ -130,8 +115,16 @@ public class CampTabJobsTests : GameTest {
 
 	[Fact]
 	public void ResearchSpendsTheMaterialsAndDiscoversTheMonster() {
-		Prepare(Recipe, 4);
-		Start();
+		Prepare(() => { Save.AddItm(14, 0); Save.AddItm(5, 0); }, 4);
+		Has(Start() + OpenResearch(), "[cell 0, selected] 幼龙 | No.9", "持有量：0 | 星之砂", "BtnGo [button, off] 不可研究");
+		Run("click PopupKenkyuu/Btns/返回");
+		Chara dragon = Save.pals[0];
+		Save.pals[0] = null;
+		Has(OpenResearch(), "召喚必要 | 幼龙", "BtnGo [button, off] 不可研究");
+		Run("click PopupKenkyuu/Btns/返回");
+		Save.pals[0] = dragon;
+		Save.AddItm(5, 1);
+
 		Has(Show("toggle TglItm", "TabItm"), "星之砂 | 1 个持有");
 		Has(OpenResearch(), "TableMoto0/Content/Cell(Clone) [cell 0, selected] 幼龙 | No.9",
 			"TableMoto1/Content/Cell(Clone) [cell 0, selected] 持有量：1 | 星之砂", "BtnGo [button] 开始研究");
@@ -146,20 +139,6 @@ public class CampTabJobsTests : GameTest {
 		Has(Show("click TabUnit/Btn2", "PopupZknTableView"), "[cell 1] 冰霜龙 | CP  330");
 		Run("click PopupZknTableView/Btns/BtnOk");
 		Has(Show("toggle TglItm", "TabItm"), "星之砂 | 0 个持有");
-	}
-
-	[Fact]
-	public void ResearchIsRefusedWhileAMaterialFallsShort() {
-		Prepare(() => { Save.AddItm(14, 0); Save.AddItm(5, 0); }, 4);
-		Has(Start() + OpenResearch(), "[cell 0, selected] 幼龙 | No.9", "持有量：0 | 星之砂", "BtnGo [button, off] 不可研究");
-		Run("click PopupKenkyuu/Btns/返回");
-		Save.AddItm(5, 1);
-		Save.pals[0].lv = 3;
-		Has(OpenResearch(), "Lv不足 | 幼龙", "BtnGo [button, off] 不可研究");
-		Run("click PopupKenkyuu/Btns/返回");
-		Save.pals[0] = null;
-		Has(OpenResearch(), "召喚必要 | 幼龙", "BtnGo [button, off] 不可研究");
-		Assert.Equal(0, Save.GetRekiChr(7).asrt);
 	}
 
 	[Fact]

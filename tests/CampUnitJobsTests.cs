@@ -1,4 +1,5 @@
 using System;
+using System.Reflection;
 using Host;
 using UnityEngine;
 using Xunit;
@@ -6,40 +7,12 @@ using Xunit;
 // Camp jobs 1-6 (start messages, units tab, summon, release, teams, slot by ad), played through the Camp scene.
 public class CampUnitJobsTests : GameTest {
 
-	// A saved profile past the tutorial (welcome seen, first stage won, the tips and prompts answered) for set-up to change;
-	// Save_() writes it into the test's data folder, which Start() then loads.
-	void Profile() {
-		New();
-		EngineHost.PersistentDataPath = _dir;
-		Save.areas[0][0].suuWin = 1;
-		foreach (int f in new[] { 0, 1, 14, 15, 16, 18 }) Save.flgs[f] = true;
-	}
-
-	// A new player in memory, for set-up to change before Start() (which sets the game's statics back, as a new run).
-	static void New() {
-		Data.Load();
-		Save.ClearDt();
-	}
-
-	static void Save_() { Save.SaveDt(); Save.SetNewSgs(new int[0]); }
-
-	static void Know(int kind) { var r = Save.GetRekiChr(kind); r.asrt = 1; Save.SetRekiChr(kind, r); }
-
-	static void Pal(int ix, int kind, int lv, params int[] teams) {
-		Save.pals[ix] = new Chara();
-		Save.pals[ix].Init(kind, lv, 0, -1, -1, 0);
-		Know(kind);
-		foreach (int t in teams) Save.DeckOn(t, ix);
-	}
-
 	string Units() { Run("toggle Canvas/Tabs/TglUnit"); return Run("show Canvas/TabUnit"); }
 
 	// Job 1: the start messages in their order, each once.
 	[Fact]
 	public void StartMessagesComeInOrderEachOnce() {
-		Profile();
-		foreach (int f in new[] { 14, 16, 18 }) Save.flgs[f] = false;
-		Save_();
+		SavePlayer(() => { foreach (int f in new[] { 14, 16, 18 }) Save.flgs[f] = false; });
 		Pal(0, 20, 4, 0);                                              // research needs its material at LV MAX
 		Know(0);                                                       // 2 kinds, 1 unit: the first-slot tip
 		Save.AddItm(5, 1); Save.AddItm(14, 1);                         // the dragon's research material, the tribe's item
@@ -68,11 +41,11 @@ public class CampUnitJobsTests : GameTest {
 	// Job 2: the filters, the selected unit's stats and skills, the add-slot row.
 	[Fact]
 	public void UnitsTabFiltersAndShowsTheSelectedUnit() {
-		Profile();
-		Save.IncDeck();
-		Pal(0, 20, 1, 0, 1); Pal(1, 0, 2); Pal(3, 3, 4, 1);
-		Save.SuuStock = 5; Save.SuuStockCanAdd = 2;
-		Save_();
+		SavePlayer(() => {
+			Save.IncDeck();
+			Pal(0, 20, 1, 0, 1); Pal(1, 0, 2); Pal(3, 3, 4, 1);
+			Save.SuuStock = 5; Save.SuuStockCanAdd = 2;
+		});
 		Start();
 		string all = Units();
 		Assert.Contains("[cell 0, selected] 幼龙 | LV 1 | 队伍1,2", all);
@@ -99,7 +72,7 @@ public class CampUnitJobsTests : GameTest {
 		Assert.Contains("TglWaza1 [ ] 碎骨咬", max);
 	}
 
-	// Job 3: summon into the empty slot from the catalogue, team 1 offered.
+	// Job 3: summon into the empty slot from the catalogue, team 1 offered; a summon over the CP held is refused.
 	[Fact]
 	public void SummonSpendsCpFillsTheSlotAndOffersTeam1() {
 		Start();
@@ -115,22 +88,17 @@ public class CampUnitJobsTests : GameTest {
 		Assert.Contains("准备OK", Run("ok"));
 		Assert.True(Save.pals[0].IsDeck(0));
 		Assert.Contains("[cell 0, selected] 幼龙 | LV 1 | 队伍1", Run("show Canvas/TabUnit/UnitTable"));
-	}
 
-	// Job 3's branches: the team question can be declined; a summon over the CP held is refused.
-	[Fact]
-	public void SummonAsksForTeam1AndRefusesWithoutCp() {
-		Profile();
-		Pal(0, 20, 1, 0); Know(3);
+		// later summons ask for team 1 (declined here); a summon over the CP held is refused
+		Run("ok");
 		Save.Capital = 250;
-		Save_();
-		Start();
-		Units();
+		Know(3);
 		Run("cell Canvas/TabUnit/UnitTable 1");
 		Run("click Canvas/TabUnit/Btn2");
 		Run("click PopupZknTableView/Btns/Btn");                    // 灰狼 150, first by CP
 		Assert.Contains("是否要将召唤到的队员放入队伍1中？ [不] [是的]", Run("ok"));
 		Run("cancel");
+		Run("ok");                                                  // the tutorial's 准备OK until the first win
 		Assert.Equal(100, Save.Capital);
 		Assert.False(Save.pals[1].IsDeck(0));
 		Run("cell Canvas/TabUnit/UnitTable 2");
@@ -145,11 +113,11 @@ public class CampUnitJobsTests : GameTest {
 	// Job 4: release refunds by level and leaves every team; the last unit is kept under 1000 CP.
 	[Fact]
 	public void ReleaseRefundsLeavesTeamsAndKeepsTheLast() {
-		Profile();
-		Save.IncDeck();
-		Pal(0, 20, 1, 0); Pal(1, 0, 2, 0, 1);
-		Save.Capital = 800;
-		Save_();
+		SavePlayer(() => {
+			Save.IncDeck();
+			Pal(0, 20, 1, 0); Pal(1, 0, 2, 0, 1);
+			Save.Capital = 800;
+		});
 		Start();
 		Units();
 		Run("cell Canvas/TabUnit/UnitTable 1");
@@ -171,12 +139,12 @@ public class CampUnitJobsTests : GameTest {
 	// Job 5: a row per team, join and leave, a full team refuses.
 	[Fact]
 	public void TeamsJoinLeaveAndAFullOneRefuses() {
-		Profile();
-		Save.IncDeck();
-		for (int i = 0; i < 10; i++) Pal(i, i, 1);
-		for (int i = 0; i < 8; i++) Save.DeckOn(0, i);
-		Save.SuuStock = 10;
-		Save_();
+		SavePlayer(() => {
+			Save.IncDeck();
+			for (int i = 0; i < 10; i++) Pal(i, i, 1);
+			for (int i = 0; i < 8; i++) Save.DeckOn(0, i);
+			Save.SuuStock = 10;
+		});
 		Start();
 		Units();
 		Run("cell Canvas/TabUnit/UnitTable 8");
@@ -200,10 +168,10 @@ public class CampUnitJobsTests : GameTest {
 	// Job 6: a rewarded ad adds a slot, up to the slots the stages allowed.
 	[Fact]
 	public void AddSlotByAdUpToTheCap() {
-		Profile();
-		Pal(0, 20, 1, 0);
-		Save.SuuStockCanAdd = 2; Save.SuuStockAdded = 1;
-		Save_();
+		SavePlayer(() => {
+			Pal(0, 20, 1, 0);
+			Save.SuuStockCanAdd = 2; Save.SuuStockAdded = 1;
+		});
 		Start();
 		Assert.Contains("[cell 3] 增加空位 | 剩余1个", Units());
 		Run("cell Canvas/TabUnit/UnitTable 3");
@@ -218,15 +186,23 @@ public class CampUnitJobsTests : GameTest {
 		Assert.DoesNotContain("增加空位", list);
 	}
 
+	// Time passing for the ad and backup gaps: CampUnit's recorded times moved back.
+	static void Pass(long seconds) {
+		foreach (var name in new[] { "_tmLastInters", "_tmLastBackup" }) {
+			var f = typeof(CampUnit).GetField(name, BindingFlags.NonPublic | BindingFlags.Static);
+			f.SetValue(null, (long)f.GetValue(null) - seconds);
+		}
+	}
+
 	// Job 1's timed parts: the survey at start; the interstitial only after its growing gap; the cloud-save prompt
 	// after 20 minutes instead of the ad, put off for good by "later" then "don't ask".
 	[Fact]
 	public void SurveyThenAdsAfterTheirGapThenTheBackupPrompt() {
-		Profile();
-		Save.flgs[1] = Save.flgs[15] = false;
-		for (int i = 0; i < 9; i++) Pal(i, i, 1, 0);
-		Save.SuuStock = 9;
-		Save_();
+		SavePlayer(() => {
+			Save.flgs[1] = Save.flgs[15] = false;
+			for (int i = 0; i < 9; i++) Pal(i, i, 1, 0);
+			Save.SuuStock = 9;
+		});
 		Assert.Contains("问卷调查", Start());
 		Run("cancel");
 		Run("cancel");
@@ -239,11 +215,11 @@ public class CampUnitJobsTests : GameTest {
 			return Run("ok") + Run("wait 3");
 		};
 		Assert.DoesNotContain("AdMob", toBattleAndBack());
-		Run("wait 300");
+		Pass(300);
 		Assert.Contains("AdMob: showing interstitial ad", toBattleAndBack());
-		Run("wait 320");
+		Pass(320);
 		Assert.DoesNotContain("AdMob", toBattleAndBack());           // the gap is now 600 s from the last ad
-		Run("wait 580");
+		Pass(580);
 		string back = toBattleAndBack();
 		Assert.Contains("确认保存到云端", back);
 		Assert.DoesNotContain("AdMob", back);

@@ -8,19 +8,11 @@ using Xunit;
 // Cloud save and load by ID (settings → 云端保存 → PopupNetSave → Camp.NetSave/NetLoad → the server stand-in), and the
 // ranking (settings → 排行榜 → Camp.RestoreAll → the leaderboards).
 public class CloudTests : GameTest {
-	readonly CloudSaveServer _server = new CloudSaveServer();
+	readonly CloudSaveServer _cloud = new CloudSaveServer();
 	readonly string _dir2 = Path.Combine(Path.GetTempPath(), "host-test-" + Guid.NewGuid().ToString("N"));
 
-	// A run of the program on folder dir with --server pointing at this test's stand-in (kept between runs). The profile
-	// in memory is made new first, as in a new process (Save.Init builds one only once per process).
-	void StartOn(string dir) {
-		_game.Dispose();
-		EngineHost.Reset();
-		Data.Load();
-		Save.ClearDt();
-		_game = new Game();
-		_game.Start(new Settings { Data = dir, Seed = 1, Log = false, Server = _server.Url });
-	}
+	// Each run reaches this test's server (--server), kept between runs.
+	public CloudTests() { _server = _cloud.Url; }
 
 	void OpenNetSave() {
 		Run("click Canvas/BtnOption");
@@ -35,7 +27,7 @@ public class CloudTests : GameTest {
 
 	[Fact]
 	public void ASaveUploadedFromOneFolderLoadsByItsShownIdIntoAFreshOne() {
-		StartOn(_dir);
+		Start();
 		Run("ok");
 		Run("ok");
 		Run("toggle Canvas/Tabs/TglUnit");                      // (the tab shown last is kept across the process's runs)
@@ -52,7 +44,7 @@ public class CloudTests : GameTest {
 		string mine = Profile();
 
 		// a second run on a new folder: a new player, who loads that ID
-		StartOn(_dir2);
+		Restart(dir: _dir2);
 		Run("ok");
 		Run("ok");
 		Assert.NotEqual(mine, Profile());
@@ -63,14 +55,14 @@ public class CloudTests : GameTest {
 		Assert.Contains("幼龙 | LV 1 | 队伍1", Run("show Canvas/TabUnit/UnitTable"));
 
 		// kept as this folder's own save: a third run reads it back
-		StartOn(_dir2);
+		Restart(dir: _dir2);
 		Assert.Equal(mine, Profile());
 		Assert.Equal(id, Save.GetStrPswd());
 	}
 
 	[Fact]
 	public void AWrongIdIsRefusedAndAnUnreachableServerTellsWhy() {
-		StartOn(_dir);
+		Start();
 		Run("ok");
 		Run("ok");
 		string mine = Profile();
@@ -84,7 +76,7 @@ public class CloudTests : GameTest {
 		Run("ok");
 		Assert.Equal(mine, Profile());
 
-		_server.Dispose();
+		_cloud.Dispose();
 		Run("click PopupNetSave/Panel/BtnSave");
 		Assert.Contains("== alert: 保存失败 / 请确认信号状况之后，再试一次", Run("ok"));
 		Run("ok");
@@ -94,7 +86,7 @@ public class CloudTests : GameTest {
 
 	[Fact]
 	public void TheRankingSendsThePendingRecordsClearsTheirFlagsAndDropsTheBadge() {
-		StartOn(_dir);
+		Start();
 		Run("ok");
 		Run("ok");
 		Save.survs[3] = 7;                                      // a new survival record in area 3, waiting
@@ -116,7 +108,7 @@ public class CloudTests : GameTest {
 		Assert.DoesNotContain("New!", Run("show Canvas/BtnOption"));
 
 		// the cleared flags were saved
-		StartOn(_dir);
+		Restart();
 		Assert.False(Save.flgs[5]);
 		Assert.False(Save.flgs[17]);
 		Assert.Equal(7, Save.survs[3]);
@@ -124,7 +116,7 @@ public class CloudTests : GameTest {
 
 	public override void Dispose() {
 		base.Dispose();
-		_server.Dispose();
+		_cloud.Dispose();
 		try { Directory.Delete(_dir2, true); } catch (IOException) { }
 	}
 }

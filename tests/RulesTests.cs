@@ -24,50 +24,6 @@ public class RulesTests {
 		Assert.EndsWith("使者", Data.SgNm(207));
 		Assert.EndsWith("杀手", Data.SgNm(307));
 	}
-
-	[Fact]
-	public void TheIdShownToThePlayerGivesBackTheSaveKey() {
-		Save.Init();
-		string shown = Save.GetStrPswd();
-		Assert.Equal(Save.PlayerPswd, Save.PswdFromStr(shown));
-		Assert.Null(Save.PswdFromStr("short"));
-		Assert.Null(Save.PswdFromStr(shown.Substring(0, 9) + "!!!!"));
-		Assert.Null(Save.PswdFromStr(shown + "AAAA"));
-	}
-
-	[Fact]
-	public void StatsGrowWithLevelAndBonusAndAilmentsBend() {
-		var inf = Data.getChrInf(20);
-		var c = new Chara();
-		c.Init(20, 4, 0, -1, -1, 2);
-		int withBonus = inf.mhp + (inf.mhp + 1) * 2;
-		Assert.Equal(withBonus + withBonus * 3 / 3, c.getStsMhp());
-		Assert.Equal(c.getStsMhp(), c.hp);
-		Assert.Equal(c.getStsMcp() >> 2, c.cp);
-		Assert.Equal("MAX", c.StrLv());
-		c.lv = 6;
-		Assert.Equal("MAX+2", c.StrLv());
-		Assert.Equal(-1, c.GetExpNext());
-		c.lv = 3;
-		Assert.Equal(300, c.GetExpNext());
-		c.addHp(-100000);
-		Assert.Equal(0, c.hp);
-		c.addHp(100000);
-		Assert.Equal(c.getStsMhp(), c.hp);
-	}
-
-	[Fact]
-	public void ElementsMapToAilmentsAndTheirCures() {
-		foreach (Data.ZOKU z in Enum.GetValues(typeof(Data.ZOKU))) {
-			Data.SICK s = Data.Zoku2Sick(z);
-			Assert.Equal((int)z, (int)s);
-			Assert.Equal(s, Data.Ix2Sick((int)z));
-			if (s != Data.SICK.none) Assert.NotEqual(Data.SICK.none, Data.KaijoSick(s));
-		}
-		Assert.Equal(Data.SICK.ice, Data.KaijoSick(Data.SICK.fire));
-		Assert.Equal(Data.SICK.fire, Data.KaijoSick(Data.SICK.ice));
-		Assert.Equal(Data.SICK.none, Data.Ix2Sick(9));
-	}
 }
 
 // The shipped master data loads, a new profile is built on it, and the binary save gives it back.

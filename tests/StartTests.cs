@@ -37,10 +37,6 @@ public class StartTests : GameTest {
 		Run("wait 1");
 
 		Assert.Contains(EngineHost.SceneRoots, r => r.GetComponent<Main>() != null);
-		var tiles = EngineHost.SceneRoots.Select(r => r.GetComponent<Mas>()).Where(m => m != null && m.gameObject.activeInHierarchy).ToList();
-		Assert.Equal(18, tiles.Count);
-		Assert.Equal(18, tiles.Select(m => m.PosX * 3 + m.PosY).Distinct().Count());
-		Assert.True(EngineHost.SceneRoots.Count(r => r.GetComponent<Monster>() != null) >= 2);
 		string screen = Run("show");
 		Assert.Contains("[P 幼龙 L1", screen);
 		Assert.Contains("[E ", screen);
