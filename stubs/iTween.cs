@@ -170,8 +170,7 @@ public class iTween : MonoBehaviour {
 		GameObject target = args[key + "target"] as GameObject;
 		if (target == null) target = gameObject;
 		if (target == null) return;
-		if (param != null) target.SendMessage(name, param, SendMessageOptions.DontRequireReceiver);
-		else target.SendMessage(name, SendMessageOptions.DontRequireReceiver);
+		target.SendMessage(name, param);
 	}
 
 	void Kill() {

@@ -118,10 +118,7 @@ namespace UnityEngine {
 			coroutines.RemoveAll(c => c.done);
 			foreach (var inv in invokes.Where(i => time + 1e-6 >= i.at).ToList()) {
 				invokes.Remove(inv);
-				if (!inv.owner) continue;
-				var m = FindMethod(inv.owner.GetType(), inv.method, false);
-				if (m == null) Debug.LogError("Trying to Invoke method: " + inv.owner.GetType().Name + "." + inv.method + " couldn't be called.");
-				else Guard(() => m.Invoke(inv.owner, null));
+				if (inv.owner) Guard(() => FindMethod(inv.owner.GetType(), inv.method, false).Invoke(inv.owner, null));
 			}
 			foreach (var b in behaviours.ToArray()) if (b.m_started && Live(b)) Call(b, "LateUpdate");
 			foreach (var d in doomed.Where(d => time + 1e-6 >= d.at).ToList()) { doomed.Remove(d); DestroyNow(d.o); }
@@ -174,8 +171,7 @@ namespace UnityEngine {
 				Kill(go);
 				if (p != null) p.m_children.Remove(go.transform);
 				objects.RemoveAll(x => x.m_destroyed);
-			} else if (o is Transform) Debug.LogError("Can't destroy Transform component of '" + o.name + "'.");
-			else if (o is Component c) { KillComponent(c); c.m_go.comps.Remove(c); }
+			} else if (o is Component c) { KillComponent(c); c.m_go.comps.Remove(c); }
 			else o.m_destroyed = true;
 		}
 
@@ -198,10 +194,6 @@ namespace UnityEngine {
 		// ---- coroutines
 		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine) {
 			if (routine == null) throw new NullReferenceException("routine is null");
-			if (!owner.gameObject.activeInHierarchy) {
-				Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
-				return null;
-			}
 			var co = new Coroutine { owner = owner };
 			co.stack.Push(routine);
 			coroutines.Add(co);

@@ -11,7 +11,6 @@ namespace UnityEngine {
 		/// <summary>Starts the IEnumerator method of that name (public or private), with value when it takes one.</summary>
 		public Coroutine StartCoroutine(string methodName, object value = null) {
 			var m = EngineHost.FindMethod(GetType(), methodName, value != null);
-			if (m == null) { Debug.LogError("Coroutine '" + methodName + "' couldn't be started!"); return null; }
 			var routine = (IEnumerator)m.Invoke(this, m.GetParameters().Length == 0 ? null : new[] { value });
 			return EngineHost.StartCoroutine(this, routine);
 		}

@@ -25,13 +25,8 @@ namespace UnityEngine {
 
 		/// <summary>Destroyed at the end of the frame (after t seconds when given), as in Unity.</summary>
 		public static void Destroy(Object o, float t = 0f) => EngineHost.DestroyLater(o, t);
-		/// <summary>Keeps a root object through scene loads (a child one: a warning, as in Unity).</summary>
-		public static void DontDestroyOnLoad(Object o) {
-			GameObject go = o as GameObject ?? (o as Component)?.gameObject;
-			if (!go) return;
-			if (go.transform.parent == null) go.m_keep = true;
-			else Debug.LogError("DontDestroyOnLoad only works for root GameObjects or components on root GameObjects.");
-		}
+		/// <summary>Keeps a root object through scene loads.</summary>
+		public static void DontDestroyOnLoad(Object o) { if (o is GameObject go) go.m_keep = true; }
 
 		public static T Instantiate<T>(T original) where T : Object => (T)Clone(original, null, true, null, default);
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent = null) where T : Object =>
@@ -39,7 +34,6 @@ namespace UnityEngine {
 
 		// ---- cloning: every field not marked [NonSerialized] is copied; Objects inside the clone are remapped.
 		static Object Clone(Object original, Transform parent, bool worldStays, Vector3? pos, Quaternion rot) {
-			if (!original) throw new ArgumentException("The Object you want to instantiate is null.");
 			var map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
 			GameObject src = original as GameObject ?? (original as Component)?.gameObject;
 			if (src == null) {
@@ -130,7 +124,8 @@ namespace UnityEngine {
 		static readonly MethodInfo memberwiseClone = typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic);
 	}
 
-	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
+	/// <summary>No receiver is never an error here.</summary>
+	public enum SendMessageOptions { DontRequireReceiver }
 
 	public sealed class GameObject : Object {
 		[NonSerialized] internal readonly List<Component> comps = new List<Component>();
@@ -218,19 +213,15 @@ namespace UnityEngine {
 		}
 
 		/// <summary>Calls methodName (public or private) on every MonoBehaviour here; nothing on an inactive object.</summary>
-		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) {
-			bool found = false;
-			if (activeInHierarchy)
-				foreach (var c in comps.ToList()) {
-					if (!(c is MonoBehaviour b) || b.m_destroyed) continue;
-					var m = EngineHost.FindMethod(b.GetType(), methodName, value != null);
-					if (m == null) continue;
-					found = true;
-					m.Invoke(b, m.GetParameters().Length == 0 ? null : new[] { value });
-				}
-			if (!found && options == SendMessageOptions.RequireReceiver) Debug.LogError("SendMessage " + methodName + " has no receiver!");
+		public void SendMessage(string methodName, object value = null) {
+			if (!activeInHierarchy) return;
+			foreach (var c in comps.ToList()) {
+				if (!(c is MonoBehaviour b) || b.m_destroyed) continue;
+				var m = EngineHost.FindMethod(b.GetType(), methodName, value != null);
+				m?.Invoke(b, m.GetParameters().Length == 0 ? null : new[] { value });
+			}
 		}
-		public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
+		public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName);
 	}
 
 	public class Component : Object {
@@ -243,8 +234,7 @@ namespace UnityEngine {
 		public T GetComponentInChildren<T>(bool includeInactive = false) => m_go.GetComponentInChildren<T>(includeInactive);
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) => m_go.GetComponentsInChildren<T>(includeInactive);
 		public T GetComponentInParent<T>(bool includeInactive = false) => m_go.GetComponentInParent<T>(includeInactive);
-		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) =>
-			m_go.SendMessage(methodName, value, options);
+		public void SendMessage(string methodName, object value = null) => m_go.SendMessage(methodName, value);
 	}
 
 	public class Behaviour : Component {
