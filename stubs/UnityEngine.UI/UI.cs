@@ -7,15 +7,15 @@ using UnityEngine.Events;
 namespace UnityEngine.UI {
 	[RequireComponent(typeof(RectTransform))]
 	public class Graphic : MonoBehaviour {
-		[SerializeField] Color m_Color = Color.white;
-		public virtual Color color { get => m_Color; set => m_Color = value; }
+		[SerializeField] Color _color = Color.white;
+		public virtual Color color { get => _color; set => _color = value; }
 		public RectTransform rectTransform => transform as RectTransform;
 	}
 
 	public class Text : Graphic {
-		[SerializeField] string m_Text = "";
+		[SerializeField] string _text = "";
 		public int fontSize = 14;
-		public virtual string text { get => m_Text; set => m_Text = value ?? ""; }
+		public virtual string text { get => _text; set => _text = value ?? ""; }
 	}
 
 	public class Image : Graphic {
@@ -28,37 +28,37 @@ namespace UnityEngine.UI {
 
 	[RequireComponent(typeof(RectTransform))]
 	public class Selectable : MonoBehaviour {
-		[SerializeField] bool m_Interactable = true;
-		public bool interactable { get => m_Interactable; set => m_Interactable = value; }
+		[SerializeField] bool _interactable = true;
+		public bool interactable { get => _interactable; set => _interactable = value; }
 	}
 
 	public class Button : Selectable {
-		[SerializeField] UnityEvent m_OnClick = new UnityEvent();
-		public UnityEvent onClick => m_OnClick;
+		[SerializeField] UnityEvent _onClick = new UnityEvent();
+		public UnityEvent onClick => _onClick;
 	}
 
 	/// <summary>Setting isOn fires onValueChanged when it changes. In a group, turning one on turns the others off
 	/// first; with allowSwitchOff false the last one on stays on.</summary>
 	public class Toggle : Selectable {
 		internal static readonly List<Toggle> all = new List<Toggle>();
-		[SerializeField] bool m_IsOn;
-		[SerializeField] ToggleGroup m_Group;
+		[SerializeField] bool _isOn;
+		[SerializeField] ToggleGroup _group;
 		public UnityEvent<bool> onValueChanged = new UnityEvent<bool>();
 
 		public Toggle() { all.Add(this); }
 
-		public ToggleGroup group { get => m_Group; set { m_Group = value; if (value && m_IsOn) value.NotifyToggleOn(this); } }
+		public ToggleGroup group { get => _group; set { _group = value; if (value && _isOn) value.NotifyToggleOn(this); } }
 		public bool isOn {
-			get => m_IsOn;
+			get => _isOn;
 			set {
-				if (m_IsOn == value) return;
-				if (!value && m_Group && !m_Group.allowSwitchOff && !m_Group.ActiveToggles().Any(t => t != this)) return;
-				m_IsOn = value;
-				if (value && m_Group) m_Group.NotifyToggleOn(this);
+				if (_isOn == value) return;
+				if (!value && _group && !_group.allowSwitchOff && !_group.ActiveToggles().Any(t => t != this)) return;
+				_isOn = value;
+				if (value && _group) _group.NotifyToggleOn(this);
 				onValueChanged.Invoke(value);
 			}
 		}
-		internal void SetOff() { if (!m_IsOn) return; m_IsOn = false; onValueChanged.Invoke(false); }
+		internal void SetOff() { if (!_isOn) return; _isOn = false; onValueChanged.Invoke(false); }
 	}
 
 	public class ToggleGroup : MonoBehaviour {
@@ -72,14 +72,14 @@ namespace UnityEngine.UI {
 
 	/// <summary>value stays within 0..1; a change fires onValueChanged.</summary>
 	public class Slider : Selectable {
-		[SerializeField] float m_Value;
+		[SerializeField] float _value;
 		public UnityEvent<float> onValueChanged = new UnityEvent<float>();
 		public float value {
-			get => m_Value;
+			get => _value;
 			set {
 				float v = Mathf.Clamp(value, 0f, 1f);
-				if (v == m_Value) return;
-				m_Value = v;
+				if (v == _value) return;
+				_value = v;
 				onValueChanged.Invoke(v);
 			}
 		}
@@ -87,9 +87,9 @@ namespace UnityEngine.UI {
 
 	/// <summary>onEndEdit is the caller's to fire.</summary>
 	public class InputField : Selectable {
-		[SerializeField] string m_Text = "";
+		[SerializeField] string _text = "";
 		public UnityEvent<string> onEndEdit = new UnityEvent<string>();
-		public string text { get => m_Text; set => m_Text = value ?? ""; }
+		public string text { get => _text; set => _text = value ?? ""; }
 	}
 
 	[RequireComponent(typeof(RectTransform))]

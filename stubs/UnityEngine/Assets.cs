@@ -50,9 +50,9 @@ namespace UnityEngine {
 	}
 
 	public class TextAsset : Object {
-		readonly byte[] m_bytes;
-		public TextAsset(byte[] bytes) { m_bytes = bytes; }
-		public string text => new UTF8Encoding(false).GetString(m_bytes).TrimStart('\uFEFF');
+		readonly byte[] _bytes;
+		public TextAsset(byte[] bytes) { _bytes = bytes; }
+		public string text => new UTF8Encoding(false).GetString(_bytes).TrimStart('\uFEFF');
 		public override string ToString() => text;
 	}
 
@@ -88,15 +88,15 @@ namespace UnityEngine {
 
 	/// <summary>material: this renderer's own copy of the shared one, made on first read (as in Unity).</summary>
 	public class Renderer : Behaviour {
-		Material m_Material;
-		[NonSerialized] bool m_own;
-		public Material sharedMaterial { set { m_Material = value; m_own = false; } }
+		Material _material;
+		[NonSerialized] bool _own;
+		public Material sharedMaterial { set { _material = value; _own = false; } }
 		public Material material {
 			get {
-				if (m_Material != null && !m_own) { m_Material = new Material(m_Material) { name = m_Material.name + " (Instance)" }; m_own = true; }
-				return m_Material;
+				if (_material != null && !_own) { _material = new Material(_material) { name = _material.name + " (Instance)" }; _own = true; }
+				return _material;
 			}
-			set { m_Material = value; m_own = false; }
+			set { _material = value; _own = false; }
 		}
 	}
 
@@ -117,18 +117,18 @@ namespace UnityEngine {
 		public AudioClip clip;
 		public float volume = 1f;
 		public bool loop;
-		[NonSerialized] double m_until = -1, m_pausedLeft = -1;
+		[NonSerialized] double _until = -1, _pausedLeft = -1;
 
-		public bool isPlaying => clip != null && EngineHost.time < m_until;
+		public bool isPlaying => clip != null && EngineHost.time < _until;
 		public void Play() {
-			m_until = loop ? double.MaxValue : EngineHost.time + (clip?.length ?? 0);
-			m_pausedLeft = -1;
+			_until = loop ? double.MaxValue : EngineHost.time + (clip?.length ?? 0);
+			_pausedLeft = -1;
 			Record("play", clip, volume);
 		}
 		public void PlayOneShot(AudioClip c, float volumeScale = 1f) => Record("oneshot", c, volume * volumeScale);
-		public void Stop() { if (isPlaying) Record("stop", clip, volume); m_until = m_pausedLeft = -1; }
-		public void Pause() { if (!isPlaying) return; m_pausedLeft = m_until - EngineHost.time; m_until = -1; Record("pause", clip, volume); }
-		public void UnPause() { if (m_pausedLeft < 0) return; m_until = EngineHost.time + m_pausedLeft; m_pausedLeft = -1; Record("unpause", clip, volume); }
+		public void Stop() { if (isPlaying) Record("stop", clip, volume); _until = _pausedLeft = -1; }
+		public void Pause() { if (!isPlaying) return; _pausedLeft = _until - EngineHost.time; _until = -1; Record("pause", clip, volume); }
+		public void UnPause() { if (_pausedLeft < 0) return; _until = EngineHost.time + _pausedLeft; _pausedLeft = -1; Record("unpause", clip, volume); }
 		void Record(string what, AudioClip c, float vol) {
 			if (c != null) EngineHost.Sound(what + " " + c.name + " " + vol.ToString("0.##", System.Globalization.CultureInfo.InvariantCulture));
 		}

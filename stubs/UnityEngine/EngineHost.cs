@@ -59,7 +59,7 @@ namespace UnityEngine {
 		/// <summary>Destroys every object (templates too, without callbacks) and clears loaded scenes, prefab templates,
 		/// pending loads and destroys, coroutines, input, time, PlayerPrefs cache; reseeds Random. Registrations stay.</summary>
 		public static void Reset() {
-			foreach (var go in objects) { go.m_destroyed = true; foreach (var c in go.comps) c.m_destroyed = true; }
+			foreach (var go in objects) { go._destroyed = true; foreach (var c in go.comps) c._destroyed = true; }
 			objects.Clear(); behaviours.Clear(); coroutines.Clear(); invokes.Clear(); doomed.Clear(); templates.Clear(); deferred.Clear();
 			keysNext.Clear(); keysNow.Clear(); buttonsNext.Clear(); buttonsNow.Clear(); Sounds.Clear();
 			pendingScene = null; templateDepth = deferDepth = 0; time = 0; frame = 0;
@@ -80,7 +80,7 @@ namespace UnityEngine {
 			templateDepth++;
 			try { t = build(); } finally { templateDepth--; }
 			if (t == null) return null;
-			foreach (var tr in t.GetComponentsInChildren<Transform>(true)) tr.gameObject.m_template = true;
+			foreach (var tr in t.GetComponentsInChildren<Transform>(true)) tr.gameObject._template = true;
 			return templates[path] = t;
 		}
 
@@ -93,12 +93,12 @@ namespace UnityEngine {
 		/// run once it is built.</summary>
 		public static void LoadSceneNow(string name) {
 			if (!scenes.TryGetValue(name, out var build)) throw new ArgumentException("no scene registered as " + name);
-			foreach (var go in SceneRoots.ToList()) if (!go.m_keep) DestroyNow(go);
+			foreach (var go in SceneRoots.ToList()) if (!go._keep) DestroyNow(go);
 			deferDepth++;
 			try { build(); } finally { EndDefer(); }
 		}
 
-		public static IEnumerable<GameObject> SceneRoots => objects.Where(o => !o.m_destroyed && !o.m_template && o.transform.m_parent == null).ToList();
+		public static IEnumerable<GameObject> SceneRoots => objects.Where(o => !o._destroyed && !o._template && o.transform._parent == null).ToList();
 
 		// ---- the frame
 		public static void Step() {
@@ -107,8 +107,8 @@ namespace UnityEngine {
 			buttonsNow.Clear(); buttonsNow.UnionWith(buttonsNext); buttonsNext.Clear();
 			if (pendingScene != null) { string s = pendingScene; pendingScene = null; LoadSceneNow(s); }
 			foreach (var b in behaviours.ToArray())
-				if (!b.m_started && Live(b)) { b.m_started = true; if (Call(b, "Start") is IEnumerator e) StartCoroutine(b, e); }
-			foreach (var b in behaviours.ToArray()) if (b.m_started && Live(b)) Call(b, "Update");
+				if (!b._started && Live(b)) { b._started = true; if (Call(b, "Start") is IEnumerator e) StartCoroutine(b, e); }
+			foreach (var b in behaviours.ToArray()) if (b._started && Live(b)) Call(b, "Update");
 			foreach (var co in coroutines.ToArray()) {
 				if (co.done || co.frameRan == frame || time + 1e-6 < co.resumeAt || (co.waitFor != null && !co.waitFor.done)) continue;
 				if (!co.owner.gameObject.activeInHierarchy) { co.done = true; continue; }
@@ -120,18 +120,18 @@ namespace UnityEngine {
 				invokes.Remove(inv);
 				if (inv.owner) Guard(() => FindMethod(inv.owner.GetType(), inv.method, false).Invoke(inv.owner, null));
 			}
-			foreach (var b in behaviours.ToArray()) if (b.m_started && Live(b)) Call(b, "LateUpdate");
+			foreach (var b in behaviours.ToArray()) if (b._started && Live(b)) Call(b, "LateUpdate");
 			foreach (var d in doomed.Where(d => time + 1e-6 >= d.at).ToList()) { doomed.Remove(d); DestroyNow(d.o); }
-			behaviours.RemoveAll(b => b.m_destroyed);
+			behaviours.RemoveAll(b => b._destroyed);
 			keysNow.Clear(); buttonsNow.Clear();
 			time += DeltaTime;
 		}
 
-		static bool Live(MonoBehaviour b) => !b.m_destroyed && b.enabled && b.gameObject.activeInHierarchy;
+		static bool Live(MonoBehaviour b) => !b._destroyed && b.enabled && b.gameObject.activeInHierarchy;
 
 		// ---- lifecycle
 		internal static void Added(Component c) {
-			if (!(c is MonoBehaviour b) || c.gameObject.m_template) return;
+			if (!(c is MonoBehaviour b) || c.gameObject._template) return;
 			behaviours.Add(b);
 			Sync(b);
 		}
@@ -147,12 +147,12 @@ namespace UnityEngine {
 		/// as it turns live or not; deactivating the object stops its coroutines.</summary>
 		internal static void Sync(MonoBehaviour b) {
 			if (deferDepth > 0) { deferred.Add(b); return; }
-			if (b.m_destroyed) return;
+			if (b._destroyed) return;
 			bool act = b.gameObject.activeInHierarchy;
-			if (act && !b.m_awoken) { b.m_awoken = true; Call(b, "Awake"); }
-			bool on = !b.m_destroyed && b.enabled && b.gameObject.activeInHierarchy;
-			if (on && !b.m_onEnabled) { b.m_onEnabled = true; Call(b, "OnEnable"); }
-			else if (!on && b.m_onEnabled) { b.m_onEnabled = false; Call(b, "OnDisable"); }
+			if (act && !b._awoken) { b._awoken = true; Call(b, "Awake"); }
+			bool on = !b._destroyed && b.enabled && b.gameObject.activeInHierarchy;
+			if (on && !b._onEnabled) { b._onEnabled = true; Call(b, "OnEnable"); }
+			else if (!on && b._onEnabled) { b._onEnabled = false; Call(b, "OnDisable"); }
 			if (!act) StopCoroutines(b, co => true);
 		}
 
@@ -167,28 +167,28 @@ namespace UnityEngine {
 		internal static void DestroyNow(Object o) {
 			if (!o) return;
 			if (o is GameObject go) {
-				Transform p = go.transform.m_parent;
+				Transform p = go.transform._parent;
 				Kill(go);
-				if (p != null) p.m_children.Remove(go.transform);
-				objects.RemoveAll(x => x.m_destroyed);
-			} else if (o is Component c) { KillComponent(c); c.m_go.comps.Remove(c); }
-			else o.m_destroyed = true;
+				if (p != null) p._children.Remove(go.transform);
+				objects.RemoveAll(x => x._destroyed);
+			} else if (o is Component c) { KillComponent(c); c._go.comps.Remove(c); }
+			else o._destroyed = true;
 		}
 
 		static void Kill(GameObject go) {
 			foreach (var c in go.comps.ToArray()) KillComponent(c);
-			foreach (var ch in go.transform.m_children.ToArray()) Kill(ch.gameObject);
-			go.m_destroyed = true;
+			foreach (var ch in go.transform._children.ToArray()) Kill(ch.gameObject);
+			go._destroyed = true;
 		}
 
 		static void KillComponent(Component c) {
-			if (c is MonoBehaviour b && !b.m_destroyed) {
-				if (b.m_onEnabled) { b.m_onEnabled = false; Call(b, "OnDisable"); }
+			if (c is MonoBehaviour b && !b._destroyed) {
+				if (b._onEnabled) { b._onEnabled = false; Call(b, "OnDisable"); }
 				StopCoroutines(b, co => true);
 				invokes.RemoveAll(i => i.owner == b);
-				if (b.m_awoken) Call(b, "OnDestroy");
+				if (b._awoken) Call(b, "OnDestroy");
 			}
-			c.m_destroyed = true;
+			c._destroyed = true;
 		}
 
 		// ---- coroutines

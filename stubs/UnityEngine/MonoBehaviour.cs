@@ -5,7 +5,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine {
 	public class MonoBehaviour : Behaviour {
-		[NonSerialized] internal bool m_awoken, m_started, m_onEnabled;
+		[NonSerialized] internal bool _awoken, _started, _onEnabled;
 
 		public Coroutine StartCoroutine(IEnumerator routine) => EngineHost.StartCoroutine(this, routine);
 		/// <summary>Starts the IEnumerator method of that name (public or private), with value when it takes one.</summary>

@@ -10,13 +10,13 @@ using UnityEngine.Events;
 
 namespace UnityEngine {
 	public class Object {
-		[NonSerialized] internal string m_name;
-		[NonSerialized] internal bool m_destroyed;
+		[NonSerialized] internal string _name;
+		[NonSerialized] internal bool _destroyed;
 
-		public virtual string name { get => m_name; set => m_name = value; }
+		public virtual string name { get => _name; set => _name = value; }
 		public override string ToString() => this ? name + " (" + GetType().Name + ")" : "null";
 
-		static bool Alive(Object o) => !ReferenceEquals(o, null) && !o.m_destroyed;
+		static bool Alive(Object o) => !ReferenceEquals(o, null) && !o._destroyed;
 		public static implicit operator bool(Object o) => Alive(o);
 		public static bool operator ==(Object a, Object b) => Alive(a) || Alive(b) ? ReferenceEquals(a, b) : true;
 		public static bool operator !=(Object a, Object b) => !(a == b);
@@ -26,7 +26,7 @@ namespace UnityEngine {
 		/// <summary>Destroyed at the end of the frame (after t seconds when given), as in Unity.</summary>
 		public static void Destroy(Object o, float t = 0f) => EngineHost.DestroyLater(o, t);
 		/// <summary>Keeps a root object through scene loads.</summary>
-		public static void DontDestroyOnLoad(Object o) { if (o is GameObject go) go.m_keep = true; }
+		public static void DontDestroyOnLoad(Object o) { if (o is GameObject go) go._keep = true; }
 
 		public static T Instantiate<T>(T original) where T : Object => (T)Clone(original, null, true, null, default);
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent = null) where T : Object =>
@@ -39,7 +39,7 @@ namespace UnityEngine {
 			if (src == null) {
 				var copy = (Object)RuntimeHelpers.GetUninitializedObject(original.GetType());
 				CopyFields(original, copy, map);
-				copy.m_name = original.name + "(Clone)";
+				copy._name = original.name + "(Clone)";
 				return copy;
 			}
 			EngineHost.deferDepth++;
@@ -49,7 +49,7 @@ namespace UnityEngine {
 					if (kv.Key is Component c) CopyFields(c, (Component)kv.Value, map);
 				foreach (var kv in map)
 					if (kv.Value is Component c && !(c is Transform)) EngineHost.Added(c);
-				root.m_name = src.name + "(Clone)";
+				root._name = src.name + "(Clone)";
 				Transform rt = root.transform, st = src.transform;
 				rt.SetParent(parent, false);
 				if (pos.HasValue) { rt.position = pos.Value; rt.rotation = rot; }
@@ -60,17 +60,17 @@ namespace UnityEngine {
 
 		static GameObject CloneTree(GameObject src, Transform parent, Dictionary<object, object> map) {
 			var go = new GameObject(src.name, src.transform is RectTransform);
-			go.m_active = src.m_active;
+			go._active = src._active;
 			map[src] = go;
 			map[src.transform] = go.transform;
-			if (parent != null) { go.transform.m_parent = parent; parent.m_children.Add(go.transform); }
+			if (parent != null) { go.transform._parent = parent; parent._children.Add(go.transform); }
 			foreach (var c in src.comps) {
 				if (c is Transform) continue;
 				var nc = (Component)Activator.CreateInstance(c.GetType(), true);
 				go.Attach(nc);
 				map[c] = nc;
 			}
-			foreach (var ch in src.transform.m_children) CloneTree(ch.gameObject, go.transform, map);
+			foreach (var ch in src.transform._children) CloneTree(ch.gameObject, go.transform, map);
 			return go;
 		}
 
@@ -124,36 +124,36 @@ namespace UnityEngine {
 		static readonly MethodInfo memberwiseClone = typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic);
 	}
 
-	/// <summary>No receiver is never an error here.</summary>
+	/// <summary>A missing receiver is never an error here.</summary>
 	public enum SendMessageOptions { DontRequireReceiver }
 
 	public sealed class GameObject : Object {
 		[NonSerialized] internal readonly List<Component> comps = new List<Component>();
-		[NonSerialized] internal bool m_active = true, m_template, m_keep;
+		[NonSerialized] internal bool _active = true, _template, _keep;
 
 		public GameObject(string name, params Type[] components) : this(name, components.Contains(typeof(RectTransform))) {
 			foreach (var t in components) AddComponent(t);
 		}
 		internal GameObject(string name, bool rect) {
-			m_name = name;
-			m_template = EngineHost.templateDepth > 0;
+			_name = name;
+			_template = EngineHost.templateDepth > 0;
 			Attach(rect ? new RectTransform() : new Transform());
 			EngineHost.objects.Add(this);
 		}
 
-		internal void Attach(Component c) { c.m_go = this; comps.Add(c); }
+		internal void Attach(Component c) { c._go = this; comps.Add(c); }
 
 		public Transform transform => (Transform)comps[0];
 		public GameObject gameObject => this;
-		public bool activeSelf => m_active;
+		public bool activeSelf => _active;
 		/// <summary>False for prefab templates (kept out of the scene) and under an inactive parent.</summary>
-		public bool activeInHierarchy => !m_destroyed && !m_template && ActiveInTree;
-		internal bool ActiveInTree => m_active && (transform.m_parent == null || transform.m_parent.gameObject.ActiveInTree);
+		public bool activeInHierarchy => !_destroyed && !_template && ActiveInTree;
+		internal bool ActiveInTree => _active && (transform._parent == null || transform._parent.gameObject.ActiveInTree);
 
 		public void SetActive(bool value) {
-			if (m_active == value) return;
+			if (_active == value) return;
 			bool was = activeInHierarchy;
-			m_active = value;
+			_active = value;
 			EngineHost.ActivityChanged(this, was);
 		}
 
@@ -164,7 +164,7 @@ namespace UnityEngine {
 				return transform;
 			}
 			foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
-				if (rc.m_Type0 != null && GetComponent(rc.m_Type0) == null) AddComponent(rc.m_Type0);
+				if (rc._type != null && GetComponent(rc._type) == null) AddComponent(rc._type);
 			var c = (Component)Activator.CreateInstance(type, true);
 			Attach(c);
 			EngineHost.Added(c);
@@ -174,12 +174,12 @@ namespace UnityEngine {
 		// AddComponent<RectTransform> on a plain Transform turns it into a RectTransform, keeping place and children.
 		void ReplaceTransform() {
 			Transform old = transform;
-			var nu = new RectTransform { m_go = this, m_parent = old.m_parent, m_children = old.m_children };
+			var nu = new RectTransform { _go = this, _parent = old._parent, _children = old._children };
 			nu.localRotation = old.localRotation; nu.localScale = old.localScale; nu.localPosition = old.localPosition;
 			comps[0] = nu;
-			if (old.m_parent != null) old.m_parent.m_children[old.m_parent.m_children.IndexOf(old)] = nu;
-			foreach (var ch in nu.m_children) ch.m_parent = nu;
-			old.m_destroyed = true;
+			if (old._parent != null) old._parent._children[old._parent._children.IndexOf(old)] = nu;
+			foreach (var ch in nu._children) ch._parent = nu;
+			old._destroyed = true;
 		}
 
 		public T GetComponent<T>() { foreach (var c in comps) if (c is T t) return t; return default; }
@@ -188,14 +188,14 @@ namespace UnityEngine {
 		public T GetComponentInChildren<T>(bool includeInactive = false) => Tree(includeInactive).SelectMany(g => g.comps).OfType<T>().FirstOrDefault();
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) => Tree(includeInactive).SelectMany(g => g.comps).OfType<T>().ToArray();
 		public T GetComponentInParent<T>(bool includeInactive = false) {
-			for (Transform t = transform; t != null; t = t.m_parent)
+			for (Transform t = transform; t != null; t = t._parent)
 				if (includeInactive || t.gameObject.ActiveInTree) { var c = t.gameObject.GetComponent<T>(); if (c != null) return c; }
 			return default;
 		}
 		IEnumerable<GameObject> Tree(bool inactive) {
 			if (!inactive && !ActiveInTree) yield break;
 			yield return this;
-			foreach (var ch in transform.m_children.ToList())
+			foreach (var ch in transform._children.ToList())
 				foreach (var g in ch.gameObject.Tree(inactive)) yield return g;
 		}
 
@@ -216,7 +216,7 @@ namespace UnityEngine {
 		public void SendMessage(string methodName, object value = null) {
 			if (!activeInHierarchy) return;
 			foreach (var c in comps.ToList()) {
-				if (!(c is MonoBehaviour b) || b.m_destroyed) continue;
+				if (!(c is MonoBehaviour b) || b._destroyed) continue;
 				var m = EngineHost.FindMethod(b.GetType(), methodName, value != null);
 				m?.Invoke(b, m.GetParameters().Length == 0 ? null : new[] { value });
 			}
@@ -225,23 +225,23 @@ namespace UnityEngine {
 	}
 
 	public class Component : Object {
-		[NonSerialized] internal GameObject m_go;
-		public GameObject gameObject => m_go;
-		public Transform transform => m_go.transform;
-		public override string name { get => m_go.name; set => m_go.name = value; }
-		public T GetComponent<T>() => m_go.GetComponent<T>();
-		public T[] GetComponents<T>() => m_go.GetComponents<T>();
-		public T GetComponentInChildren<T>(bool includeInactive = false) => m_go.GetComponentInChildren<T>(includeInactive);
-		public T[] GetComponentsInChildren<T>(bool includeInactive = false) => m_go.GetComponentsInChildren<T>(includeInactive);
-		public T GetComponentInParent<T>(bool includeInactive = false) => m_go.GetComponentInParent<T>(includeInactive);
-		public void SendMessage(string methodName, object value = null) => m_go.SendMessage(methodName, value);
+		[NonSerialized] internal GameObject _go;
+		public GameObject gameObject => _go;
+		public Transform transform => _go.transform;
+		public override string name { get => _go.name; set => _go.name = value; }
+		public T GetComponent<T>() => _go.GetComponent<T>();
+		public T[] GetComponents<T>() => _go.GetComponents<T>();
+		public T GetComponentInChildren<T>(bool includeInactive = false) => _go.GetComponentInChildren<T>(includeInactive);
+		public T[] GetComponentsInChildren<T>(bool includeInactive = false) => _go.GetComponentsInChildren<T>(includeInactive);
+		public T GetComponentInParent<T>(bool includeInactive = false) => _go.GetComponentInParent<T>(includeInactive);
+		public void SendMessage(string methodName, object value = null) => _go.SendMessage(methodName, value);
 	}
 
 	public class Behaviour : Component {
-		bool m_Enabled = true;
+		bool _enabled = true;
 		public bool enabled {
-			get => m_Enabled;
-			set { if (m_Enabled == value) return; m_Enabled = value; if (this is MonoBehaviour b) EngineHost.Sync(b); }
+			get => _enabled;
+			set { if (_enabled == value) return; _enabled = value; if (this is MonoBehaviour b) EngineHost.Sync(b); }
 		}
 	}
 }

@@ -131,8 +131,8 @@ namespace UnityEngine {
 	[AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true, Inherited = true)]
 	public sealed class RequireComponent : Attribute {
-		public Type m_Type0;
-		public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
+		internal readonly Type _type;
+		public RequireComponent(Type requiredComponent) { _type = requiredComponent; }
 	}
 	public enum RuntimeInitializeLoadType { AfterSceneLoad, BeforeSceneLoad }
 	/// <summary>The host calls such static methods once, after the first scene is loaded.</summary>

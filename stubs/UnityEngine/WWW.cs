@@ -15,8 +15,8 @@ namespace UnityEngine {
 	public class WWW : CustomYieldInstruction {
 		static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
 		readonly Task task;
-		byte[] m_bytes = new byte[0];
-		string m_error;
+		byte[] _bytes = new byte[0];
+		string _error;
 
 		public WWW(string url, WWWForm form) {
 			task = Run(url, form);
@@ -25,16 +25,16 @@ namespace UnityEngine {
 		async Task Run(string url, WWWForm form) {
 			try {
 				using (var res = await client.PostAsync(url, new FormUrlEncodedContent(form.fields)).ConfigureAwait(false)) {
-					m_bytes = await res.Content.ReadAsByteArrayAsync().ConfigureAwait(false);
-					if (!res.IsSuccessStatusCode) m_error = (int)res.StatusCode + " " + res.ReasonPhrase;
+					_bytes = await res.Content.ReadAsByteArrayAsync().ConfigureAwait(false);
+					if (!res.IsSuccessStatusCode) _error = (int)res.StatusCode + " " + res.ReasonPhrase;
 				}
 			} catch (Exception e) {
-				m_error = e is TaskCanceledException ? "Request timeout" : e.Message;
+				_error = e is TaskCanceledException ? "Request timeout" : e.Message;
 			}
 		}
 
-		public string error { get { task.Wait(); return m_error; } }
-		public byte[] bytes { get { task.Wait(); return m_bytes; } }
+		public string error { get { task.Wait(); return _error; } }
+		public byte[] bytes { get { task.Wait(); return _bytes; } }
 		public string text => System.Text.Encoding.UTF8.GetString(bytes);
 		public override bool keepWaiting { get { task.Wait(); return false; } }
 	}
