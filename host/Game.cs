@@ -40,14 +40,12 @@ namespace Host {
 			Prefabs.Register();
 			CampScene.Register();
 			BattleScene.Register();
-			// [RuntimeInitializeOnLoadMethod]: BeforeSceneLoad ones, the first scene (its Awake), the others (before Start)
+			// the first scene (its Awake), then the [RuntimeInitializeOnLoadMethod] methods (before Start)
+			EngineHost.LoadSceneNow("Camp");
 			var inits = typeof(Main).Assembly.GetTypes()
 				.SelectMany(t => t.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				.Where(m => m.IsDefined(typeof(RuntimeInitializeOnLoadMethodAttribute), false)).ToList();
-			bool Before(MethodInfo m) => m.GetCustomAttribute<RuntimeInitializeOnLoadMethodAttribute>().loadType == RuntimeInitializeLoadType.BeforeSceneLoad;
-			foreach (var m in inits.Where(Before)) m.Invoke(null, null);
-			EngineHost.LoadSceneNow("Camp");
-			foreach (var m in inits.Where(m => !Before(m))) m.Invoke(null, null);
+			foreach (var m in inits) m.Invoke(null, null);
 			Frames(30);
 			return Flush();
 		}

@@ -134,11 +134,7 @@ namespace UnityEngine {
 		internal readonly Type _type;
 		public RequireComponent(Type requiredComponent) { _type = requiredComponent; }
 	}
-	public enum RuntimeInitializeLoadType { AfterSceneLoad, BeforeSceneLoad }
 	/// <summary>The host calls such static methods once, after the first scene is loaded.</summary>
 	[AttributeUsage(AttributeTargets.Method)]
-	public sealed class RuntimeInitializeOnLoadMethodAttribute : Attribute {
-		public RuntimeInitializeLoadType loadType { get; }
-		public RuntimeInitializeOnLoadMethodAttribute(RuntimeInitializeLoadType loadType = RuntimeInitializeLoadType.AfterSceneLoad) { this.loadType = loadType; }
-	}
+	public sealed class RuntimeInitializeOnLoadMethodAttribute : Attribute { }
 }
