@@ -110,9 +110,8 @@ namespace UnityEngine {
 				if (!b._started && Live(b)) { b._started = true; if (Call(b, "Start") is IEnumerator e) StartCoroutine(b, e); }
 			foreach (var b in behaviours.ToArray()) if (b._started && Live(b)) Call(b, "Update");
 			foreach (var co in coroutines.ToArray()) {
-				if (co.done || co.frameRan == frame || time + 1e-6 < co.resumeAt || (co.waitFor != null && !co.waitFor.done)) continue;
+				if (co.done || co.frameRan == frame || time + 1e-6 < co.resumeAt) continue;
 				if (!co.owner.gameObject.activeInHierarchy) { co.done = true; continue; }
-				co.waitFor = null;
 				Advance(co);
 			}
 			coroutines.RemoveAll(c => c.done);
@@ -202,7 +201,7 @@ namespace UnityEngine {
 		}
 
 		// Runs the coroutine up to its next wait: a yielded IEnumerator (CustomYieldInstruction too) runs nested and
-		// the outer one goes on when it ends; WaitForSeconds and Coroutine wait; anything else waits one frame.
+		// the outer one goes on when it ends; WaitForSeconds waits; anything else waits one frame.
 		static void Advance(Coroutine co) {
 			co.frameRan = frame;
 			while (co.stack.Count > 0 && !co.done) {
@@ -214,7 +213,6 @@ namespace UnityEngine {
 				switch (top.Current) {
 					case IEnumerator e: co.stack.Push(e); continue;
 					case WaitForSeconds w: co.resumeAt = time + w.seconds; return;
-					case Coroutine c: co.waitFor = c; return;
 					default: return;
 				}
 			}

@@ -35,12 +35,11 @@ namespace UnityEngine {
 		public void Reset() { }
 	}
 
-	/// <summary>A running coroutine: a stack of IEnumerators (a yielded IEnumerator runs nested), what it waits for.</summary>
+	/// <summary>A running coroutine: a stack of IEnumerators (a yielded IEnumerator runs nested), when it goes on.</summary>
 	public sealed class Coroutine {
 		internal MonoBehaviour owner;
 		internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
 		internal double resumeAt;
-		internal Coroutine waitFor;
 		internal bool done;
 		internal int frameRan;
 	}
