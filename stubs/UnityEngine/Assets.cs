@@ -1,4 +1,4 @@
-// Stands in for the Unity engine's assets: Resources.Load (prefabs from EngineHost, text and PNG files under
+// Stands in for the Unity engine's assets: Resources.Load (prefabs from EngineHost, CSV and PNG files under
 // EngineHost.ResourcesRoot), TextAsset, Sprite, Material, Renderer, and audio that only records what plays.
 using System;
 using System.Collections.Generic;
@@ -12,14 +12,14 @@ namespace UnityEngine {
 
 		public static Object Load(string path) => Load(path, typeof(Object));
 		public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
-		/// <summary>GameObject: the registered prefab's template; TextAsset: path.csv|.txt|.bytes; Sprite: path.png;
+		/// <summary>GameObject: the registered prefab's template; TextAsset: path.csv; Sprite: path.png;
 		/// AudioClip: path.wav|.ogg|.mp3. Null when there is none. The same asset object comes back each time.</summary>
 		public static Object Load(string path, Type type) {
 			if (type.IsAssignableFrom(typeof(GameObject))) { var t = EngineHost.Template(path); if (t) return t; }
 			string key = type.Name + ":" + path;
 			if (cache.TryGetValue(key, out var o)) return o;
 			string f;
-			if (type.IsAssignableFrom(typeof(TextAsset)) && (f = FindFile(path, ".csv", ".txt", ".bytes")) != null)
+			if (type.IsAssignableFrom(typeof(TextAsset)) && (f = FindFile(path, ".csv")) != null)
 				o = new TextAsset(File.ReadAllBytes(f)) { name = Path.GetFileNameWithoutExtension(f) };
 			else if (type.IsAssignableFrom(typeof(Sprite)) && (f = FindFile(path, ".png")) != null)
 				o = Sprite.FromPng(f);
