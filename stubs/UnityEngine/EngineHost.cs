@@ -84,10 +84,7 @@ namespace UnityEngine {
 			return templates[path] = t;
 		}
 
-		internal static void QueueScene(string name) {
-			if (!scenes.ContainsKey(name)) { Debug.LogError("Scene '" + name + "' couldn't be loaded: not registered"); return; }
-			pendingScene = name;
-		}
+		internal static void QueueScene(string name) => pendingScene = name;
 
 		/// <summary>Destroys the scene's objects (not DontDestroyOnLoad ones), then builds the named scene; Awake/OnEnable
 		/// run once it is built.</summary>
