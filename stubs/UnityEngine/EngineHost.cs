@@ -59,7 +59,7 @@ namespace UnityEngine {
 		/// <summary>Destroys every object (templates too, without callbacks) and clears loaded scenes, prefab templates,
 		/// pending loads and destroys, coroutines, input, time, PlayerPrefs cache; reseeds Random. Registrations stay.</summary>
 		public static void Reset() {
-			foreach (var go in objects) { go.m_destroyed = true; foreach (var c in go.comps) c.m_destroyed = true; }
+			foreach (var go in objects) { go._destroyed = true; foreach (var c in go.comps) c._destroyed = true; }
 			objects.Clear(); behaviours.Clear(); coroutines.Clear(); invokes.Clear(); doomed.Clear(); templates.Clear(); deferred.Clear();
 			keysNext.Clear(); keysNow.Clear(); buttonsNext.Clear(); buttonsNow.Clear(); Sounds.Clear();
 			pendingScene = null; templateDepth = deferDepth = 0; time = 0; frame = 0;
@@ -80,25 +80,22 @@ namespace UnityEngine {
 			templateDepth++;
 			try { t = build(); } finally { templateDepth--; }
 			if (t == null) return null;
-			foreach (var tr in t.GetComponentsInChildren<Transform>(true)) tr.gameObject.m_template = true;
+			foreach (var tr in t.GetComponentsInChildren<Transform>(true)) tr.gameObject._template = true;
 			return templates[path] = t;
 		}
 
-		internal static void QueueScene(string name) {
-			if (!scenes.ContainsKey(name)) { Debug.LogError("Scene '" + name + "' couldn't be loaded: not registered"); return; }
-			pendingScene = name;
-		}
+		internal static void QueueScene(string name) => pendingScene = name;
 
 		/// <summary>Destroys the scene's objects (not DontDestroyOnLoad ones), then builds the named scene; Awake/OnEnable
 		/// run once it is built.</summary>
 		public static void LoadSceneNow(string name) {
 			if (!scenes.TryGetValue(name, out var build)) throw new ArgumentException("no scene registered as " + name);
-			foreach (var go in SceneRoots.ToList()) if (!go.m_keep) DestroyNow(go);
+			foreach (var go in SceneRoots.ToList()) if (!go._keep) DestroyNow(go);
 			deferDepth++;
 			try { build(); } finally { EndDefer(); }
 		}
 
-		public static IEnumerable<GameObject> SceneRoots => objects.Where(o => !o.m_destroyed && !o.m_template && o.transform.m_parent == null).ToList();
+		public static IEnumerable<GameObject> SceneRoots => objects.Where(o => !o._destroyed && !o._template && o.transform._parent == null).ToList();
 
 		// ---- the frame
 		public static void Step() {
@@ -107,34 +104,30 @@ namespace UnityEngine {
 			buttonsNow.Clear(); buttonsNow.UnionWith(buttonsNext); buttonsNext.Clear();
 			if (pendingScene != null) { string s = pendingScene; pendingScene = null; LoadSceneNow(s); }
 			foreach (var b in behaviours.ToArray())
-				if (!b.m_started && Live(b)) { b.m_started = true; if (Call(b, "Start") is IEnumerator e) StartCoroutine(b, e); }
-			foreach (var b in behaviours.ToArray()) if (b.m_started && Live(b)) Call(b, "Update");
+				if (!b._started && Live(b)) { b._started = true; if (Call(b, "Start") is IEnumerator e) StartCoroutine(b, e); }
+			foreach (var b in behaviours.ToArray()) if (b._started && Live(b)) Call(b, "Update");
 			foreach (var co in coroutines.ToArray()) {
-				if (co.done || co.frameRan == frame || time + 1e-6 < co.resumeAt || (co.waitFor != null && !co.waitFor.done)) continue;
+				if (co.done || co.frameRan == frame || time + 1e-6 < co.resumeAt) continue;
 				if (!co.owner.gameObject.activeInHierarchy) { co.done = true; continue; }
-				co.waitFor = null;
 				Advance(co);
 			}
 			coroutines.RemoveAll(c => c.done);
 			foreach (var inv in invokes.Where(i => time + 1e-6 >= i.at).ToList()) {
 				invokes.Remove(inv);
-				if (!inv.owner) continue;
-				var m = FindMethod(inv.owner.GetType(), inv.method, false);
-				if (m == null) Debug.LogError("Trying to Invoke method: " + inv.owner.GetType().Name + "." + inv.method + " couldn't be called.");
-				else Guard(() => m.Invoke(inv.owner, null));
+				if (inv.owner) Guard(() => FindMethod(inv.owner.GetType(), inv.method, false).Invoke(inv.owner, null));
 			}
-			foreach (var b in behaviours.ToArray()) if (b.m_started && Live(b)) Call(b, "LateUpdate");
+			foreach (var b in behaviours.ToArray()) if (b._started && Live(b)) Call(b, "LateUpdate");
 			foreach (var d in doomed.Where(d => time + 1e-6 >= d.at).ToList()) { doomed.Remove(d); DestroyNow(d.o); }
-			behaviours.RemoveAll(b => b.m_destroyed);
+			behaviours.RemoveAll(b => b._destroyed);
 			keysNow.Clear(); buttonsNow.Clear();
 			time += DeltaTime;
 		}
 
-		static bool Live(MonoBehaviour b) => !b.m_destroyed && b.enabled && b.gameObject.activeInHierarchy;
+		static bool Live(MonoBehaviour b) => !b._destroyed && b.enabled && b.gameObject.activeInHierarchy;
 
 		// ---- lifecycle
 		internal static void Added(Component c) {
-			if (!(c is MonoBehaviour b) || c.gameObject.m_template) return;
+			if (!(c is MonoBehaviour b) || c.gameObject._template) return;
 			behaviours.Add(b);
 			Sync(b);
 		}
@@ -150,12 +143,12 @@ namespace UnityEngine {
 		/// as it turns live or not; deactivating the object stops its coroutines.</summary>
 		internal static void Sync(MonoBehaviour b) {
 			if (deferDepth > 0) { deferred.Add(b); return; }
-			if (b.m_destroyed) return;
+			if (b._destroyed) return;
 			bool act = b.gameObject.activeInHierarchy;
-			if (act && !b.m_awoken) { b.m_awoken = true; Call(b, "Awake"); }
-			bool on = !b.m_destroyed && b.enabled && b.gameObject.activeInHierarchy;
-			if (on && !b.m_onEnabled) { b.m_onEnabled = true; Call(b, "OnEnable"); }
-			else if (!on && b.m_onEnabled) { b.m_onEnabled = false; Call(b, "OnDisable"); }
+			if (act && !b._awoken) { b._awoken = true; Call(b, "Awake"); }
+			bool on = !b._destroyed && b.enabled && b.gameObject.activeInHierarchy;
+			if (on && !b._onEnabled) { b._onEnabled = true; Call(b, "OnEnable"); }
+			else if (!on && b._onEnabled) { b._onEnabled = false; Call(b, "OnDisable"); }
 			if (!act) StopCoroutines(b, co => true);
 		}
 
@@ -170,38 +163,33 @@ namespace UnityEngine {
 		internal static void DestroyNow(Object o) {
 			if (!o) return;
 			if (o is GameObject go) {
-				Transform p = go.transform.m_parent;
+				Transform p = go.transform._parent;
 				Kill(go);
-				if (p != null) p.m_children.Remove(go.transform);
-				objects.RemoveAll(x => x.m_destroyed);
-			} else if (o is Transform) Debug.LogError("Can't destroy Transform component of '" + o.name + "'.");
-			else if (o is Component c) { KillComponent(c); c.m_go.comps.Remove(c); }
-			else o.m_destroyed = true;
+				if (p != null) p._children.Remove(go.transform);
+				objects.RemoveAll(x => x._destroyed);
+			} else if (o is Component c) { KillComponent(c); c._go.comps.Remove(c); }
+			else o._destroyed = true;
 		}
 
 		static void Kill(GameObject go) {
 			foreach (var c in go.comps.ToArray()) KillComponent(c);
-			foreach (var ch in go.transform.m_children.ToArray()) Kill(ch.gameObject);
-			go.m_destroyed = true;
+			foreach (var ch in go.transform._children.ToArray()) Kill(ch.gameObject);
+			go._destroyed = true;
 		}
 
 		static void KillComponent(Component c) {
-			if (c is MonoBehaviour b && !b.m_destroyed) {
-				if (b.m_onEnabled) { b.m_onEnabled = false; Call(b, "OnDisable"); }
+			if (c is MonoBehaviour b && !b._destroyed) {
+				if (b._onEnabled) { b._onEnabled = false; Call(b, "OnDisable"); }
 				StopCoroutines(b, co => true);
 				invokes.RemoveAll(i => i.owner == b);
-				if (b.m_awoken) Call(b, "OnDestroy");
+				if (b._awoken) Call(b, "OnDestroy");
 			}
-			c.m_destroyed = true;
+			c._destroyed = true;
 		}
 
 		// ---- coroutines
 		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine) {
 			if (routine == null) throw new NullReferenceException("routine is null");
-			if (!owner.gameObject.activeInHierarchy) {
-				Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
-				return null;
-			}
 			var co = new Coroutine { owner = owner };
 			co.stack.Push(routine);
 			coroutines.Add(co);
@@ -210,7 +198,7 @@ namespace UnityEngine {
 		}
 
 		// Runs the coroutine up to its next wait: a yielded IEnumerator (CustomYieldInstruction too) runs nested and
-		// the outer one goes on when it ends; WaitForSeconds and Coroutine wait; anything else waits one frame.
+		// the outer one goes on when it ends; WaitForSeconds waits; anything else waits one frame.
 		static void Advance(Coroutine co) {
 			co.frameRan = frame;
 			while (co.stack.Count > 0 && !co.done) {
@@ -222,7 +210,6 @@ namespace UnityEngine {
 				switch (top.Current) {
 					case IEnumerator e: co.stack.Push(e); continue;
 					case WaitForSeconds w: co.resumeAt = time + w.seconds; return;
-					case Coroutine c: co.waitFor = c; return;
 					default: return;
 				}
 			}

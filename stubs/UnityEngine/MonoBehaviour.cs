@@ -5,13 +5,12 @@ using System.Collections.Generic;
 
 namespace UnityEngine {
 	public class MonoBehaviour : Behaviour {
-		[NonSerialized] internal bool m_awoken, m_started, m_onEnabled;
+		[NonSerialized] internal bool _awoken, _started, _onEnabled;
 
 		public Coroutine StartCoroutine(IEnumerator routine) => EngineHost.StartCoroutine(this, routine);
 		/// <summary>Starts the IEnumerator method of that name (public or private), with value when it takes one.</summary>
 		public Coroutine StartCoroutine(string methodName, object value = null) {
 			var m = EngineHost.FindMethod(GetType(), methodName, value != null);
-			if (m == null) { Debug.LogError("Coroutine '" + methodName + "' couldn't be started!"); return null; }
 			var routine = (IEnumerator)m.Invoke(this, m.GetParameters().Length == 0 ? null : new[] { value });
 			return EngineHost.StartCoroutine(this, routine);
 		}
@@ -36,12 +35,11 @@ namespace UnityEngine {
 		public void Reset() { }
 	}
 
-	/// <summary>A running coroutine: a stack of IEnumerators (a yielded IEnumerator runs nested), what it waits for.</summary>
+	/// <summary>A running coroutine: a stack of IEnumerators (a yielded IEnumerator runs nested), when it goes on.</summary>
 	public sealed class Coroutine {
 		internal MonoBehaviour owner;
 		internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
 		internal double resumeAt;
-		internal Coroutine waitFor;
 		internal bool done;
 		internal int frameRan;
 	}
