@@ -206,12 +206,12 @@ namespace Host {
 			} else go = Find(arg);
 			if (!go.activeInHierarchy) throw new UserError(arg + " is not shown");
 			EngineHost.MouseButtonDown(0);
-			go.SendMessage("OnMouseEnter", SendMessageOptions.DontRequireReceiver);
-			go.SendMessage("OnMouseDown", SendMessageOptions.DontRequireReceiver);
+			go.SendMessage("OnMouseEnter");
+			go.SendMessage("OnMouseDown");
 			Frames(1);
 			if (go == null) return;
-			go.SendMessage("OnMouseUp", SendMessageOptions.DontRequireReceiver);
-			go.SendMessage("OnMouseExit", SendMessageOptions.DontRequireReceiver);
+			go.SendMessage("OnMouseUp");
+			go.SendMessage("OnMouseExit");
 		}
 
 		void AnswerAlert(bool ok) {

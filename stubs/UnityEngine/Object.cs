@@ -124,9 +124,6 @@ namespace UnityEngine {
 		static readonly MethodInfo memberwiseClone = typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic);
 	}
 
-	/// <summary>A missing receiver is never an error here.</summary>
-	public enum SendMessageOptions { DontRequireReceiver }
-
 	public sealed class GameObject : Object {
 		[NonSerialized] internal readonly List<Component> comps = new List<Component>();
 		[NonSerialized] internal bool _active = true, _template, _keep;
@@ -221,7 +218,6 @@ namespace UnityEngine {
 				m?.Invoke(b, m.GetParameters().Length == 0 ? null : new[] { value });
 			}
 		}
-		public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName);
 	}
 
 	public class Component : Object {
