@@ -8,10 +8,10 @@ using Xunit;
 // Jobs 22-24: how a normal stage, a survival run and a challenge end, driven through the Battle scene.
 public class BattleOutcomeTests : GameTest {
 
-	// A new player (new data folder) past the tutorial with no stage won, a unit (kind, lv) in team 1's centre; `setUp`
-	// edits the profile before the camp starts (a running survival or challenge: the camp resumes it).
+	// A new player (new data folder) past the tutorial, a unit (kind, lv) in team 1's centre; `setUp` edits the profile
+	// before the camp starts (a running survival or challenge: the camp resumes it).
 	void Begin(int kind, int lv, System.Action setUp = null) {
-		SavePlayer(() => { Save.areas[0][0].suuWin = 0; Pal(0, kind, lv); Save.decks[0][4] = 0; setUp?.Invoke(); });
+		SavePlayer(() => { Pal(0, kind, lv); Save.decks[0][4] = 0; setUp?.Invoke(); });
 		Save.SpdBtl = 1;                                         // the fastest battle speed (an option)
 		Start();
 		Oks();
@@ -45,7 +45,7 @@ public class BattleOutcomeTests : GameTest {
 
 	[Fact]
 	public void NormalStagesPayThePrizeAndEachFirstWinRewardThenGoOnOrBackToCamp() {
-		Begin(23, 4);
+		Begin(23, 4, () => Save.areas[0][0].suuWin = 0);          // no stage won yet
 		int cp = Save.Capital;
 		Run("click 战斗");
 		Run("click TabBtl/Stages/Btn");

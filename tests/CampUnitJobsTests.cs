@@ -1,6 +1,5 @@
 using System;
 using System.Reflection;
-using Host;
 using UnityEngine;
 using Xunit;
 

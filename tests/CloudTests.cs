@@ -1,8 +1,5 @@
 using System;
 using System.IO;
-using System.Linq;
-using Host;
-using UnityEngine;
 using Xunit;
 
 // Cloud save and load by ID (settings → 云端保存 → PopupNetSave → Camp.NetSave/NetLoad → the server stand-in), and the

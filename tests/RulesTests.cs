@@ -1,6 +1,4 @@
 using System;
-using System.IO;
-using UnityEngine;
 using Xunit;
 
 // Rules the jobs rest on that need no scene, through the first commit's code.
