@@ -17,8 +17,11 @@ public class AnmNew : MonoBehaviour {
     //--------------------------
     
     void OnEnable() {
-        // OnEnable restarts the bounce each time the badge is shown again; the coroutine stops
-        // when the object is disabled.
+        // OnEnable restarts the bounce each time the badge is shown again, from its resting Y;
+        // the coroutine stops when the object is disabled.
+        if (_sumiSv) {
+            InitAnim();
+        }
         StartCoroutine("AnmProc");
     }
 

@@ -74,6 +74,7 @@ public class CampBtl : MonoBehaviour, IChangeCell, IChangeMenuTgl {
 	/// the target area, which lets Init keep stg selected instead of the default row.
 	/// </summary>
 	public void GoAreaStg(int area, int stg) {
+		_tabs[0].isOn = true;
 		ChgTab(0, true);
 		_svArea = area;
 		Main._area = area;
@@ -234,6 +235,8 @@ public class CampBtl : MonoBehaviour, IChangeCell, IChangeMenuTgl {
 		} else if (_ixNow == -2) {
 			_infStgs[0].View("最高纪录", Save.StrRen(Save.survs[Main._area]));
 			_infStgs[1].View("报酬", 100 + "～" + 500 + "CP");
+			_infStgsBase.SetActive(true);
+			_btn.StartBtn("战斗开始");
 
 		} else {
 			Save.Area kloa = Save.areas[Main._area][_ixNow];

@@ -420,9 +420,10 @@ public class CampUnit : StsManager, IChangeCell, IChangeMenuTgl {
             Debug.Log("CampUnit#GoInters Show");
             Camp.Instance.StopLoading();
         });
-        // When the ad could not be shown the interval is not stretched, so the next Init0 tries
-        // again.
+        // When the ad could not be shown the cover comes off and the interval is not stretched,
+        // so the next Init0 tries again.
         if (! ret) {
+            Camp.Instance.StopLoading();
             return;
         }
         UpdateInters();

@@ -881,8 +881,8 @@ new int[]{1,0,1,1,0,1,1,0,1}
         private void SetFields(string value) {
             string[] ss = value.Split(' ');
 
-            // _fields holds two slots, so f0f1 may list at most two numbers.
-            for (int i = 0, m = ss.Length; i < m; i++) {
+            // _fields holds two slots, so f0f1 may list at most two numbers; an empty one keeps both 0.
+            for (int i = 0, m = value.Equals(string.Empty) ? 0 : ss.Length; i < m; i++) {
                 _fields[i] = int.Parse(ss[i]);
             }
         }

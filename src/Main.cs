@@ -470,6 +470,9 @@ public class Main : Manager, IChangeMenuTgl {
             Mas[] aiteMass = GetAiteMass(mas);
             if(aiteMass != null) {
                 for(int i = 0; i < aiteMass.Length; i++) {
+                    if(aiteMass[i] == null) {
+                        break;
+                    }
                     aiteMass[i].BrightLines(val);
                 }
             }

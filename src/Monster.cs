@@ -179,8 +179,8 @@ public class Monster : Token{
 	}
 	
 	void	StartAnimSick(){
-		// Starting at -1 makes the search begin at slot 0.
-		ixSick = -1;
+		// Starting at the last slot makes the search begin at slot 0 and end after one pass.
+		ixSick = colSicks.Length - 1;
 		NextAnimSick();
 	}
 	
@@ -197,8 +197,7 @@ public class Monster : Token{
 				okFind = true;
 				break;
 			}
-			// Stops after a full pass. With ixSick at -1 the loop checks each slot once, then
-			// returns to 0 at the wrap and keeps running.
+			// Stops after a full pass.
 			if( i == ixSick ){ break; }
 			i++;
 		}

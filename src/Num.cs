@@ -31,9 +31,7 @@ public class Num : Token {
 	}
 	
 	void	Anim2( float time ){
-		// The time passed here was already scaled in Anim, and this scales it a second time.
-		time = Save.GetWeightBtlFloat( time );
-		
+		// The time passed here was already scaled in Anim.
 		iTween.MoveTo( gameObject, iTween.Hash(
 			"y", Y - 100,
 			"time", time,

@@ -43,8 +43,8 @@ public class PopupZknTableView : PopupBase, IChangeCell {
 
 	private void OnChgMenuSort() {
 		int oldSort = _sort;
-		// The menu index is 0-based and the sort code is 1-based. Because the name entry at index
-		// 1 is never added to the menu, menu index and NM_SORT index differ from that point on.
+		// The menu index is 0-based and the sort code is 1-based. The LV entry at index 1 is never
+		// added to the menu, so from there the menu follows SortZkn's codes (2 is cost), not NM_SORT.
 		_sort = _menuSort._ixNow + 1;
 		// Comparing against the absolute value lets a third press flip -3 back to 3.
 		if (Math.Abs(oldSort) == _sort) {_sort = -oldSort;}
@@ -82,7 +82,7 @@ public class PopupZknTableView : PopupBase, IChangeCell {
 		Data.SetTglKeitou(_menuKei);
 		_menuKei.SetChangeTglDelegate(()=>{OnChgMenuKei();});
 
-		// The name sort (index 1) is left out of the menu.
+		// The LV sort (index 1) is left out of the menu.
 		for (int i=0; i<Data.NM_SORT.Length; i++) {
 			if (i == 1) {continue;} // 名前だけハズす
 			_menuSort.AddTglBase(Data.NM_SORT[i], false, true);

@@ -472,8 +472,9 @@ public class Save:MonoBehaviour {
 			} else {
 				// Two files alternate. The new image goes to the name not currently marked as
 				// saved, and sf_svd is flipped and the older file deleted only after all fields
-				// were written. A failure part-way therefore leaves the previous save as the one
-				// BinLoad opens.
+				// were written and flushed. A failure part-way therefore leaves the previous save
+				// as the one BinLoad opens.
+				bw.Flush();
 				string savedBin = GetNmSaved();
 				NextNmSaved();
 				try {
@@ -671,9 +672,8 @@ public class Save:MonoBehaviour {
 					survSumis[uai] = 0;				
 				}
 			}
-			// Quests are stored only from version 26 on. Each loaded quest overwrites an entry
-			// already in the list, so the list built by Init must hold at least as many entries as
-			// the file.
+			// Quests are stored only from version 26 on. The list becomes the file's quests, then
+			// InitQuests adds any quest of the master data that the file lacks.
 			if (ver >= 20 && ver >= 26) {
 				l = 200;
 				qno = br.ReadInt16();  
@@ -690,6 +690,7 @@ public class Save:MonoBehaviour {
 				l = 202;
 				Int16 qs = br.ReadInt16();
 				l = 250;
+				quests.Clear();
 				for (int di = 0; di<qs; di++) {
 					Quest q = new Quest();
 					q.id = br.ReadInt32();
@@ -699,8 +700,9 @@ public class Save:MonoBehaviour {
 					q.suuHassei = br.ReadInt16();
 					q.suu = br.ReadInt16();
 					q.suuClr = br.ReadInt16();
-					quests[di] = q;
+					quests.Add(q);
 				}
+				InitQuests();
 			}
 			if (survArea < 0 && qno < 0) {
 				InitHps();
@@ -1129,8 +1131,10 @@ public class Save:MonoBehaviour {
 				if (isTrue && SuuItm(ixReki) <= 0) {
 					continue;
 				}
-				// Returns at the first recipe reaching an item, without trying later recipes.
-				return SumiItm(ixReki);
+				// An item never obtained leaves the later recipes to try.
+				if (SumiItm(ixReki)) {
+					return true;
+				}
 			} else {
 				//基礎系統
 				int suu = Data.getSuuChr();

@@ -105,6 +105,7 @@ public class Effect : Token {
 			iTween.Hash(
 				"delay", delay,
 				"time", time,
+				"alpha", 0f,
 				"oncomplete", "Vanish"));
 	}
 	private void Start () {}

@@ -142,6 +142,19 @@ public class BattleJobsTests : GameTest {
 		Assert.Contains("RED军的胜利！", Msg());
 		Assert.Equal(1, Save.areas[0][0].suuLose);
 		Assert.Equal(0, Save.areas[0][0].suuWin);
+
+		// a line skill over a challenge field whose rows end at a resting tile (challenge 3, round 2)
+		Pal(0, 4, 1);                                          // a hawk: 疾风刃 hits a whole row
+		Save.PlayQuest(3);
+		Save.qround = 1;
+		Save.SaveDt();
+		Stage(0, -3);
+		Run("click BtnTop");
+		Run("wait 8");
+		Run("toggle TglWaza1");
+		Run("mouse 2,0");                                      // its row stops after this tile
+		Run("wait 4");
+		Assert.Contains("疾风鹰 使用 疾风刃", Msg());
 	}
 
 	[Fact]
@@ -219,7 +232,6 @@ public class BattleJobsTests : GameTest {
 		Assert.False(goblin.IsSick(Data.SICK.fire));
 		Assert.Equal(2, goblin.hp);
 
-		Save.InitHps();
 		Stage(9, 0);                                           // the same element: fire lizards in column 2 take no damage
 		Run("click BtnTop");
 		Run("wait 2");

@@ -36,6 +36,13 @@ public class CampTabJobsTests : GameTest {
 		Has(Show("cell StgTable 0", "Stages/MenuLv"), "[x] LV MAX");
 		// every stage of the cave won: its survival row is last
 		Has(Show("toggle 洞窟", "StgTable"), "[cell 3, selected] 化险为夷 | 最高记录 | 无");
+		// four wins on the cave's first stage open its survival row too, with its third stage still locked
+		Save.areas[1][0].suuWin = 4;
+		Save.areas[1][1].suuWin = Save.areas[1][2].suuWin = 0;
+		Save.MakeSuuStgClr();
+		Run("toggle 练习场");
+		Has(Show("toggle 洞窟", "StgTable"), "[cell 2, selected] ???");
+		Has(Show("cell StgTable 3", "Stages"), "TxtVal: 无", "Stages/Btn [button] 战斗开始");
 		Run("toggle 练习场");
 		Run("cell StgTable 0");
 		Run("toggle LV 2");

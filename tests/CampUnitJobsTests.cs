@@ -226,5 +226,13 @@ public class CampUnitJobsTests : GameTest {
 		Run("cancel");
 		Assert.True(Save.flgs[15]);
 		Assert.Contains("AdMob: showing interstitial ad", toBattleAndBack());
+		// an interstitial that cannot be shown, a rewarded ad still playing, leaves the camp usable
+		Pass(900);
+		Run("toggle Canvas/Tabs/TglBtl");
+		Run("click TabBtl/Stages/Btn");
+		Run("click BtnBottom");
+		AdMobManager.DisplayReward(null);
+		Assert.DoesNotContain("showing interstitial", Run("ok") + Run("wait 3"));
+		Assert.DoesNotContain("behind Loading", Run("toggle Canvas/Tabs/TglUnit"));
 	}
 }
