@@ -268,6 +268,9 @@ public class Camp : Manager {
 			Save.LoadDt();
 			yield break;
 		}
+		// The last area, stage and team belong to the profile replaced.
+		Save.ClearSceneCamp();
+		Save.ClearSceneBattle();
 		Save.SaveDt();
 		ViewError("读取成功", "已读取云端的存档", () => {
 			SceneManager.LoadScene("Camp");

@@ -886,9 +886,9 @@ public class CampUnit : StsManager, IChangeCell, IChangeMenuTgl {
         int ixSv = _ixNow;          // はい押す前に 変わってたらエラー
         Chara pal = Save.pals[ixSv];
         Data.ChrInf chi = Data.getChrInf(pal.kind);
-        // Refund is the summon cost times the level's rate, rounded up, e.g. cost 150 at rate 0.25
-        // gives 37.5, shown as 38.
-        int gaku = (int)Mathf.Ceil(chi.cost * Data.CP_RETS[pal.lv]);
+        // Refund is the summon cost times the level's rate in whole percent, rounded up, e.g. cost
+        // 150 at 25% gives 37.5, shown as 38, and cost 200 at 30% exactly 60.
+        int gaku = (chi.cost * Mathf.RoundToInt(Data.CP_RETS[pal.lv] * 100) + 99) / 100;
         string ret = "※LV" + Chara.StrLv(pal.lv)
                         + "可返还cp为" + Mathf.RoundToInt(Data.CP_RETS[pal.lv] * 100)
                         + "%既" + gaku + " ";

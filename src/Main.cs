@@ -1678,6 +1678,7 @@ public class Main : Manager, IChangeMenuTgl {
         if(_noStg == -3) {
             //自軍避退
             RestChrs(0);
+            updateHani();
             StartRest(0, 0.5f);
             waitTime(0.5f);
         }

@@ -129,8 +129,8 @@ public class CampUnitJobsTests : GameTest {
 		Assert.Contains("[cell 1, selected] 空位 | 可以召唤", Run("show Canvas/TabUnit/UnitTable"));
 
 		Run("cell Canvas/TabUnit/UnitTable 0");
-		Assert.Contains("※LV1可返还cp为30%既6", Run("click Canvas/TabUnit/Btn"));
-		Assert.Contains("无法舍弃！", Run("ok"));                      // 848 + 6 < 1000
+		Assert.Contains("※LV1可返还cp为30%既60 ", Run("click Canvas/TabUnit/Btn"));
+		Assert.Contains("无法舍弃！", Run("ok"));                      // 848 + 60 < 1000
 		Assert.NotNull(Save.pals[0]);
 		Assert.Equal(848, Save.Capital);
 	}

@@ -55,6 +55,21 @@ public class CloudTests : GameTest {
 		Restart(dir: _dir2);
 		Assert.Equal(mine, Profile());
 		Assert.Equal(id, Save.GetStrPswd());
+
+		// a battle in an area the uploaded save has still locked, then that save loaded again: the camp opens on the
+		// training ground
+		Run("ok");
+		Save.activeAreas[1] = true;
+		Run("toggle Canvas/Tabs/TglBtl");
+		Run("toggle 洞窟");
+		Run("click TabBtl/Stages/Btn");
+		Run("click BtnBottom");
+		Run("ok");
+		Run("ok");                                              // back in the camp: 准备OK
+		OpenNetSave();
+		Load(id);
+		Run("ok");
+		Assert.Contains("[x] 练习场", Run("show TabBtl/Stages/MenuArea"));
 	}
 
 	[Fact]
