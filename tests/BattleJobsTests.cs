@@ -232,6 +232,7 @@ public class BattleJobsTests : GameTest {
 		Assert.False(goblin.IsSick(Data.SICK.fire));
 		Assert.Equal(2, goblin.hp);
 
+		Save.InitHps();
 		Stage(9, 0);                                           // the same element: fire lizards in column 2 take no damage
 		Run("click BtnTop");
 		Run("wait 2");
