@@ -888,9 +888,10 @@ public class CampUnit : StsManager, IChangeCell, IChangeMenuTgl {
         Data.ChrInf chi = Data.getChrInf(pal.kind);
         // Refund is the summon cost times the level's rate in whole percent, rounded up, e.g. cost
         // 150 at 25% gives 37.5, shown as 38, and cost 200 at 30% exactly 60.
-        int gaku = (chi.cost * Mathf.RoundToInt(Data.CP_RETS[pal.lv] * 100) + 99) / 100;
+        int per = Mathf.RoundToInt(Data.CP_RETS[pal.lv] * 100);
+        int gaku = (chi.cost * per + 99) / 100;
         string ret = "※LV" + Chara.StrLv(pal.lv)
-                        + "可返还cp为" + Mathf.RoundToInt(Data.CP_RETS[pal.lv] * 100)
+                        + "可返还cp为" + per
                         + "%既" + gaku + " ";
 
         string title = "舍弃";
