@@ -4,7 +4,7 @@ using static Host.Ui;
 
 namespace Host {
 	// The scene "Battle": root "Main" (Main), the two cameras, the board's tile template, the mark, the trash area and
-	// the battle UI, bound as the scene file binds them (PLAN: hints for the scene set-up).
+	// the battle UI, bound by field name as a scene file binds them.
 	static class BattleScene {
 		public static void Register() => EngineHost.RegisterScene("Battle", Build);
 
