@@ -15,7 +15,7 @@ public class QuestTableViewController : PagingViewController<QuestData> {
 	//リストデータ読み込み
 	public	int	LoadData( int where, int qno0 ){
 		// Returns 0 when qno0 is not in the filtered list.
-		int ree = 0;
+		int ixRow = 0;
 		
 		tableData = new List<QuestData>();
 		
@@ -46,7 +46,7 @@ public class QuestTableViewController : PagingViewController<QuestData> {
 			    if( quest.sts == Save.QSTS.start || quest.sts == Save.QSTS.win ){
 					tableData.Add( new QuestData( qno ));
 					if( qno == qno0 ){
-						ree = tableData.Count-1;
+						ixRow = tableData.Count-1;
 					}
 				}
 			}
@@ -57,7 +57,7 @@ public class QuestTableViewController : PagingViewController<QuestData> {
 		}
 		
 		UpdateContents( -1 );
-		return	ree;
+		return	ixRow;
 	}
 
 

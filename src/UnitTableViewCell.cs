@@ -24,19 +24,19 @@ public class UnitTableViewCell : TableViewCell<UnitData> {
 		img.gameObject.SetActive(itemData.spr != null);
 		img.SetNativeSize();
 
-		string kloa = string.Empty;
+		string strDecks = string.Empty;
 		// Builds a 1-based list of the teams this member belongs to, skipping empty entries.
 		// Entries 0 and 2 filled gives "队伍1,3".
 		for (int i=0; i<itemData.txtDecks.Length; i++) {
 			if (itemData.txtDecks[i].Length == 0) continue;
-			if (kloa.Length > 0) {
-				kloa += ",";
+			if (strDecks.Length > 0) {
+				strDecks += ",";
 			}
-			kloa += (i+1) + string.Empty;
+			strDecks += (i+1) + string.Empty;
 		}
 
-		if (kloa.Length > 0) {
-			txtDeck[0].text = "队伍" + kloa;
+		if (strDecks.Length > 0) {
+			txtDeck[0].text = "队伍" + strDecks;
 		} else {
 			txtDeck[0].text = string.Empty;
 		}

@@ -83,10 +83,10 @@ public class UnitTableViewController : PagingViewController<UnitData> {
 			break;
 
 		default:
-			int kloaIxDeck = type - 2;
+			int ixDeck = type - 2;
 			for (int i=0; i<suu; i++) {
 				Chara chr = tmp[i];
-				if (chr == null || !chr.IsDeck(kloaIxDeck)) continue;
+				if (chr == null || !chr.IsDeck(ixDeck)) continue;
 
 				if (lv != 0 && chr.lv != lv) continue;
 
