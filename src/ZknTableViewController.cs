@@ -112,8 +112,8 @@ public class ZknTableViewController : PagingViewController<ZknData> {
 		if(spr==null){
 			return 100;
 		}
-		float h = (spr.bounds.size.x * spr.pixelsPerUnit);
-		return h>100 ? h : 100;
+		float w = (spr.bounds.size.x * spr.pixelsPerUnit);
+		return w>100 ? w : 100;
 	}
 
 	override protected void Awake() {
