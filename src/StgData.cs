@@ -30,7 +30,7 @@ public class StgData{
 			strLv = "LV "+Chara.StrLv( Save.areas[area][noStg].suuWin+1 );
 			
 			// A star shows once the stage has been won at least 4 times.
-			if( Save.areas[area][noStg].suuWin >= 4 ){
+			if( Save.areas[area][noStg].suuWin >= Save.SUU_LV_STG ){
 				strBottom = "★";
 			}
 		}
