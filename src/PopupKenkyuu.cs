@@ -35,7 +35,7 @@ public class PopupKenkyuu : PopupBase, IChangeCell {
 		string str = "即将开始研究。确定吗？";
 		str += "\n※研究素材的等级恢复到１级";
 		// Only a lower material of -1000 or below adds the item-consumption note.
-		if(_motos[1]<=-1000){
+		if(_motos[1]<=Data.KEI_ITM_0){
 			str += "\n※消耗１个道具";
 		}
 		AlertViewController.Show ("确认", str, new AlertViewOptions(){
