@@ -107,7 +107,7 @@ public class ZknData {
 			if(!Save.HasChr(ixPal, ix0==ixPal ? 2 : 1)){ //召喚しているか
 				strMiddle = "召喚必要";
 				isErr = true;
-			}else if(Save.LvMax(ixPal)<Save.SUU_LV_STG){ //Lvは充分か？
+			}else if(Save.LvMax(ixPal)<Chara.MAX_LV){ //Lvは充分か？
 				strMiddle = "Lv不足";
 				isErr = true;
 			}else if(ix0==ixPal && Save.GetChrMax(ixPal, 2)==null){ //Lvは充分か？
