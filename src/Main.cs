@@ -795,7 +795,7 @@ public class Main : Manager, IChangeMenuTgl {
                             // least one unit was actually healed.
                             if(RecovAllDeck()) {
                                 Save.survItm--;
-                                Save.DecItm(25); //虎の子
+                                Save.DecItm(Data.NO_ITM_ELIX); //虎の子
                                 Save.SaveDt();
                                 OnChgMenuTgl(_deck);
                                 AppSound.playSe(AppSound.SE_KENKYUU, 0);
@@ -1337,7 +1337,7 @@ public class Main : Manager, IChangeMenuTgl {
         for(int i = 0; i < deck.Length && i < MAX_SUU_MEMBER; i++) {
             // Negative values and values of 99 or more (including the 255 empty marker) are
             // treated as empty.
-            if(deck[i] < 0 || deck[i] >= 99) {
+            if(deck[i] < 0 || deck[i] >= Save.MAX_STOCK) {
                 continue;
             }
             Chara tmp = Save.pals[deck[i]];
@@ -1383,7 +1383,7 @@ public class Main : Manager, IChangeMenuTgl {
         bool ret = false;
         int[] deck = Save.decks[noDeck];
         for(int i = 0; i < deck.Length && i < MAX_SUU_MEMBER; i++) {
-            if(deck[i] < 0 || deck[i] >= 99) {
+            if(deck[i] < 0 || deck[i] >= Save.MAX_STOCK) {
                 continue;
             }
             Chara tmp = Save.pals[deck[i]];
@@ -1813,7 +1813,7 @@ public class Main : Manager, IChangeMenuTgl {
                             AppSound.playSe(AppSound.ME_WIN, 0);
                             string extMsg = null;
                             // The survival streak is capped so the counter cannot overflow.
-                            if(Save.survNow < 999999999) {
+                            if(Save.survNow < Data.MAX_SURV) {
                                 Save.survNow++;
                             }
                             bool isHi = false;
@@ -3214,7 +3214,7 @@ public class Main : Manager, IChangeMenuTgl {
     private void MsgInit() {
         subScreenGUIText = GameObject.Find("TxtMsg").GetComponent<Text>();
         subScreenGUIText.text = string.Empty;
-        for(int i = 0; i < 7; i++) {
+        for(int i = 0; i < MAX_ROW_COUNT; i++) {
             subScreenGUIText.text += "\n";
         }
     }
@@ -3268,9 +3268,9 @@ public class Main : Manager, IChangeMenuTgl {
             subScreenText += CURSOR_STR;
             // Only the last 7 lines are kept.
             string[] lines = subScreenText.Split('\n');
-            if(lines.Length > 7) {
+            if(lines.Length > MAX_ROW_COUNT) {
                 subScreenText = string.Empty;
-                for(int j = lines.Length - 7; j < lines.Length; j++) {
+                for(int j = lines.Length - MAX_ROW_COUNT; j < lines.Length; j++) {
                     subScreenText += lines[j];
                     if(j < lines.Length - 1) {
                         subScreenText += "\n";
