@@ -1843,8 +1843,8 @@ public class Main : Manager, IChangeMenuTgl {
                                     extMsg += "\n※这并非最高记录，因未能更新记录";
                                 }
                             } else {
-                                Save.Capital += MAX_SUU_TURN;
-                                extMsg = MAX_SUU_TURN + "CP到手";
+                                Save.Capital += Data.SURV_CP_MIN;
+                                extMsg = Data.SURV_CP_MIN + "CP到手";
                                 subj1 = "连胜报酬";
                             }
                             Save.SaveDt();
@@ -2486,7 +2486,7 @@ public class Main : Manager, IChangeMenuTgl {
         if(chr.GetExpNext() < 0) {
             return 0;
         }
-        int ret = aite.lv * MAX_SUU_TURN / chr.lv;
+        int ret = aite.lv * 100 / chr.lv;
         Data.ChrInf inf = Data.getChrInf(aite.kind);
         int mhpBonus = (inf.mhp - 15) * 3;
         if(mhpBonus > 0) {
@@ -2842,9 +2842,9 @@ public class Main : Manager, IChangeMenuTgl {
         }
         int res = chrNow.getStsAtk() + waza.atk;
         if(par != 0) {
-            // par is a percentage on a scale of MAX_SUU_TURN (100); getZoubunPar only returns 0 or
+            // par is a percentage; getZoubunPar only returns 0 or
             // -100, and -100 has already returned.
-            res += Mathf.FloorToInt(res * par / MAX_SUU_TURN);
+            res += Mathf.FloorToInt(res * par / 100);
         }
         // 物理攻撃であり、対象は防御の影響を受ける
         if(waza.butsuri) {
