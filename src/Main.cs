@@ -1405,7 +1405,7 @@ public class Main : Manager, IChangeMenuTgl {
 
     Monster GetNewMons(int kind, bool isEne, int line, int row) {
         GameObject prefabObj = Resources.Load("Prefabs/Monster") as GameObject;
-        GameObject monsObj = Instantiate(prefabObj, default(Vector3), Quaternion.identity) as GameObject;
+        GameObject monsObj = Instantiate(prefabObj, default(Vector3), Quaternion.identity);
         Monster mons = monsObj.GetComponent<Monster>();
         mons.Init(kind, isEne, GetGroundPos2D(line, row));
         return mons;
@@ -2049,8 +2049,7 @@ public class Main : Manager, IChangeMenuTgl {
                             // flat 2; others only cost half a second of presentation.
                             int suu = Data.SICK_SUU;
                             for(int i = 0; i < suu; i++) {
-                                int tmp = chrNow.SickTurn(i);
-                                if(tmp <= 0) {
+                                if(chrNow.SickTurn(i) <= 0) {
                                     continue;
                                 }
                                 Data.SICK sick = Data.Ix2Sick(i);
@@ -2152,8 +2151,7 @@ public class Main : Manager, IChangeMenuTgl {
                     return;
                 }
                 // 技の対象となるマスが無い場合の処理
-                bool ret = SetAiteMass(_masSeled);
-                if(!ret) {
+                if(!SetAiteMass(_masSeled)) {
                     _blockSelMas = true;
                     AlertViewController.Show("没有目标", "选择范围内没有敌人", new AlertViewOptions {
                         cancelButtonTitle = null,
@@ -3127,8 +3125,7 @@ public class Main : Manager, IChangeMenuTgl {
             }
             // Assumes every enabled player unit stands in columns 3..5; any other column gives a
             // slot outside 0..8.
-            int tmp = (chr.masX - 3) * 3 + chr.masY;
-            Save.decks[_deck][tmp] = chr.ixPal;
+            Save.decks[_deck][(chr.masX - 3) * 3 + chr.masY] = chr.ixPal;
         }
         //ダブっていたものを再登録
         for(int i = 0; i < deckOld.Length; i++) {
@@ -3179,7 +3176,6 @@ public class Main : Manager, IChangeMenuTgl {
     void StartRest(int group, float time) {
         int line0 = (group == 0 ? 3 : 0);
         int line1 = (group == 0 ? 6 - 1 : 2);
-        int pnt1 = (group == 0 ? 1 : -1);
         for(int line = line0; line <= line1; line++) {
             for(int i = 0; i < _mass[line].Length; i++) {
                 _mass[line][i].Rest(time);
