@@ -363,8 +363,8 @@ public class Main : Manager, IChangeMenuTgl {
                 continue;
             }
             for(int row = 0; row < 3; row++) {
-                Chara chrs = getChrOfPos(i, row);
-                if(chrs != null && chrs.isEnabled()) {
+                Chara chr1 = getChrOfPos(i, row);
+                if(chr1 != null && chr1.isEnabled()) {
                     continue;
                 }
                 Mas mas = _mass[i][row];
@@ -372,8 +372,8 @@ public class Main : Manager, IChangeMenuTgl {
             }
         }
         for(int row = 0; row < 3; row++) {
-            Chara chrs = getChrOfPos(chr.masX, row);
-            if(chrs != null && chrs.isEnabled()) {
+            Chara chr1 = getChrOfPos(chr.masX, row);
+            if(chr1 != null && chr1.isEnabled()) {
                 continue;
             }
             Mas mas = _mass[chr.masX][row];
@@ -615,9 +615,9 @@ public class Main : Manager, IChangeMenuTgl {
         if(_monsDrag != null) {
             Vector3 screenPos = Input.mousePosition;
             Vector3 worldPos = Camera3D.ScreenToWorldPoint(screenPos);
-            Vector3 pos3d = WorldTo2DPos(worldPos);
-            _monsDrag.X = pos3d.x;
-            _monsDrag.Y = pos3d.y;
+            Vector3 pos2d = WorldTo2DPos(worldPos);
+            _monsDrag.X = pos2d.x;
+            _monsDrag.Y = pos2d.y;
         }
     }
 
@@ -1222,7 +1222,7 @@ public class Main : Manager, IChangeMenuTgl {
             Util.shuffle(plts[0], suus[0]);
             Util.shuffle(plts[1], suus[1]);
             Util.shuffle(plts[2], suus[2]);
-            int[] posRow = new int[3];
+            int[] posPlt = new int[3];
             int maxTeki = 9;
             // Three of each tier shuffled gives nine enemies balanced across tiers in random
             // order.
@@ -1230,14 +1230,14 @@ public class Main : Manager, IChangeMenuTgl {
             Util.shuffle(triByoudous, 0);
             for(int i = 0; i < maxTeki; i++) {
                 int tri = triByoudous[i];
-                int ixsPlt = posRow[tri]++;
+                int ixsPlt = posPlt[tri]++;
                 // When a tier runs out of kinds it wraps to its first entry, so kinds repeat; an
                 // empty tier leaves that slot without an enemy.
                 if(ixsPlt >= suus[tri]) {
                     if(suus[tri] <= 0) {
                         continue;
                     }
-                    posRow[tri] = 0;
+                    posPlt[tri] = 0;
                     ixsPlt = 0;
                 }
                 chrs[1][i] = new Chara();
@@ -2235,8 +2235,8 @@ public class Main : Manager, IChangeMenuTgl {
                             DmgHp(chr, dmg, delayAi);
                             // The defender regains CP in proportion to the share of max HP lost.
                             // Example: 6 damage on 30 max HP, max CP 20 → floor(20 * 0.2) = 4 CP.
-                            float i3 = (float)dmg / chr.getStsMhp();
-                            chr.addCp(Mathf.FloorToInt(chr.getStsMcp() * i3));
+                            float rateDmg = (float)dmg / chr.getStsMhp();
+                            chr.addCp(Mathf.FloorToInt(chr.getStsMcp() * rateDmg));
                             //ステータス異常
                             if(chr.isEnabled() && wazaInf.zoku != 0) {
                                 Data.SICK kindSick = Data.Zoku2Sick(wazaInf.zoku);
@@ -2901,12 +2901,12 @@ public class Main : Manager, IChangeMenuTgl {
         int waza = -1;
         for(int i = 0; i < 4; i++) {
             // 技があるなら
-            int inum = chrNow.GetWaza(i);
-            if(inum < 0) {
+            int ixWaza = chrNow.GetWaza(i);
+            if(ixWaza < 0) {
                 continue;
             }
             // MPが足りるなら
-            Data.WazaInf wazaInf = Data.getWazaInf(inum);
+            Data.WazaInf wazaInf = Data.getWazaInf(ixWaza);
             if(wazaInf.mp > chrNow.cp) {
                 continue;
             }
@@ -2916,16 +2916,16 @@ public class Main : Manager, IChangeMenuTgl {
                 Mas[] masAry = (Mas[])listAiteMass[j];
                 int tmpDmg = 0;
                 int hitNum = 0; //キルしたら倍変える用
-                Vector2[] numbers = new Vector2[masAry.Length];
-                for(int l = 0; l < numbers.Length; l++) {
-                    numbers[l] = new Vector2(-1, -1);
+                Vector2[] tmpAiteMass = new Vector2[masAry.Length];
+                for(int l = 0; l < tmpAiteMass.Length; l++) {
+                    tmpAiteMass[l] = new Vector2(-1, -1);
                 }
                 for(int k = 0; k < masAry.Length; k++) {
                     Mas mas = masAry[k];
                     if(mas == null) {
                         break;
                     }
-                    numbers[k] = new Vector2(mas.PosX, mas.PosY);
+                    tmpAiteMass[k] = new Vector2(mas.PosX, mas.PosY);
                     Chara chr = getChrOfPos(mas.PosX, mas.PosY);
                     if(chr != null) {
                         int dmg = getDamage(chrNow, wazaInf, chr);
@@ -2948,10 +2948,10 @@ public class Main : Manager, IChangeMenuTgl {
                     }
                     if(tmp > res) {
                         res = tmp;
-                        waza = inum;
+                        waza = ixWaza;
                         // The chosen group's coordinates are kept in aiteMass for the act and
                         // act_result phases.
-                        aiteMass = numbers;  //アニメ用に取っておく
+                        aiteMass = tmpAiteMass;  //アニメ用に取っておく
                     }
                 }
             }
@@ -3029,11 +3029,11 @@ public class Main : Manager, IChangeMenuTgl {
         int tmpY = 0;
         bool isMp = false;  //mpが足りるか足りないかの判定
         for(int i = 0; i < 4; i++) {
-            int inum = chrNow.GetWaza(i);
-            if(inum < 0) {
+            int ixWaza = chrNow.GetWaza(i);
+            if(ixWaza < 0) {
                 continue;
             }
-            Data.WazaInf wazaInf = Data.getWazaInf(inum);
+            Data.WazaInf wazaInf = Data.getWazaInf(ixWaza);
             bool tmpIsMp = wazaInf.mp <= chrNow.cp;
             if(tmpIsMp && chrNow.IsEne()) {
                 tmpIsMp = UnityEngine.Random.Range(0, 2) == 1;
@@ -3080,7 +3080,7 @@ public class Main : Manager, IChangeMenuTgl {
                                     continue;
                                 }
                                 dmgAtk = dmgTmp;
-                                waza = inum;
+                                waza = ixWaza;
                                 tmpX = autoX;
                                 tmpY = autoY;
                                 isMp = tmpIsMp;
