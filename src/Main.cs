@@ -363,8 +363,8 @@ public class Main : Manager, IChangeMenuTgl {
                 continue;
             }
             for(int row = 0; row < 3; row++) {
-                Chara chrs = getChrOfPos(i, row);
-                if(chrs != null && chrs.isEnabled()) {
+                Chara chr1 = getChrOfPos(i, row);
+                if(chr1 != null && chr1.isEnabled()) {
                     continue;
                 }
                 Mas mas = _mass[i][row];
@@ -372,8 +372,8 @@ public class Main : Manager, IChangeMenuTgl {
             }
         }
         for(int row = 0; row < 3; row++) {
-            Chara chrs = getChrOfPos(chr.masX, row);
-            if(chrs != null && chrs.isEnabled()) {
+            Chara chr1 = getChrOfPos(chr.masX, row);
+            if(chr1 != null && chr1.isEnabled()) {
                 continue;
             }
             Mas mas = _mass[chr.masX][row];
@@ -615,9 +615,9 @@ public class Main : Manager, IChangeMenuTgl {
         if(_monsDrag != null) {
             Vector3 screenPos = Input.mousePosition;
             Vector3 worldPos = Camera3D.ScreenToWorldPoint(screenPos);
-            Vector3 pos3d = WorldTo2DPos(worldPos);
-            _monsDrag.X = pos3d.x;
-            _monsDrag.Y = pos3d.y;
+            Vector3 pos2d = WorldTo2DPos(worldPos);
+            _monsDrag.X = pos2d.x;
+            _monsDrag.Y = pos2d.y;
         }
     }
 
@@ -795,7 +795,7 @@ public class Main : Manager, IChangeMenuTgl {
                             // least one unit was actually healed.
                             if(RecovAllDeck()) {
                                 Save.survItm--;
-                                Save.DecItm(25); //虎の子
+                                Save.DecItm(Data.NO_ITM_ELIX); //虎の子
                                 Save.SaveDt();
                                 OnChgMenuTgl(_deck);
                                 AppSound.playSe(AppSound.SE_KENKYUU, 0);
@@ -1222,7 +1222,7 @@ public class Main : Manager, IChangeMenuTgl {
             Util.shuffle(plts[0], suus[0]);
             Util.shuffle(plts[1], suus[1]);
             Util.shuffle(plts[2], suus[2]);
-            int[] posRow = new int[3];
+            int[] posPlt = new int[3];
             int maxTeki = 9;
             // Three of each tier shuffled gives nine enemies balanced across tiers in random
             // order.
@@ -1230,14 +1230,14 @@ public class Main : Manager, IChangeMenuTgl {
             Util.shuffle(triByoudous, 0);
             for(int i = 0; i < maxTeki; i++) {
                 int tri = triByoudous[i];
-                int ixsPlt = posRow[tri]++;
+                int ixsPlt = posPlt[tri]++;
                 // When a tier runs out of kinds it wraps to its first entry, so kinds repeat; an
                 // empty tier leaves that slot without an enemy.
                 if(ixsPlt >= suus[tri]) {
                     if(suus[tri] <= 0) {
                         continue;
                     }
-                    posRow[tri] = 0;
+                    posPlt[tri] = 0;
                     ixsPlt = 0;
                 }
                 chrs[1][i] = new Chara();
@@ -1337,7 +1337,7 @@ public class Main : Manager, IChangeMenuTgl {
         for(int i = 0; i < deck.Length && i < MAX_SUU_MEMBER; i++) {
             // Negative values and values of 99 or more (including the 255 empty marker) are
             // treated as empty.
-            if(deck[i] < 0 || deck[i] >= 99) {
+            if(deck[i] < 0 || deck[i] >= Save.MAX_STOCK) {
                 continue;
             }
             Chara tmp = Save.pals[deck[i]];
@@ -1383,7 +1383,7 @@ public class Main : Manager, IChangeMenuTgl {
         bool ret = false;
         int[] deck = Save.decks[noDeck];
         for(int i = 0; i < deck.Length && i < MAX_SUU_MEMBER; i++) {
-            if(deck[i] < 0 || deck[i] >= 99) {
+            if(deck[i] < 0 || deck[i] >= Save.MAX_STOCK) {
                 continue;
             }
             Chara tmp = Save.pals[deck[i]];
@@ -1405,7 +1405,7 @@ public class Main : Manager, IChangeMenuTgl {
 
     Monster GetNewMons(int kind, bool isEne, int line, int row) {
         GameObject prefabObj = Resources.Load("Prefabs/Monster") as GameObject;
-        GameObject monsObj = Instantiate(prefabObj, default(Vector3), Quaternion.identity) as GameObject;
+        GameObject monsObj = Instantiate(prefabObj, default(Vector3), Quaternion.identity);
         Monster mons = monsObj.GetComponent<Monster>();
         mons.Init(kind, isEne, GetGroundPos2D(line, row));
         return mons;
@@ -1813,7 +1813,7 @@ public class Main : Manager, IChangeMenuTgl {
                             AppSound.playSe(AppSound.ME_WIN, 0);
                             string extMsg = null;
                             // The survival streak is capped so the counter cannot overflow.
-                            if(Save.survNow < 999999999) {
+                            if(Save.survNow < Data.MAX_SURV) {
                                 Save.survNow++;
                             }
                             bool isHi = false;
@@ -1843,8 +1843,8 @@ public class Main : Manager, IChangeMenuTgl {
                                     extMsg += "\n※这并非最高记录，因未能更新记录";
                                 }
                             } else {
-                                Save.Capital += MAX_SUU_TURN;
-                                extMsg = MAX_SUU_TURN + "CP到手";
+                                Save.Capital += Data.SURV_CP_MIN;
+                                extMsg = Data.SURV_CP_MIN + "CP到手";
                                 subj1 = "连胜报酬";
                             }
                             Save.SaveDt();
@@ -2049,8 +2049,7 @@ public class Main : Manager, IChangeMenuTgl {
                             // flat 2; others only cost half a second of presentation.
                             int suu = Data.SICK_SUU;
                             for(int i = 0; i < suu; i++) {
-                                int tmp = chrNow.SickTurn(i);
-                                if(tmp <= 0) {
+                                if(chrNow.SickTurn(i) <= 0) {
                                     continue;
                                 }
                                 Data.SICK sick = Data.Ix2Sick(i);
@@ -2152,8 +2151,7 @@ public class Main : Manager, IChangeMenuTgl {
                     return;
                 }
                 // 技の対象となるマスが無い場合の処理
-                bool ret = SetAiteMass(_masSeled);
-                if(!ret) {
+                if(!SetAiteMass(_masSeled)) {
                     _blockSelMas = true;
                     AlertViewController.Show("没有目标", "选择范围内没有敌人", new AlertViewOptions {
                         cancelButtonTitle = null,
@@ -2237,8 +2235,8 @@ public class Main : Manager, IChangeMenuTgl {
                             DmgHp(chr, dmg, delayAi);
                             // The defender regains CP in proportion to the share of max HP lost.
                             // Example: 6 damage on 30 max HP, max CP 20 → floor(20 * 0.2) = 4 CP.
-                            float i3 = (float)dmg / chr.getStsMhp();
-                            chr.addCp(Mathf.FloorToInt(chr.getStsMcp() * i3));
+                            float rateDmg = (float)dmg / chr.getStsMhp();
+                            chr.addCp(Mathf.FloorToInt(chr.getStsMcp() * rateDmg));
                             //ステータス異常
                             if(chr.isEnabled() && wazaInf.zoku != 0) {
                                 Data.SICK kindSick = Data.Zoku2Sick(wazaInf.zoku);
@@ -2486,7 +2484,7 @@ public class Main : Manager, IChangeMenuTgl {
         if(chr.GetExpNext() < 0) {
             return 0;
         }
-        int ret = aite.lv * MAX_SUU_TURN / chr.lv;
+        int ret = aite.lv * 100 / chr.lv;
         Data.ChrInf inf = Data.getChrInf(aite.kind);
         int mhpBonus = (inf.mhp - 15) * 3;
         if(mhpBonus > 0) {
@@ -2842,9 +2840,9 @@ public class Main : Manager, IChangeMenuTgl {
         }
         int res = chrNow.getStsAtk() + waza.atk;
         if(par != 0) {
-            // par is a percentage on a scale of MAX_SUU_TURN (100); getZoubunPar only returns 0 or
+            // par is a percentage; getZoubunPar only returns 0 or
             // -100, and -100 has already returned.
-            res += Mathf.FloorToInt(res * par / MAX_SUU_TURN);
+            res += Mathf.FloorToInt(res * par / 100);
         }
         // 物理攻撃であり、対象は防御の影響を受ける
         if(waza.butsuri) {
@@ -2903,12 +2901,12 @@ public class Main : Manager, IChangeMenuTgl {
         int waza = -1;
         for(int i = 0; i < 4; i++) {
             // 技があるなら
-            int inum = chrNow.GetWaza(i);
-            if(inum < 0) {
+            int ixWaza = chrNow.GetWaza(i);
+            if(ixWaza < 0) {
                 continue;
             }
             // MPが足りるなら
-            Data.WazaInf wazaInf = Data.getWazaInf(inum);
+            Data.WazaInf wazaInf = Data.getWazaInf(ixWaza);
             if(wazaInf.mp > chrNow.cp) {
                 continue;
             }
@@ -2918,16 +2916,16 @@ public class Main : Manager, IChangeMenuTgl {
                 Mas[] masAry = (Mas[])listAiteMass[j];
                 int tmpDmg = 0;
                 int hitNum = 0; //キルしたら倍変える用
-                Vector2[] numbers = new Vector2[masAry.Length];
-                for(int l = 0; l < numbers.Length; l++) {
-                    numbers[l] = new Vector2(-1, -1);
+                Vector2[] tmpAiteMass = new Vector2[masAry.Length];
+                for(int l = 0; l < tmpAiteMass.Length; l++) {
+                    tmpAiteMass[l] = new Vector2(-1, -1);
                 }
                 for(int k = 0; k < masAry.Length; k++) {
                     Mas mas = masAry[k];
                     if(mas == null) {
                         break;
                     }
-                    numbers[k] = new Vector2(mas.PosX, mas.PosY);
+                    tmpAiteMass[k] = new Vector2(mas.PosX, mas.PosY);
                     Chara chr = getChrOfPos(mas.PosX, mas.PosY);
                     if(chr != null) {
                         int dmg = getDamage(chrNow, wazaInf, chr);
@@ -2950,10 +2948,10 @@ public class Main : Manager, IChangeMenuTgl {
                     }
                     if(tmp > res) {
                         res = tmp;
-                        waza = inum;
+                        waza = ixWaza;
                         // The chosen group's coordinates are kept in aiteMass for the act and
                         // act_result phases.
-                        aiteMass = numbers;  //アニメ用に取っておく
+                        aiteMass = tmpAiteMass;  //アニメ用に取っておく
                     }
                 }
             }
@@ -3031,11 +3029,11 @@ public class Main : Manager, IChangeMenuTgl {
         int tmpY = 0;
         bool isMp = false;  //mpが足りるか足りないかの判定
         for(int i = 0; i < 4; i++) {
-            int inum = chrNow.GetWaza(i);
-            if(inum < 0) {
+            int ixWaza = chrNow.GetWaza(i);
+            if(ixWaza < 0) {
                 continue;
             }
-            Data.WazaInf wazaInf = Data.getWazaInf(inum);
+            Data.WazaInf wazaInf = Data.getWazaInf(ixWaza);
             bool tmpIsMp = wazaInf.mp <= chrNow.cp;
             if(tmpIsMp && chrNow.IsEne()) {
                 tmpIsMp = UnityEngine.Random.Range(0, 2) == 1;
@@ -3082,7 +3080,7 @@ public class Main : Manager, IChangeMenuTgl {
                                     continue;
                                 }
                                 dmgAtk = dmgTmp;
-                                waza = inum;
+                                waza = ixWaza;
                                 tmpX = autoX;
                                 tmpY = autoY;
                                 isMp = tmpIsMp;
@@ -3127,8 +3125,7 @@ public class Main : Manager, IChangeMenuTgl {
             }
             // Assumes every enabled player unit stands in columns 3..5; any other column gives a
             // slot outside 0..8.
-            int tmp = (chr.masX - 3) * 3 + chr.masY;
-            Save.decks[_deck][tmp] = chr.ixPal;
+            Save.decks[_deck][(chr.masX - 3) * 3 + chr.masY] = chr.ixPal;
         }
         //ダブっていたものを再登録
         for(int i = 0; i < deckOld.Length; i++) {
@@ -3179,7 +3176,6 @@ public class Main : Manager, IChangeMenuTgl {
     void StartRest(int group, float time) {
         int line0 = (group == 0 ? 3 : 0);
         int line1 = (group == 0 ? 6 - 1 : 2);
-        int pnt1 = (group == 0 ? 1 : -1);
         for(int line = line0; line <= line1; line++) {
             for(int i = 0; i < _mass[line].Length; i++) {
                 _mass[line][i].Rest(time);
@@ -3214,7 +3210,7 @@ public class Main : Manager, IChangeMenuTgl {
     private void MsgInit() {
         subScreenGUIText = GameObject.Find("TxtMsg").GetComponent<Text>();
         subScreenGUIText.text = string.Empty;
-        for(int i = 0; i < 7; i++) {
+        for(int i = 0; i < MAX_ROW_COUNT; i++) {
             subScreenGUIText.text += "\n";
         }
     }
@@ -3268,9 +3264,9 @@ public class Main : Manager, IChangeMenuTgl {
             subScreenText += CURSOR_STR;
             // Only the last 7 lines are kept.
             string[] lines = subScreenText.Split('\n');
-            if(lines.Length > 7) {
+            if(lines.Length > MAX_ROW_COUNT) {
                 subScreenText = string.Empty;
-                for(int j = lines.Length - 7; j < lines.Length; j++) {
+                for(int j = lines.Length - MAX_ROW_COUNT; j < lines.Length; j++) {
                     subScreenText += lines[j];
                     if(j < lines.Length - 1) {
                         subScreenText += "\n";
