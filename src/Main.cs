@@ -1843,8 +1843,8 @@ public class Main : Manager, IChangeMenuTgl {
                                     extMsg += "\n※这并非最高记录，因未能更新记录";
                                 }
                             } else {
-                                Save.Capital += Data.SURV_CP_MIN;
-                                extMsg = Data.SURV_CP_MIN + "CP到手";
+                                Save.Capital += 100;
+                                extMsg = "100CP到手";
                                 subj1 = "连胜报酬";
                             }
                             Save.SaveDt();
