@@ -169,12 +169,10 @@ public class CampOption : MonoBehaviour {
 	
 	void ViewError( string title , string msg )
 	{
-		string titleTmp = title;
-		string msgTmp = msg;
 		AlertViewOptions options = new AlertViewOptions();
 		// A null cancel title gives an alert with only an OK button.
 		options.cancelButtonTitle = null;
 		options.okButtonTitle = "OK";
-		AlertViewController.Show( titleTmp , msgTmp , options );
+		AlertViewController.Show( title , msg , options );
 	}
 }
