@@ -239,42 +239,42 @@ public class CampBtl : MonoBehaviour, IChangeCell, IChangeMenuTgl {
 			_btn.StartBtn("战斗开始");
 
 		} else {
-			Save.Area kloa = Save.areas[Main._area][_ixNow];
-			_infStgs[0].View("胜利次数", string.Empty + kloa.suuWin);
+			Save.Area area = Save.areas[Main._area][_ixNow];
+			_infStgs[0].View("胜利次数", string.Empty + area.suuWin);
 			_infStgs[1].View("下一回获得CP", string.Empty + Save.GetDbgPrize(Main._area, _ixNow));
 
 			// The level picker appears only after 4 or more wins on the stage.
-			if (kloa.suuWin >= 4) {
+			if (area.suuWin >= 4) {
 				ViewMenuLv();
 			}
 
 			Data.StgInf inf = Data.GetStgInf(Main._area, _ixNow);
-			string ankin = null;
-			bool neOn = kloa.suuWin > 0;
-			bool okMiron = true;
+			string strPrize = null;
+			bool isWin = area.suuWin > 0;
+			bool okSumi = true;
 			// Only the first matching reward is shown, checked in this order. The reward text
 			// stays masked until the stage has a win. Item rewards never show the "完成" mark.
 			if (inf.Area >= 0) {
-				ankin = Data.AREA_NM[inf.Area] + "开放区域";
+				strPrize = Data.AREA_NM[inf.Area] + "开放区域";
 
 			} else if (inf.Deck) {
-				ankin = "增加队伍";
+				strPrize = "增加队伍";
 
 			} else if (inf.Cp > 0) {
-				ankin = "财宝" + inf.Cp + " CP";
+				strPrize = "财宝" + inf.Cp + " CP";
 
 			} else if (inf.Itm != 0) {
-				ankin = Data.getItmInf(Save.IxItm(inf.Itm)).nm;
-				okMiron = false;
+				strPrize = Data.getItmInf(Save.IxItm(inf.Itm)).nm;
+				okSumi = false;
 
 			} else if (inf.Mons >= 0) {
-				ankin = Data.getChrInf(inf.Mons).nm + "可以召唤";
+				strPrize = Data.getChrInf(inf.Mons).nm + "可以召唤";
 
 			} else if (inf.SuuStock > 0) {
-				ankin = "队员空位" + inf.SuuStock + "个";
+				strPrize = "队员空位" + inf.SuuStock + "个";
 			}
-			if (ankin != null) {
-				_infStgs[2].View(neOn ? ankin : "？？？？？", neOn && okMiron ? "完成" : string.Empty);
+			if (strPrize != null) {
+				_infStgs[2].View(isWin ? strPrize : "？？？？？", isWin && okSumi ? "完成" : string.Empty);
 				_infStgs[2].gameObject.SetActive(true);
 			}
 
