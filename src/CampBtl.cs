@@ -142,18 +142,18 @@ public class CampBtl : MonoBehaviour, IChangeCell, IChangeMenuTgl {
 		int suuStg = Data.GetSuuStg(Main._area);
 		// Each stage has four levels, so the area percentage counts stage-level clears. For
 		// example, 10 stages gives 40.
-		int hon1 = suuStg * 4;
-		int clr1 = Save.SuuStgClr(Main._area);
-		_infArea.View(Data.AREA_NM[Main._area] + "区域", Util.GetPer(clr1, hon1));
+		int suuStgLv = suuStg * 4;
+		int suuClr = Save.SuuStgClr(Main._area);
+		_infArea.View(Data.AREA_NM[Main._area] + "区域", Util.GetPer(suuClr, suuStgLv));
 
 		bool arClr = false;
-		int em = Data.AREA2KEI[Main._area];
+		int kei = Data.AREA2KEI[Main._area];
 		// AREA2KEI -1 means the area counts as cleared only when every area has all of its stages
 		// cleared. A value of 0 or more, or -2, needs only this area's own stages.
-		if (em >= 0 || em == -2) {
-			arClr = (clr1 >= suuStg);
+		if (kei >= 0 || kei == -2) {
+			arClr = (suuClr >= suuStg);
 
-		} else if (em == -1) {
+		} else if (kei == -1) {
 			arClr = true;
 			for (int i=0; i<Data.AREA_NM.Length; i++) {
 				if (Save.SuuStgClr(i) < Data.GetSuuStg(i)) {
