@@ -126,8 +126,8 @@ public class CampBtl : MonoBehaviour, IChangeCell, IChangeMenuTgl {
 		// holding 8 gives 5, holding 2 gives 2.
 		if (Main._noStg == -2) {
 			Save.survArea = Main._area;
-			if (Save.SuuItm0(25) > 0) {
-				Save.survItm = Mathf.Min(Save.SuuItm0(25), 5);
+			if (Save.SuuItm0(Data.NO_ITM_ELIX) > 0) {
+				Save.survItm = Mathf.Min(Save.SuuItm0(Data.NO_ITM_ELIX), 5);
 			}
 			Save.SaveDt();
 		}
@@ -142,7 +142,7 @@ public class CampBtl : MonoBehaviour, IChangeCell, IChangeMenuTgl {
 		int suuStg = Data.GetSuuStg(Main._area);
 		// Each stage has four levels, so the area percentage counts stage-level clears. For
 		// example, 10 stages gives 40.
-		int suuStgLv = suuStg * 4;
+		int suuStgLv = suuStg * Save.SUU_LV_STG;
 		int suuClr = Save.SuuStgClr(Main._area);
 		_infArea.View(Data.AREA_NM[Main._area] + "区域", Util.GetPer(suuClr, suuStgLv));
 
@@ -177,7 +177,7 @@ public class CampBtl : MonoBehaviour, IChangeCell, IChangeMenuTgl {
 
 		Camp.Instance.ChgBg(Data.AREA_BG[Main._area]);
 
-		for (int i=0; i<4; i++) {
+		for (int i=0; i<Save.SUU_LV_STG; i++) {
 			_infLvs[i].View("LV "+Chara.StrLv(i+1), Save.SuuStgClr(Main._area, i+1), suuStg, string.Empty);
 		}
 	}
@@ -234,7 +234,7 @@ public class CampBtl : MonoBehaviour, IChangeCell, IChangeMenuTgl {
 
 		} else if (_ixNow == -2) {
 			_infStgs[0].View("最高纪录", Save.StrRen(Save.survs[Main._area]));
-			_infStgs[1].View("报酬", 100 + "～" + 500 + "CP");
+			_infStgs[1].View("报酬", Data.SURV_CP_MIN + "～" + Data.SURV_CP_MAX + "CP");
 			_infStgsBase.SetActive(true);
 			_btn.StartBtn("战斗开始");
 
