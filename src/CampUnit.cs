@@ -274,7 +274,7 @@ public class CampUnit : StsManager, IChangeCell, IChangeMenuTgl {
                 // No OK delegate here, so the chain stops after this dialog. The flag is set
                 // before return, so the 5 items of kind 25 are granted once only.
                 AlertViewController.Show("特别报酬", "获得5个灵药\n※在生存战中每胜利一回可使用一个", null);
-                Save.AddItm(25, 5);
+                Save.AddItm(Data.NO_ITM_ELIX, 5);
                 Save.flgs[18] = true;
                 Save.SaveDt();
                 return true;
@@ -827,7 +827,7 @@ public class CampUnit : StsManager, IChangeCell, IChangeMenuTgl {
         // Slots bought with ads are capped by SuuStockCanAdd and by 5, whichever is lower; over
         // the cap the button does nothing.
         if (Save.SuuStockAdded >= Save.SuuStockCanAdd
-            || Save.SuuStockAdded >= 5) {
+            || Save.SuuStockAdded >= Save.MAX_STOCK_ADD) {
             return;
         }
 
@@ -915,12 +915,12 @@ public class CampUnit : StsManager, IChangeCell, IChangeMenuTgl {
                     }
                     // The last pal can't be released when capital after the refund would still be
                     // under 1000, so the player can always summon again.
-                    if (Save.Capital + gaku < 1000
+                    if (Save.Capital + gaku < Save.MIN_CAPITAL
                         && Save.GetSuuChr() <= 1) {
                         
                         AlertViewController.Show(
                             "无法舍弃！",
-                            "CP" + 1000 + "不满的场合，为了防止全灭最后一个怪兽不可舍弃",
+                            "CP" + Save.MIN_CAPITAL + "不满的场合，为了防止全灭最后一个怪兽不可舍弃",
                             null
                         );
                         return;
