@@ -895,8 +895,8 @@ public class CampUnit : StsManager, IChangeCell, IChangeMenuTgl {
                         + "%既" + gaku + " ";
 
         string title = "舍弃";
-        string text0 = chi.nm + "舍弃 。您确定吗？";
-        AlertViewController.Show(title, text0 + ret,
+        string text = chi.nm + "舍弃 。您确定吗？";
+        AlertViewController.Show(title, text + ret,
             new AlertViewOptions {
                 cancelButtonTitle = "不",
                 cancelButtonDelegate =
