@@ -26,11 +26,11 @@ public class CampSg : MonoBehaviour, IChangeCell {
 		//タイトル
 		_tglMenu.AddTglBase( "全部", true, true );
 		int suu = Data.SG_SUU_CATS.Length;
-		int okVals = 0;
+		int suuTotal = 0;
 		for( int i=0;i<suu;i++ ){
-			int suu2 = Data.SG_SUU_CATS[i];
-			_tglMenu.AddTglBase( (okVals+1)+"～"+(okVals+suu2) , false, true );
-			okVals += suu2;
+			int suuCat = Data.SG_SUU_CATS[i];
+			_tglMenu.AddTglBase( (suuTotal+1)+"～"+(suuTotal+suuCat) , false, true );
+			suuTotal += suuCat;
 		}
 				
 		_tglMenu.SetChangeTglDelegate( delegate{
