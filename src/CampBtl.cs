@@ -126,8 +126,8 @@ public class CampBtl : MonoBehaviour, IChangeCell, IChangeMenuTgl {
 		// holding 8 gives 5, holding 2 gives 2.
 		if (Main._noStg == -2) {
 			Save.survArea = Main._area;
-			if (Save.SuuItm0(25) > 0) {
-				Save.survItm = Mathf.Min(Save.SuuItm0(25), 5);
+			if (Save.SuuItm0(Data.NO_ITM_ELIX) > 0) {
+				Save.survItm = Mathf.Min(Save.SuuItm0(Data.NO_ITM_ELIX), 5);
 			}
 			Save.SaveDt();
 		}
@@ -142,18 +142,18 @@ public class CampBtl : MonoBehaviour, IChangeCell, IChangeMenuTgl {
 		int suuStg = Data.GetSuuStg(Main._area);
 		// Each stage has four levels, so the area percentage counts stage-level clears. For
 		// example, 10 stages gives 40.
-		int hon1 = suuStg * 4;
-		int clr1 = Save.SuuStgClr(Main._area);
-		_infArea.View(Data.AREA_NM[Main._area] + "区域", Util.GetPer(clr1, hon1));
+		int suuStgLv = suuStg * Save.SUU_LV_STG;
+		int suuClr = Save.SuuStgClr(Main._area);
+		_infArea.View(Data.AREA_NM[Main._area] + "区域", Util.GetPer(suuClr, suuStgLv));
 
 		bool arClr = false;
-		int em = Data.AREA2KEI[Main._area];
+		int kei = Data.AREA2KEI[Main._area];
 		// AREA2KEI -1 means the area counts as cleared only when every area has all of its stages
 		// cleared. A value of 0 or more, or -2, needs only this area's own stages.
-		if (em >= 0 || em == -2) {
-			arClr = (clr1 >= suuStg);
+		if (kei >= 0 || kei == -2) {
+			arClr = (suuClr >= suuStg);
 
-		} else if (em == -1) {
+		} else if (kei == -1) {
 			arClr = true;
 			for (int i=0; i<Data.AREA_NM.Length; i++) {
 				if (Save.SuuStgClr(i) < Data.GetSuuStg(i)) {
@@ -177,7 +177,7 @@ public class CampBtl : MonoBehaviour, IChangeCell, IChangeMenuTgl {
 
 		Camp.Instance.ChgBg(Data.AREA_BG[Main._area]);
 
-		for (int i=0; i<4; i++) {
+		for (int i=0; i<Save.SUU_LV_STG; i++) {
 			_infLvs[i].View("LV "+Chara.StrLv(i+1), Save.SuuStgClr(Main._area, i+1), suuStg, string.Empty);
 		}
 	}
@@ -234,47 +234,47 @@ public class CampBtl : MonoBehaviour, IChangeCell, IChangeMenuTgl {
 
 		} else if (_ixNow == -2) {
 			_infStgs[0].View("最高纪录", Save.StrRen(Save.survs[Main._area]));
-			_infStgs[1].View("报酬", 100 + "～" + 500 + "CP");
+			_infStgs[1].View("报酬", Data.SURV_CP_MIN + "～" + Data.SURV_CP_MAX + "CP");
 			_infStgsBase.SetActive(true);
 			_btn.StartBtn("战斗开始");
 
 		} else {
-			Save.Area kloa = Save.areas[Main._area][_ixNow];
-			_infStgs[0].View("胜利次数", string.Empty + kloa.suuWin);
+			Save.Area area = Save.areas[Main._area][_ixNow];
+			_infStgs[0].View("胜利次数", string.Empty + area.suuWin);
 			_infStgs[1].View("下一回获得CP", string.Empty + Save.GetDbgPrize(Main._area, _ixNow));
 
 			// The level picker appears only after 4 or more wins on the stage.
-			if (kloa.suuWin >= 4) {
+			if (area.suuWin >= 4) {
 				ViewMenuLv();
 			}
 
 			Data.StgInf inf = Data.GetStgInf(Main._area, _ixNow);
-			string ankin = null;
-			bool neOn = kloa.suuWin > 0;
-			bool okMiron = true;
+			string strPrize = null;
+			bool isWin = area.suuWin > 0;
+			bool okSumi = true;
 			// Only the first matching reward is shown, checked in this order. The reward text
 			// stays masked until the stage has a win. Item rewards never show the "完成" mark.
 			if (inf.Area >= 0) {
-				ankin = Data.AREA_NM[inf.Area] + "开放区域";
+				strPrize = Data.AREA_NM[inf.Area] + "开放区域";
 
 			} else if (inf.Deck) {
-				ankin = "增加队伍";
+				strPrize = "增加队伍";
 
 			} else if (inf.Cp > 0) {
-				ankin = "财宝" + inf.Cp + " CP";
+				strPrize = "财宝" + inf.Cp + " CP";
 
 			} else if (inf.Itm != 0) {
-				ankin = Data.getItmInf(Save.IxItm(inf.Itm)).nm;
-				okMiron = false;
+				strPrize = Data.getItmInf(Save.IxItm(inf.Itm)).nm;
+				okSumi = false;
 
 			} else if (inf.Mons >= 0) {
-				ankin = Data.getChrInf(inf.Mons).nm + "可以召唤";
+				strPrize = Data.getChrInf(inf.Mons).nm + "可以召唤";
 
 			} else if (inf.SuuStock > 0) {
-				ankin = "队员空位" + inf.SuuStock + "个";
+				strPrize = "队员空位" + inf.SuuStock + "个";
 			}
-			if (ankin != null) {
-				_infStgs[2].View(neOn ? ankin : "？？？？？", neOn && okMiron ? "完成" : string.Empty);
+			if (strPrize != null) {
+				_infStgs[2].View(isWin ? strPrize : "？？？？？", isWin && okSumi ? "完成" : string.Empty);
 				_infStgs[2].gameObject.SetActive(true);
 			}
 
