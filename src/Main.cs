@@ -1836,15 +1836,15 @@ public class Main : Manager, IChangeMenuTgl {
                             // other wins pay 100 CP.
                             if(Save.survNow > Save.survSumis[_area]) {
                                 Save.survSumis[_area] = Save.survNow;
-                                Save.Capital += 500;
-                                extMsg = "500CP到手！";
+                                Save.Capital += Data.SURV_CP_MAX;
+                                extMsg = Data.SURV_CP_MAX + "CP到手！";
                                 subj1 = "更新记录报酬";
                                 if(!isHi) {
                                     extMsg += "\n※这并非最高记录，因未能更新记录";
                                 }
                             } else {
-                                Save.Capital += 100;
-                                extMsg = "100CP到手";
+                                Save.Capital += Data.SURV_CP_MIN;
+                                extMsg = Data.SURV_CP_MIN + "CP到手";
                                 subj1 = "连胜报酬";
                             }
                             Save.SaveDt();
