@@ -827,7 +827,7 @@ public class CampUnit : StsManager, IChangeCell, IChangeMenuTgl {
         // Slots bought with ads are capped by SuuStockCanAdd and by 5, whichever is lower; over
         // the cap the button does nothing.
         if (Save.SuuStockAdded >= Save.SuuStockCanAdd
-            || Save.SuuStockAdded >= Save.MAX_STOCK_ADD) {
+            || Save.SuuStockAdded >= 5) {
             return;
         }
 
