@@ -437,13 +437,13 @@ public class Save:MonoBehaviour {
 				}
 			}
 			bw.Write((byte)survArea);
-			bw.Write((int)survNow);
+			bw.Write(survNow);
 			bw.Write ((byte) survItm);
 			for (int di = 0; di<survs.Length; di++) {
-				bw.Write ((int) survs[di]);	
+				bw.Write (survs[di]);	
 			}
 			for (int di = 0; di<survSumis.Length; di++) {
-				bw.Write ((int) survSumis[di]);	
+				bw.Write (survSumis[di]);	
 			}
 			bw.Write((Int16)qno);
 			bw.Write ((byte) qround);
