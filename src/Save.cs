@@ -506,8 +506,7 @@ public class Save:MonoBehaviour {
 	}
 
 	private static string GetPath() {
-		string path = Application.persistentDataPath;
-		return path;
+		return Application.persistentDataPath;
 	}
 
 	/// <summary>
@@ -1824,8 +1823,7 @@ public class Save:MonoBehaviour {
 		// first build or after ClearNewSgs, nothing is marked new.
 		if (bss != null) {
 			string nuisgs = GetStrNewSgs();
-			int[] ns;
-			ns = GetNewSgs(nuisgs);
+			int[] ns = GetNewSgs(nuisgs);
 			for(int i=0; i<l; i++) {
 				bool ari = false;
 				for(int j=0; j<ns.Length; j++) {
