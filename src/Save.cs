@@ -1749,13 +1749,13 @@ public class Save:MonoBehaviour {
 		_sgs = new bool[l];
 		int ix;
 		bool okKemuri = true;
-		ix = 0; 
+		ix = Data.SG_FROM_BTL; 
 		int suuArea = Data.AREA_NM.Length;
 		for (int ai=0; ai<suuArea; ai++) {
 			int suuStg = Data.GetSuuStg(ai);
 
 			//聖域
-			for (int sta=1; sta<=4; sta++) {	
+			for (int sta=1; sta<=SUU_LV_STG; sta++) {	
 				_sgs[ix] = SuuStgClr(ai, sta) == suuStg;
 				if (! _sgs[ix]) {
 					okKemuri = false;
@@ -1765,7 +1765,7 @@ public class Save:MonoBehaviour {
 
 			//こくおーとか
 			int D = Data.DANKAI_USE_WIN;
-			int ixui = ((Data.AREA2KEI[ai] == -1) ? 500 : 400 + (ai-1) * D);
+			int ixui = ((Data.AREA2KEI[ai] == -1) ? Data.SG_SURV_ALL : Data.SG_FROM_SURV + (ai-1) * D);
 			
 			for(int ix0=0; ix0<D; ix0++) {
 				int ixBtl = ixui + ix0;
@@ -1773,19 +1773,19 @@ public class Save:MonoBehaviour {
 			}
 		}
 		if (okKemuri) {
-			_sgs[99] = true;
+			_sgs[Data.SG_BTL_ALL] = true;
 		}
 		// Keitou achievements start true and are cleared by any counted character that falls
 		// short.
 		for(int i=0; i<Data.KEITOU_NAME.Length; i++) {
 			//召喚
-			_sgs[100+i] = true; 
+			_sgs[Data.SG_FROM_COMP+i] = true; 
 			for (int dni=0; dni<Data.DANKAI_USE_WIN; dni++) {
 				//使用勝利
-				ix = (200)+i*Data.DANKAI_USE_WIN+dni;
+				ix = Data.SG_FROM_USE+i*Data.DANKAI_USE_WIN+dni;
 				_sgs[ix] = true;
 				//ＳＴ
-				ix = 300+i*Data.DANKAI_USE_WIN+dni;
+				ix = Data.SG_FROM_WIN+i*Data.DANKAI_USE_WIN+dni;
 				_sgs[ix] = true;
 			}
 		}
@@ -1798,25 +1798,25 @@ public class Save:MonoBehaviour {
 			if (inf.srt == 0) {
 				continue;
 			}
-			ix = 100+(int)inf.Keitou;
+			ix = Data.SG_FROM_COMP+(int)inf.Keitou;
 			if (SumiSg(ix) && ri.asrt == 0) {
 				_sgs[ix] = false;
 				okKemuri = false;
 			}
 			for (int dni=0; dni<Data.DANKAI_USE_WIN; dni++) {
 				//使用勝利
-				ix = (200)+(int)inf.Keitou*Data.DANKAI_USE_WIN+dni;
+				ix = Data.SG_FROM_USE+(int)inf.Keitou*Data.DANKAI_USE_WIN+dni;
 				if (SumiSg(ix) && ri.suus[1] < Data.USES[dni]) {
 					_sgs[ix] = false;
 				}
 				//ＳＴ
-				ix = 300+(int)inf.Keitou*Data.DANKAI_USE_WIN+dni;
+				ix = Data.SG_FROM_WIN+(int)inf.Keitou*Data.DANKAI_USE_WIN+dni;
 				if (SumiSg(ix) && ri.suus[2] < Data.USES[dni]) { 
 					_sgs[ix] = false; 
 				}
 			}	
 		}
-		_sgs[120] = okKemuri;
+		_sgs[Data.SG_COMP_ALL] = okKemuri;
 		
 		// Indexes set now but unset in the previous table are appended to the comma list in
 		// "newSgs", skipping ones already listed. When there was no previous table, as on the
