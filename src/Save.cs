@@ -1095,7 +1095,7 @@ public class Save:MonoBehaviour {
 	/// <summary>
 	/// Codes in _kenkyuu1: 0 or more is a unit, -1 is none, -1000 and below is an item, and other
 	/// negatives are a keitou matched against Keis. With isTrue the materials must be held, and
-	/// using the same unit twice needs two copies at level SUU_LV_STG.
+	/// using the same unit twice needs two copies at level Chara.MAX_LV.
 	/// </summary>
 	public static bool KanouKenkyuu(int kind, bool isTrue=false) {
 		Data.ChrInf chr = Data.getChrInf(kind);
@@ -1245,7 +1245,7 @@ public class Save:MonoBehaviour {
 			} else {
 				ml = LvMax(aite);
 			}
-			if (ml == 4) { 
+			if (ml == Chara.MAX_LV) { 
 				lv = 10;
 			} else if (ml > 0){
 				lv = 5;
@@ -1337,7 +1337,7 @@ public class Save:MonoBehaviour {
 			if (pal == null) {
 				continue;
 			}
-			if (pal.kind == kind && pal.lv == 4 && fst == false) {
+			if (pal.kind == kind && pal.lv == Chara.MAX_LV && fst == false) {
 				fst = true;
 			} else if (pal.kind == kind && pal.lv > max) {
 				max = pal.lv;
@@ -1347,7 +1347,7 @@ public class Save:MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Returns the suu-th held copy at level SUU_LV_STG, or null.
+	/// Returns the suu-th held copy at level Chara.MAX_LV, or null.
 	/// </summary>
 	public static Chara GetChrMax(int kind, int suu=1) {
 		for(int i=0; i<pals.Length; i++) {
@@ -1355,7 +1355,7 @@ public class Save:MonoBehaviour {
 			if (pal == null) {
 				continue;
 			}
-			if (pal.kind == kind && pal.lv == SUU_LV_STG) {
+			if (pal.kind == kind && pal.lv == Chara.MAX_LV) {
 				suu--;
 				if (suu > 0) {
 					continue;
