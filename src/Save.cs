@@ -1199,7 +1199,7 @@ public class Save:MonoBehaviour {
 	/// <summary>
 	/// Stores the material pair with the highest combined score in Kenkyuus, which is replaced on
 	/// every call and stays {0, 0} if no pair scores above 0. Returns true as soon as a pair
-	/// reaches MAX_SUU_FLG, i.e. both scored 10.
+	/// reaches 20, i.e. both scored 10.
 	/// </summary>
 	public static bool YuusenKenkyuu(int kind) {
 		int yo = 0;
@@ -1222,7 +1222,7 @@ public class Save:MonoBehaviour {
 					_kenkyuus[0] = i0;
 					_kenkyuus[1] = i1;
 				}
-				if (val == MAX_SUU_FLG) {
+				if (val == 20) {
 					return true;
 				}
 			}
