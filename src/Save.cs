@@ -193,8 +193,8 @@ public class Save:MonoBehaviour {
 		if (str.Length < 10) {
 			return null;
 		}
-		string pw = str.Substring(0,9);
-		string sts = str.Substring(9);
+		string pw = str.Substring(0,LEN_PSWD_ONLY);
+		string sts = str.Substring(LEN_PSWD_ONLY);
 		int x = sts.Length % 4;
 		if (x > 0) {
 			sts += "====".Substring(x);
