@@ -1560,18 +1560,18 @@ public class Save:MonoBehaviour {
 	/// + 4 = 6 for entry 0.
 	/// </summary>
 	public static void MakeSuuStgClr () {
-		int ukei = Data.AREA_NM.Length;
-		_suuStgClr = new int[ukei][];
-		for (int uki=0; uki<ukei; uki++) {
-			_suuStgClr[uki] = new int[SUU_LV_STG+1];
-			int sakei = Data.GetSuuStg(uki);
-			for (int sai=0; sai<sakei; sai++) {
-				Save.Area area = Save.areas[uki][sai];
+		int suuArea = Data.AREA_NM.Length;
+		_suuStgClr = new int[suuArea][];
+		for (int ai=0; ai<suuArea; ai++) {
+			_suuStgClr[ai] = new int[SUU_LV_STG+1];
+			int suuStg = Data.GetSuuStg(ai);
+			for (int si=0; si<suuStg; si++) {
+				Save.Area area = Save.areas[ai][si];
 				for (int lv=1; lv<=SUU_LV_STG; lv++) {
-					_suuStgClr[uki][lv]
+					_suuStgClr[ai][lv]
 					+= area.suuWin >= lv ? 1: 0;
 				}
-				_suuStgClr[uki][0] += area.suuWin>SUU_LV_STG? SUU_LV_STG:area.suuWin;
+				_suuStgClr[ai][0] += area.suuWin>SUU_LV_STG? SUU_LV_STG:area.suuWin;
 			}
 		}
 	}
