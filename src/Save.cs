@@ -1790,11 +1790,11 @@ public class Save:MonoBehaviour {
 			}
 		}
 		okKemuri = true;
-		int l3 = Data.getSuuChr();
-		for (int c3=0; c3<l3; c3++) {
+		int suuChr = Data.getSuuChr();
+		for (int kind=0; kind<suuChr; kind++) {
 			//入手条件
-			RekiChara ri = GetRekiChr(c3);
-			Data.ChrInf inf = Data.getChrInf(c3);
+			RekiChara ri = GetRekiChr(kind);
+			Data.ChrInf inf = Data.getChrInf(kind);
 			if (inf.srt == 0) {
 				continue;
 			}
@@ -1822,8 +1822,8 @@ public class Save:MonoBehaviour {
 		// "newSgs", skipping ones already listed. When there was no previous table, as on the
 		// first build or after ClearNewSgs, nothing is marked new.
 		if (bss != null) {
-			string nuisgs = GetStrNewSgs();
-			int[] ns = GetNewSgs(nuisgs);
+			string strNewSgs = GetStrNewSgs();
+			int[] ns = GetNewSgs(strNewSgs);
 			for(int i=0; i<l; i++) {
 				bool ari = false;
 				for(int j=0; j<ns.Length; j++) {
@@ -1837,14 +1837,14 @@ public class Save:MonoBehaviour {
 				}
 				if (SumiSg(i)) {
 					if (bss.Length <= i || ! bss[i]) {
-						if (nuisgs.Length > 0) {
-							nuisgs += ",";
+						if (strNewSgs.Length > 0) {
+							strNewSgs += ",";
 						}
-						nuisgs += i;
+						strNewSgs += i;
 					}
 				}
 			}
-			SetStrNewSgs(nuisgs);
+			SetStrNewSgs(strNewSgs);
 		}
 	}
 
