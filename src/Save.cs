@@ -193,8 +193,8 @@ public class Save:MonoBehaviour {
 		if (str.Length < 10) {
 			return null;
 		}
-		string pw = str.Substring(0,9);
-		string sts = str.Substring(9);
+		string pw = str.Substring(0,LEN_PSWD_ONLY);
+		string sts = str.Substring(LEN_PSWD_ONLY);
 		int x = sts.Length % 4;
 		if (x > 0) {
 			sts += "====".Substring(x);
@@ -437,13 +437,13 @@ public class Save:MonoBehaviour {
 				}
 			}
 			bw.Write((byte)survArea);
-			bw.Write((int)survNow);
+			bw.Write(survNow);
 			bw.Write ((byte) survItm);
 			for (int di = 0; di<survs.Length; di++) {
-				bw.Write ((int) survs[di]);	
+				bw.Write (survs[di]);	
 			}
 			for (int di = 0; di<survSumis.Length; di++) {
-				bw.Write ((int) survSumis[di]);	
+				bw.Write (survSumis[di]);	
 			}
 			bw.Write((Int16)qno);
 			bw.Write ((byte) qround);
@@ -506,8 +506,7 @@ public class Save:MonoBehaviour {
 	}
 
 	private static string GetPath() {
-		string path = Application.persistentDataPath;
-		return path;
+		return Application.persistentDataPath;
 	}
 
 	/// <summary>
@@ -1096,7 +1095,7 @@ public class Save:MonoBehaviour {
 	/// <summary>
 	/// Codes in _kenkyuu1: 0 or more is a unit, -1 is none, -1000 and below is an item, and other
 	/// negatives are a keitou matched against Keis. With isTrue the materials must be held, and
-	/// using the same unit twice needs two copies at level SUU_LV_STG.
+	/// using the same unit twice needs two copies at level Chara.MAX_LV.
 	/// </summary>
 	public static bool KanouKenkyuu(int kind, bool isTrue=false) {
 		Data.ChrInf chr = Data.getChrInf(kind);
@@ -1200,7 +1199,7 @@ public class Save:MonoBehaviour {
 	/// <summary>
 	/// Stores the material pair with the highest combined score in Kenkyuus, which is replaced on
 	/// every call and stays {0, 0} if no pair scores above 0. Returns true as soon as a pair
-	/// reaches MAX_SUU_FLG, i.e. both scored 10.
+	/// reaches 20, i.e. both scored 10.
 	/// </summary>
 	public static bool YuusenKenkyuu(int kind) {
 		int yo = 0;
@@ -1223,7 +1222,7 @@ public class Save:MonoBehaviour {
 					_kenkyuus[0] = i0;
 					_kenkyuus[1] = i1;
 				}
-				if (val == MAX_SUU_FLG) {
+				if (val == 20) {
 					return true;
 				}
 			}
@@ -1246,7 +1245,7 @@ public class Save:MonoBehaviour {
 			} else {
 				ml = LvMax(aite);
 			}
-			if (ml == 4) { 
+			if (ml == Chara.MAX_LV) { 
 				lv = 10;
 			} else if (ml > 0){
 				lv = 5;
@@ -1338,7 +1337,7 @@ public class Save:MonoBehaviour {
 			if (pal == null) {
 				continue;
 			}
-			if (pal.kind == kind && pal.lv == 4 && fst == false) {
+			if (pal.kind == kind && pal.lv == Chara.MAX_LV && fst == false) {
 				fst = true;
 			} else if (pal.kind == kind && pal.lv > max) {
 				max = pal.lv;
@@ -1348,7 +1347,7 @@ public class Save:MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Returns the suu-th held copy at level SUU_LV_STG, or null.
+	/// Returns the suu-th held copy at level Chara.MAX_LV, or null.
 	/// </summary>
 	public static Chara GetChrMax(int kind, int suu=1) {
 		for(int i=0; i<pals.Length; i++) {
@@ -1356,7 +1355,7 @@ public class Save:MonoBehaviour {
 			if (pal == null) {
 				continue;
 			}
-			if (pal.kind == kind && pal.lv == SUU_LV_STG) {
+			if (pal.kind == kind && pal.lv == Chara.MAX_LV) {
 				suu--;
 				if (suu > 0) {
 					continue;
@@ -1561,18 +1560,18 @@ public class Save:MonoBehaviour {
 	/// + 4 = 6 for entry 0.
 	/// </summary>
 	public static void MakeSuuStgClr () {
-		int ukei = Data.AREA_NM.Length;
-		_suuStgClr = new int[ukei][];
-		for (int uki=0; uki<ukei; uki++) {
-			_suuStgClr[uki] = new int[SUU_LV_STG+1];
-			int sakei = Data.GetSuuStg(uki);
-			for (int sai=0; sai<sakei; sai++) {
-				Save.Area area = Save.areas[uki][sai];
+		int suuArea = Data.AREA_NM.Length;
+		_suuStgClr = new int[suuArea][];
+		for (int ai=0; ai<suuArea; ai++) {
+			_suuStgClr[ai] = new int[SUU_LV_STG+1];
+			int suuStg = Data.GetSuuStg(ai);
+			for (int si=0; si<suuStg; si++) {
+				Save.Area area = Save.areas[ai][si];
 				for (int lv=1; lv<=SUU_LV_STG; lv++) {
-					_suuStgClr[uki][lv]
+					_suuStgClr[ai][lv]
 					+= area.suuWin >= lv ? 1: 0;
 				}
-				_suuStgClr[uki][0] += area.suuWin>SUU_LV_STG? SUU_LV_STG:area.suuWin;
+				_suuStgClr[ai][0] += area.suuWin>SUU_LV_STG? SUU_LV_STG:area.suuWin;
 			}
 		}
 	}
@@ -1750,13 +1749,13 @@ public class Save:MonoBehaviour {
 		_sgs = new bool[l];
 		int ix;
 		bool okKemuri = true;
-		ix = 0; 
+		ix = Data.SG_FROM_BTL; 
 		int suuArea = Data.AREA_NM.Length;
 		for (int ai=0; ai<suuArea; ai++) {
 			int suuStg = Data.GetSuuStg(ai);
 
 			//聖域
-			for (int sta=1; sta<=4; sta++) {	
+			for (int sta=1; sta<=SUU_LV_STG; sta++) {	
 				_sgs[ix] = SuuStgClr(ai, sta) == suuStg;
 				if (! _sgs[ix]) {
 					okKemuri = false;
@@ -1766,7 +1765,7 @@ public class Save:MonoBehaviour {
 
 			//こくおーとか
 			int D = Data.DANKAI_USE_WIN;
-			int ixui = ((Data.AREA2KEI[ai] == -1) ? 500 : 400 + (ai-1) * D);
+			int ixui = ((Data.AREA2KEI[ai] == -1) ? Data.SG_SURV_ALL : Data.SG_FROM_SURV + (ai-1) * D);
 			
 			for(int ix0=0; ix0<D; ix0++) {
 				int ixBtl = ixui + ix0;
@@ -1774,58 +1773,57 @@ public class Save:MonoBehaviour {
 			}
 		}
 		if (okKemuri) {
-			_sgs[99] = true;
+			_sgs[Data.SG_BTL_ALL] = true;
 		}
 		// Keitou achievements start true and are cleared by any counted character that falls
 		// short.
 		for(int i=0; i<Data.KEITOU_NAME.Length; i++) {
 			//召喚
-			_sgs[100+i] = true; 
+			_sgs[Data.SG_FROM_COMP+i] = true; 
 			for (int dni=0; dni<Data.DANKAI_USE_WIN; dni++) {
 				//使用勝利
-				ix = (200)+i*Data.DANKAI_USE_WIN+dni;
+				ix = Data.SG_FROM_USE+i*Data.DANKAI_USE_WIN+dni;
 				_sgs[ix] = true;
 				//ＳＴ
-				ix = 300+i*Data.DANKAI_USE_WIN+dni;
+				ix = Data.SG_FROM_WIN+i*Data.DANKAI_USE_WIN+dni;
 				_sgs[ix] = true;
 			}
 		}
 		okKemuri = true;
-		int l3 = Data.getSuuChr();
-		for (int c3=0; c3<l3; c3++) {
+		int suuChr = Data.getSuuChr();
+		for (int kind=0; kind<suuChr; kind++) {
 			//入手条件
-			RekiChara ri = GetRekiChr(c3);
-			Data.ChrInf inf = Data.getChrInf(c3);
+			RekiChara ri = GetRekiChr(kind);
+			Data.ChrInf inf = Data.getChrInf(kind);
 			if (inf.srt == 0) {
 				continue;
 			}
-			ix = 100+(int)inf.Keitou;
+			ix = Data.SG_FROM_COMP+(int)inf.Keitou;
 			if (SumiSg(ix) && ri.asrt == 0) {
 				_sgs[ix] = false;
 				okKemuri = false;
 			}
 			for (int dni=0; dni<Data.DANKAI_USE_WIN; dni++) {
 				//使用勝利
-				ix = (200)+(int)inf.Keitou*Data.DANKAI_USE_WIN+dni;
+				ix = Data.SG_FROM_USE+(int)inf.Keitou*Data.DANKAI_USE_WIN+dni;
 				if (SumiSg(ix) && ri.suus[1] < Data.USES[dni]) {
 					_sgs[ix] = false;
 				}
 				//ＳＴ
-				ix = 300+(int)inf.Keitou*Data.DANKAI_USE_WIN+dni;
+				ix = Data.SG_FROM_WIN+(int)inf.Keitou*Data.DANKAI_USE_WIN+dni;
 				if (SumiSg(ix) && ri.suus[2] < Data.USES[dni]) { 
 					_sgs[ix] = false; 
 				}
 			}	
 		}
-		_sgs[120] = okKemuri;
+		_sgs[Data.SG_COMP_ALL] = okKemuri;
 		
 		// Indexes set now but unset in the previous table are appended to the comma list in
 		// "newSgs", skipping ones already listed. When there was no previous table, as on the
 		// first build or after ClearNewSgs, nothing is marked new.
 		if (bss != null) {
-			string nuisgs = GetStrNewSgs();
-			int[] ns;
-			ns = GetNewSgs(nuisgs);
+			string strNewSgs = GetStrNewSgs();
+			int[] ns = GetNewSgs(strNewSgs);
 			for(int i=0; i<l; i++) {
 				bool ari = false;
 				for(int j=0; j<ns.Length; j++) {
@@ -1839,14 +1837,14 @@ public class Save:MonoBehaviour {
 				}
 				if (SumiSg(i)) {
 					if (bss.Length <= i || ! bss[i]) {
-						if (nuisgs.Length > 0) {
-							nuisgs += ",";
+						if (strNewSgs.Length > 0) {
+							strNewSgs += ",";
 						}
-						nuisgs += i;
+						strNewSgs += i;
 					}
 				}
 			}
-			SetStrNewSgs(nuisgs);
+			SetStrNewSgs(strNewSgs);
 		}
 	}
 
