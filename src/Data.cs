@@ -396,13 +396,13 @@ new int[]{1,0,1,1,0,1,1,0,1}
 			return stt;
 		}
 		if (sg >= SG_FROM_SURV) {
-            // The +1 skips area 0, which has no survival titles. For id 407: ik = 7/5+1 = 2 (草原)
+            // The +1 skips area 0, which has no survival titles. For id 407: area = 7/5+1 = 2 (草原)
             // and tier 2, giving "草原的霸者+2".
-            int ik = (sg - SG_FROM_SURV) / DANKAI_USE_WIN + 1;
-            int area = (sg - SG_FROM_SURV) % DANKAI_USE_WIN;
-			string stt = AREA_NM[ik] + "的霸者";
-			if (area > 0)
-				stt += "+" + area;
+            int area = (sg - SG_FROM_SURV) / DANKAI_USE_WIN + 1;
+            int ren = (sg - SG_FROM_SURV) % DANKAI_USE_WIN;
+			string stt = AREA_NM[area] + "的霸者";
+			if (ren > 0)
+				stt += "+" + ren;
 			return stt;
 		}
 		// The WIN and USE blocks share SG_NM_USE rows, and only the suffix differs.
@@ -442,9 +442,9 @@ new int[]{1,0,1,1,0,1,1,0,1}
 			return "在练习场的化险为夷关" + Save.StrRen(USES[ren]) + ".";
 		}
 		if (sg >= SG_FROM_SURV) {
-            int ik = (sg - SG_FROM_SURV) / DANKAI_USE_WIN + 1;
-            int area = (sg - SG_FROM_SURV) % DANKAI_USE_WIN;
-			return AREA_NM[ik] + "化险为夷" + Save.StrRen(USES[area]) + ".";
+            int area = (sg - SG_FROM_SURV) / DANKAI_USE_WIN + 1;
+            int ren = (sg - SG_FROM_SURV) % DANKAI_USE_WIN;
+			return AREA_NM[area] + "化险为夷" + Save.StrRen(USES[ren]) + ".";
 		}
 		if (sg >= SG_FROM_WIN) {
 			int kei = (sg - SG_FROM_WIN) / DANKAI_USE_WIN;
@@ -469,9 +469,9 @@ new int[]{1,0,1,1,0,1,1,0,1}
             int ix = sg;
             // Battle titles come four per area: area = sg/4 and level = sg%4+1. Id 5 gives 洞窟 at
             // Lv2.
-            int no = ix / 4;
-            int min = (ix % 4) + 1;
-            return AREA_NM[no] + "区域所有关卡的Lv" + Chara.StrLv(min) + " 通关";
+            int area = ix / 4;
+            int lv = (ix % 4) + 1;
+            return AREA_NM[area] + "区域所有关卡的Lv" + Chara.StrLv(lv) + " 通关";
         }
         return string.Empty;
     }
