@@ -466,11 +466,10 @@ new int[]{1,0,1,1,0,1,1,0,1}
             return "全区域100%达成";
         }
         if (sg >= SG_FROM_BTL) {
-            int ix = sg;
             // Battle titles come four per area: area = sg/4 and level = sg%4+1. Id 5 gives 洞窟 at
             // Lv2.
-            int area = ix / 4;
-            int lv = (ix % 4) + 1;
+            int area = sg / 4;
+            int lv = (sg % 4) + 1;
             return AREA_NM[area] + "区域所有关卡的Lv" + Chara.StrLv(lv) + " 通关";
         }
         return string.Empty;
