@@ -1186,13 +1186,13 @@ new int[]{1,0,1,1,0,1,1,0,1}
     /// <summary>合成元候補</summary>
     private static ArrayList GetKenkyuuMoto(int kind, int aite) {
 
-        ArrayList json = new ArrayList();
+        ArrayList motos = new ArrayList();
 
         // Plain monster ids (>= 0), KEI_MONO and item codes are kept as they are. Group codes
         // between -999 and -2 are expanded below.
         if (aite >= 0 || aite == -1 || aite <= KEI_ITM_0) {
-            if (aite != kind && !json.Contains(aite))
-                json.Add(aite);
+            if (aite != kind && !motos.Contains(aite))
+                motos.Add(aite);
         }
         else {
             //系統条件、該当するすべてのモンスターを検索
@@ -1203,14 +1203,14 @@ new int[]{1,0,1,1,0,1,1,0,1}
                     if (chr.Keis[j] == aite) {
                         // The monster being made is never listed as its own source, and each
                         // monster is added at most once.
-                        if (chr.ixPal != kind && !json.Contains(chr.ixPal))
-                            json.Add(chr.ixPal);
+                        if (chr.ixPal != kind && !motos.Contains(chr.ixPal))
+                            motos.Add(chr.ixPal);
                         break;
                     }
                 }
             }
         }
-        return json;
+        return motos;
     }
 
     public static int[] GetKenkyuuMoto2(int kind, int ix) {
