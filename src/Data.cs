@@ -79,12 +79,12 @@ public class Data : MonoBehaviour {
 	/// <summary>属性倍率（百）</summary>
 	public static int getZokuPar(ZOKU from, ZOKU to) {
 		if (from == to) return -50;
-		if (from == ZOKU.fire && to == ZOKU.ice) return SURV_CP_ZOU;
-		if (from == ZOKU.ice && to == ZOKU.water) return SURV_CP_ZOU;
-		if (from == ZOKU.water && to == ZOKU.fire) return SURV_CP_ZOU;
-		if (from == ZOKU.sei && to == ZOKU.doku) return SURV_CP_ZOU;
-		if (from == ZOKU.doku && to == ZOKU.yami) return SURV_CP_ZOU;
-		if (from == ZOKU.yami && to == ZOKU.sei) return SURV_CP_ZOU;
+		if (from == ZOKU.fire && to == ZOKU.ice) return 50;
+		if (from == ZOKU.ice && to == ZOKU.water) return 50;
+		if (from == ZOKU.water && to == ZOKU.fire) return 50;
+		if (from == ZOKU.sei && to == ZOKU.doku) return 50;
+		if (from == ZOKU.doku && to == ZOKU.yami) return 50;
+		if (from == ZOKU.yami && to == ZOKU.sei) return 50;
 		if (from == ZOKU.thunder && to == ZOKU.plnt) return -50;
 		return 0;
 	}
