@@ -98,7 +98,7 @@ public class Chara {
 
 	public void ViewMini() {
 		mini.SetLv(this.StrLv(), this.hosei);
-		mini.SetHp((float)hp / (float)getStsMhp());
+		mini.SetHp((float)hp / getStsMhp());
 	}
 
 	public Chara SickAite(int ix) { return _sickAites[ix]; }
