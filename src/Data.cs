@@ -79,12 +79,12 @@ public class Data : MonoBehaviour {
 	/// <summary>属性倍率（百）</summary>
 	public static int getZokuPar(ZOKU from, ZOKU to) {
 		if (from == to) return -50;
-		if (from == ZOKU.fire && to == ZOKU.ice) return SURV_CP_ZOU;
-		if (from == ZOKU.ice && to == ZOKU.water) return SURV_CP_ZOU;
-		if (from == ZOKU.water && to == ZOKU.fire) return SURV_CP_ZOU;
-		if (from == ZOKU.sei && to == ZOKU.doku) return SURV_CP_ZOU;
-		if (from == ZOKU.doku && to == ZOKU.yami) return SURV_CP_ZOU;
-		if (from == ZOKU.yami && to == ZOKU.sei) return SURV_CP_ZOU;
+		if (from == ZOKU.fire && to == ZOKU.ice) return 50;
+		if (from == ZOKU.ice && to == ZOKU.water) return 50;
+		if (from == ZOKU.water && to == ZOKU.fire) return 50;
+		if (from == ZOKU.sei && to == ZOKU.doku) return 50;
+		if (from == ZOKU.doku && to == ZOKU.yami) return 50;
+		if (from == ZOKU.yami && to == ZOKU.sei) return 50;
 		if (from == ZOKU.thunder && to == ZOKU.plnt) return -50;
 		return 0;
 	}
@@ -396,13 +396,13 @@ new int[]{1,0,1,1,0,1,1,0,1}
 			return stt;
 		}
 		if (sg >= SG_FROM_SURV) {
-            // The +1 skips area 0, which has no survival titles. For id 407: ik = 7/5+1 = 2 (草原)
+            // The +1 skips area 0, which has no survival titles. For id 407: area = 7/5+1 = 2 (草原)
             // and tier 2, giving "草原的霸者+2".
-            int ik = (sg - SG_FROM_SURV) / DANKAI_USE_WIN + 1;
-            int area = (sg - SG_FROM_SURV) % DANKAI_USE_WIN;
-			string stt = AREA_NM[ik] + "的霸者";
-			if (area > 0)
-				stt += "+" + area;
+            int area = (sg - SG_FROM_SURV) / DANKAI_USE_WIN + 1;
+            int ren = (sg - SG_FROM_SURV) % DANKAI_USE_WIN;
+			string stt = AREA_NM[area] + "的霸者";
+			if (ren > 0)
+				stt += "+" + ren;
 			return stt;
 		}
 		// The WIN and USE blocks share SG_NM_USE rows, and only the suffix differs.
@@ -442,9 +442,9 @@ new int[]{1,0,1,1,0,1,1,0,1}
 			return "在练习场的化险为夷关" + Save.StrRen(USES[ren]) + ".";
 		}
 		if (sg >= SG_FROM_SURV) {
-            int ik = (sg - SG_FROM_SURV) / DANKAI_USE_WIN + 1;
-            int area = (sg - SG_FROM_SURV) % DANKAI_USE_WIN;
-			return AREA_NM[ik] + "化险为夷" + Save.StrRen(USES[area]) + ".";
+            int area = (sg - SG_FROM_SURV) / DANKAI_USE_WIN + 1;
+            int ren = (sg - SG_FROM_SURV) % DANKAI_USE_WIN;
+			return AREA_NM[area] + "化险为夷" + Save.StrRen(USES[ren]) + ".";
 		}
 		if (sg >= SG_FROM_WIN) {
 			int kei = (sg - SG_FROM_WIN) / DANKAI_USE_WIN;
@@ -466,12 +466,11 @@ new int[]{1,0,1,1,0,1,1,0,1}
             return "全区域100%达成";
         }
         if (sg >= SG_FROM_BTL) {
-            int ix = sg;
             // Battle titles come four per area: area = sg/4 and level = sg%4+1. Id 5 gives 洞窟 at
             // Lv2.
-            int no = ix / 4;
-            int min = (ix % 4) + 1;
-            return AREA_NM[no] + "区域所有关卡的Lv" + Chara.StrLv(min) + " 通关";
+            int area = sg / 4;
+            int lv = (sg % 4) + 1;
+            return AREA_NM[area] + "区域所有关卡的Lv" + Chara.StrLv(lv) + " 通关";
         }
         return string.Empty;
     }
@@ -1187,13 +1186,13 @@ new int[]{1,0,1,1,0,1,1,0,1}
     /// <summary>合成元候補</summary>
     private static ArrayList GetKenkyuuMoto(int kind, int aite) {
 
-        ArrayList json = new ArrayList();
+        ArrayList motos = new ArrayList();
 
         // Plain monster ids (>= 0), KEI_MONO and item codes are kept as they are. Group codes
         // between -999 and -2 are expanded below.
         if (aite >= 0 || aite == -1 || aite <= KEI_ITM_0) {
-            if (aite != kind && !json.Contains(aite))
-                json.Add(aite);
+            if (aite != kind && !motos.Contains(aite))
+                motos.Add(aite);
         }
         else {
             //系統条件、該当するすべてのモンスターを検索
@@ -1204,14 +1203,14 @@ new int[]{1,0,1,1,0,1,1,0,1}
                     if (chr.Keis[j] == aite) {
                         // The monster being made is never listed as its own source, and each
                         // monster is added at most once.
-                        if (chr.ixPal != kind && !json.Contains(chr.ixPal))
-                            json.Add(chr.ixPal);
+                        if (chr.ixPal != kind && !motos.Contains(chr.ixPal))
+                            motos.Add(chr.ixPal);
                         break;
                     }
                 }
             }
         }
-        return json;
+        return motos;
     }
 
     public static int[] GetKenkyuuMoto2(int kind, int ix) {
