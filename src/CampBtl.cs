@@ -186,9 +186,9 @@ public class CampBtl : MonoBehaviour, IChangeCell, IChangeMenuTgl {
 
 		Data.InitTableRect(_table);
 
-		int areaSu = Data.AREA_NM.Length;
-		Debug.Log("CampBtl#Start area suu=" + areaSu);
-		for (int i=0; i<areaSu; i++) {
+		int suuArea = Data.AREA_NM.Length;
+		Debug.Log("CampBtl#Start area suu=" + suuArea);
+		for (int i=0; i<suuArea; i++) {
 			// Areas beyond activeAreas or not active appear as a disabled "？？？" entry, so toggle
 			// indices stay equal to area indices.
 			if (i < Save.activeAreas.Length && Save.activeAreas[i]) {

@@ -1270,18 +1270,18 @@ public class Main : Manager, IChangeMenuTgl {
             }
         } else {
             //通常ダンジョン
-            int[] posBymstr = new int[3] { 0, 1, 2 };
+            int[] posRows = new int[3] { 0, 1, 2 };
             int ixm = 0;
             // Normal stages fill enemy columns front to back (2, 1, 0) and shuffle which row each
             // enemy of that column takes.
             for(int px = 2; px >= 0; px--) {
                 Data.StgInf inf = Data.GetStgInf(_area, _noStg);
-                Util.shuffle(posBymstr, 0);
-                int[] enps = inf.EnesOfRow(px);
-                for(int py = 0; py < enps.Length; py++) {
+                Util.shuffle(posRows, 0);
+                int[] enes = inf.EnesOfRow(px);
+                for(int py = 0; py < enes.Length; py++) {
                     chrs[1][ixm] = new Chara();
-                    chrs[1][ixm].Init(enps[py], _lvNow, 0, -1, -1, 0);
-                    AddMons(chrs[1][ixm], true, px, posBymstr[py]);
+                    chrs[1][ixm].Init(enes[py], _lvNow, 0, -1, -1, 0);
+                    AddMons(chrs[1][ixm], true, px, posRows[py]);
                     ixm++;
                 }
             }
@@ -1654,7 +1654,7 @@ public class Main : Manager, IChangeMenuTgl {
 
         //戦闘準備
         maxSpd = MaxSpd();
-        bool culcBuff = false;
+        bool hasHosei = false;
         for(int i = 0; i < chrs.Length; i++) {
             for(int j = 0; j < chrs[i].Length; j++) {
                 Chara chr = chrs[i][j];
@@ -1664,14 +1664,14 @@ public class Main : Manager, IChangeMenuTgl {
                 chr.InitZanTime(maxSpd);
                 // Any unit with hosei above 0 switches the battle to the second main BGM.
                 if(chr.hosei > 0) {
-                    culcBuff = true;
+                    hasHosei = true;
                 }
             }
         }
         Save.SaveSceneBattle();
         next(MODE.turn);
         if(AppSound.instance != null) {
-            AppSound.instance.StartBgm(culcBuff ? AppSound.instance.BGM_MAIN2 : AppSound.instance.BGM_MAIN);
+            AppSound.instance.StartBgm(hasHosei ? AppSound.instance.BGM_MAIN2 : AppSound.instance.BGM_MAIN);
         }
         // In challenge quests, player units placed on inactive tiles are sent out of the battle
         // only now, after the placement check has accepted the team.

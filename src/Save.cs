@@ -658,17 +658,17 @@ public class Save:MonoBehaviour {
 				} else {
 					survItm = 0;
 				}
-				for (int uai = 0; uai < area; uai++) {
-					survs[uai] = br.ReadInt32();				
+				for (int ai = 0; ai < area; ai++) {
+					survs[ai] = br.ReadInt32();				
 				}
 			}
 			if (ver >= 31) { 
-				for (int uai = 0; uai < area; uai++) {
-					survSumis[uai] = br.ReadInt32();				
+				for (int ai = 0; ai < area; ai++) {
+					survSumis[ai] = br.ReadInt32();				
 				}
 			} else {
-				for (int uai = 0; uai < area; uai++) {
-					survSumis[uai] = 0;				
+				for (int ai = 0; ai < area; ai++) {
+					survSumis[ai] = 0;				
 				}
 			}
 			// Quests are stored only from version 26 on. The list becomes the file's quests, then
@@ -1202,7 +1202,7 @@ public class Save:MonoBehaviour {
 	/// reaches 20, i.e. both scored 10.
 	/// </summary>
 	public static bool YuusenKenkyuu(int kind) {
-		int yo = 0;
+		int maxVal = 0;
 		_kenkyuus = new int[2];
 		Data.ChrInf inf = Data.getChrInf(kind);
 		if (inf._kenkyuu0 == null) {
@@ -1217,8 +1217,8 @@ public class Save:MonoBehaviour {
 				int ixReki1 = inf._moto1s[i0][i1];
 				int lv1 = GetMotoLv(kind, ixReki1, ixReki0);
 				int val = lv0 + lv1;
-				if (val > yo) {
-					yo = val;
+				if (val > maxVal) {
+					maxVal = val;
 					_kenkyuus[0] = i0;
 					_kenkyuus[1] = i1;
 				}
@@ -1284,9 +1284,9 @@ public class Save:MonoBehaviour {
 				}
 				for (int K=inf.Keis.Length, k=0; k<K; k++) {
 					if (inf.Keis[k] == aite) {
-						int lvj = GetMotoLvUnit(inf.ixPal, moto);
-						if (lvj > lv) {
-							lv = lvj;
+						int lvUnit = GetMotoLvUnit(inf.ixPal, moto);
+						if (lvUnit > lv) {
+							lv = lvUnit;
 						}
 					}
 				}
